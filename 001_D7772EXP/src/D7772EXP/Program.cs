@@ -1,0 +1,1156 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.IO;
+using System.Configuration;
+using Common;
+using D77Library;
+
+namespace D77Export
+{
+    class Program
+    {
+        private static bool IsL = false;
+        private static bool IsF = false;
+        private static bool IsN = false;
+        private static bool IsRN = false;
+        private static bool IsB = false;
+        private static bool IsS = false;
+        private static bool IsH = false;
+        private static bool IsW = false;
+        private static bool IsE = false;
+
+        private static bool EnableV34 = false;
+
+        private static string d77File = "";
+        private static string inFile = "";
+        private static string outFile = "";
+        private static string options = "";
+
+        private static string forbiddenChars = @"\/?:*""><|";
+        private static string escapeString = "￥／？：＊”＞＜｜";
+        private static int image = 0;
+
+        static int Main(string[] args)
+        {
+            int rc = 0;
+
+            try
+            {
+                Console.WriteLine();
+                Console.WriteLine("D77 File Export Utility  Version 1.32");
+                Console.WriteLine("Copyright (c) 2023 by hobbyist42");
+                Console.WriteLine();
+
+                if (args.Length == 0 || args.Contains("/?"))
+                {
+                    Console.WriteLine($"D77EXP {D77Exp.D77FileName} {D77Exp.InputFileName} {D77Exp.OutputFileName}");
+                    Console.WriteLine("       [/L] [/F] [/0-n] [/B] [/S] [/H] [/N|/-N] [/W] [/E]");
+                    Console.WriteLine();
+                    Console.WriteLine(D77Exp.OverView);
+                    Console.WriteLine();
+                    Console.WriteLine("  /L     : " + D77Exp.OptL);
+                    Console.WriteLine("  /F     : " + D77Exp.OptF);
+                    Console.WriteLine("  /0-n   : " + D77Exp.Opt0);
+                    Console.WriteLine("  /B     : " + D77Exp.OptB);
+                    Console.WriteLine("           " + D77Exp.OptB2);
+                    Console.WriteLine("  /S     : " + D77Exp.OptS);
+                    Console.WriteLine("  /H     : " + D77Exp.OptH);
+                    Console.WriteLine("  /N|/-N : " + D77Exp.OptN);
+                    Console.WriteLine("  /W     : " + D77Exp.OptW);
+                    Console.WriteLine("  /E     : " + D77Exp.OptE);
+                    Console.WriteLine();
+                    Console.WriteLine(D77Exp.Supple);
+                    Console.WriteLine("e.g. D77EXP fbasic.d77 SYSDSK c:\\temp\\sysdsk.bas");
+                    Console.WriteLine("     D77EXP os9.d77 /cmds/* c:\\temp\\ /W /E");
+
+                    return (0);
+                }
+
+                SetDefaultOptions();
+
+                string e34 = ConfigurationManager.AppSettings["EnableV34"];
+
+                if (!string.IsNullOrEmpty(e34))
+                {
+                    EnableV34 = e34.ToLower().Equals("true");
+                }
+
+                GetParameters(args, true);
+
+                D77Dos obj = new D77Dos(d77File, image);
+
+                if (IsL)
+                {
+                    Console.WriteLine(string.Format("'{0}' has {1} disk image{2}.", Path.GetFileName(d77File), obj.DiskInfo.Length, obj.DiskInfo.Length == 1 ? "" : "s"));
+                    Console.WriteLine(" # DiskName          Media         Size   Prot   Format");
+
+                    for (int i = 0; i < obj.DiskInfo.Length; i++)
+                    {
+                        string format = "";
+                        string media = "";
+                        byte fType = obj.DiskInfo[i].FormatType;
+
+                        switch (obj.DiskInfo[i].OSType)
+                        {
+                            case OS.Basic:
+                                format = "FBASIC";
+                                break;
+                            case OS.OS9:
+                                format = "OS-9";
+                                break;
+                            case OS.Cpm:
+                                format = "CP/M";
+                                break;
+                            case OS.Flex:
+                                if (fType == 0x31)
+                                {
+                                    format = "FLEX (1D Format)";
+                                }
+                                else
+                                {
+                                    format = "FLEX";
+                                }
+
+                                break;
+                            case OS.Dos:
+                                format = "MS-DOS";
+                                break;
+                            case OS.Unknown:
+                                format = "Unknown";
+                                break;
+                            case OS.Unformat:
+                                format = "Unformat";
+                                break;
+                            default://impossible to reach here
+                                throw new Exception(D77Exp.UnknownFormat);
+                        }
+
+                        if (fType == 0x00 || fType == 0x10 || fType == 0x20 || fType == 0x30)
+                        {
+                            if (obj.DiskInfo[i].DiskType == 0x10)
+                            {
+                                format = format + " (2D Format)";
+                            }
+                        }
+
+                        switch (obj.DiskInfo[i].DiskType)
+                        {
+                            case 0x00:
+                                media = "2D";
+                                break;
+                            case 0x10:
+                                media = "2DD";
+                                break;
+                            case 0x11:
+                                media = "640KB";
+                                break;
+                            case 0x12:
+                                media = "720KB";
+                                break;
+                            case 0x20:
+                                media = "2HD";
+                                break;
+                            case 0x21:
+                                media = "1.2MB";
+                                break;
+                            case 0x22:
+                                media = "1.44MB";
+                                break;
+                            default:
+                                media = "???";
+                                break;
+                        }
+
+                        Console.WriteLine($" {i}." +
+                            $"{obj.DiskInfo[i].DiskName.PadRight(18 - (LenB(obj.DiskInfo[i].DiskName) - obj.DiskInfo[i].DiskName.Length))}" +
+                            $"{media.PadRight(9)}" +                            
+                            $"{obj.DiskInfo[i].DiskSize.ToString("###,###").PadLeft(9)}" +
+                            $"   {(obj.DiskInfo[i].Protect ? "ON " : "OFF")}" +
+                            $"    {format}");
+                    }
+
+                    return (rc);
+                }
+
+                if (IsF)
+                {
+                    Console.WriteLine($"list of '{obj.DiskName}'");
+
+                    switch (obj.OSType)
+                    {
+                        case OS.Basic:
+                            BasicDir();
+                            break;
+
+                        case OS.OS9:
+                            Os9Dir();
+                            break;
+
+                        case OS.Cpm:
+                            CpmDir();
+                            break;
+
+                        case OS.Flex:
+                            FlexDir();
+                            break;
+
+                        case OS.Dos:
+                            DosDir();
+                            break;
+
+                        case OS.Unformat:
+                            throw new Exception(D77Exp.UnformatDisk);
+
+                        default:
+                            throw new Exception(D77Exp.UnknownFormat);
+                    }
+                }
+                else
+                {
+                    switch (obj.OSType)
+                    {
+                        case OS.Basic:
+                            Basic();
+                            break;
+
+                        case OS.OS9:
+                            Os9();
+                            break;
+
+                        case OS.Cpm:
+                            Cpm();
+                            break;
+
+                        case OS.Flex:
+                            Flex();
+                            break;
+
+                        case OS.Dos:
+                            Dos();
+                            break;
+
+                        case OS.Unformat:
+                            throw new Exception(D77Exp.UnformatDisk);
+
+                        default:
+                            throw new Exception(D77Exp.UnknownFormat);
+                    }
+
+                    if (rc == 0)
+                    {
+                        Console.WriteLine(D77Exp.NormalEnd);
+                    }
+                }
+            }
+            catch(Exception e)
+            {
+                Console.WriteLine();
+                Console.WriteLine(e.Message);
+                rc = -2;
+            }
+
+            return (rc);
+        }
+
+        static void SetDefaultOptions()
+        {
+            options = ConfigurationManager.AppSettings["DefaultOptions"];
+
+            if(!string.IsNullOrEmpty(options))
+            {
+                GetParameters(options.ToUpper().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), false);
+            }
+        }
+
+        static void GetParameters(string[] prms, bool IsSetFile)
+        {
+            foreach (string param in prms)
+            {
+                switch (param.ToUpper())
+                {
+                    case "/L":
+                        IsL = true;
+                        break;
+
+                    case "/F":
+                        IsF = true;
+                        break;
+
+                    case "/N":
+                        IsN = true;
+                        break;
+
+                    case "/-N":
+                        IsRN = true;
+                        break;
+
+                    case "/B":
+                        IsB = true;
+                        break;
+
+                    case "/S":
+                        IsS = true;
+                        break;
+
+                    case "/H":
+                        IsH = true;
+                        break;
+
+                    case "/W":
+                        IsW = true;
+                        break;
+
+                    case "/E":
+                        IsE = true;
+                        break;
+
+                    default:
+                        if (Regex.IsMatch(param, @"/\d+"))
+                        {
+                            image = Convert.ToInt32(param.Substring(1).ToString());
+                        }
+                        else if(IsSetFile)
+                        {
+                            if (d77File.Equals(""))
+                            {
+                                d77File = param;
+                            }
+                            else if (inFile.Equals(""))
+                            {
+                                inFile = param;
+                            }
+                            else if (outFile.Equals(""))
+                            {
+                                outFile = param;
+                            }
+                            else
+                            {
+                                throw new Exception(D77Exp.SyntaxError);
+                            }
+                        }
+
+                        break;
+                }
+            }
+        }
+
+        static void BasicDir()
+        {
+            string bAddr, bEndAddr, bEntryAddr;
+            D77Basic bas = new D77Basic(d77File, image);
+
+            StringBuilder b = new StringBuilder();
+
+            b.Append("filename  attr  clsts start end   entry");
+            b.Append('\r');
+            b.Append('\n');
+
+            if (inFile.Equals(""))
+            {
+                inFile = "*";
+            }
+
+            D77Basic.FileInfo[] list = bas.Files(inFile);
+
+            for (int i = 0; i < list.Length; i++)
+            {
+                if (list[i].FileType == 2 && list[i].BinaryType == 0 && list[i].SeqType == 0)
+                {
+                    bas.Loadm(list[i].FileName);
+                    bAddr = "  " + bas.StartAddr.ToString("X4");
+                    bEndAddr = "  " + bas.EndAddr.ToString("X4");
+                    bEntryAddr = "  " + bas.EntryAddr.ToString("X4");
+                }
+                else
+                {
+                    bAddr = bEndAddr = bEntryAddr = "      ";
+                }
+
+                b.Append(list[i].FileName.PadRight(10, ' ')
+                    + GetBasicAttr(list[i].FileType, list[i].BinaryType, list[i].SeqType)
+                    + list[i].ClusterList.Length.ToString().PadLeft(5, ' ')
+                    + bAddr + bEndAddr + bEntryAddr);
+                b.Append('\r');
+                b.Append('\n');
+            }
+
+            b.Append(string.Format("{0} file{1}", list.Length, list.Length < 2 ? "" : "s"));
+
+            Console.WriteLine(b.ToString());
+        }
+
+        static void Os9Dir()
+        {
+            D77Os9 obj = new D77Os9(d77File, image);
+
+            StringBuilder b = new StringBuilder();
+
+            b.Append("name                    last modified        attr         fd    size  segments");
+            b.Append('\r');
+            b.Append('\n');
+
+            if (inFile.Equals(""))
+            {
+                inFile = "*";
+            }
+
+            D77Os9.FileInfo[] list = obj.Dir(inFile, -1, true);
+
+            for (int i = 0; i < list.Length; i++)
+            {
+                b.Append((list[i].Path + list[i].FileName).PadRight(24, ' ')
+                    + list[i].UpdateDate.PadRight(19, ' ') + "  "
+                    + "" + ((list[i].Attribute & 0x80) != 0 ? "d" : "-")
+                    + "" + ((list[i].Attribute & 0x40) != 0 ? "s" : "-")
+                    + "" + ((list[i].Attribute & 0x20) != 0 ? "e" : "-")
+                    + "" + ((list[i].Attribute & 0x10) != 0 ? "w" : "-")
+                    + "" + ((list[i].Attribute & 0x08) != 0 ? "r" : "-")
+                    + "" + ((list[i].Attribute & 0x04) != 0 ? "e" : "-")
+                    + "" + ((list[i].Attribute & 0x02) != 0 ? "w" : "-")
+                    + "" + ((list[i].Attribute & 0x01) != 0 ? "r" : "-")
+                    + "" + list[i].FdSector.ToString("#,##0").PadLeft(7, ' ')
+                    + "" + list[i].FileSize.ToString("###,##0").PadLeft(8, ' ')
+                    + "" + list[i].Sectors.Length.ToString("#0").PadLeft(4, ' '));
+                b.Append('\r');
+                b.Append('\n');
+
+
+            }
+
+            b.Append(string.Format("{0} director{1} and file{2}", list.Length, 
+                list.Length < 2 ? "y" : "ies", list.Length < 2 ? "" : "s"));
+
+            Console.WriteLine(b.ToString());
+        }
+
+        static void CpmDir()
+        {
+            D77Cpm obj = new D77Cpm(d77File, image);
+
+            StringBuilder b = new StringBuilder();
+
+            b.Append("name         user  recs    bytes  ext  r/o   sys   clsts");
+            b.Append('\r');
+            b.Append('\n');
+
+            if (inFile.Equals(""))
+            {
+                inFile = "*";
+            }
+
+            D77Cpm.FileInfo[] list = obj.Dir(inFile);
+
+            for (int i = 0; i < list.Length; i++)
+            {
+                b.Append(list[i].FileName.PadRight(12, ' ')
+                    + list[i].UserId.ToString("#0").PadLeft(4, ' ')
+                    + list[i].Records.ToString("#,##0").PadLeft(7, ' ')
+                    + list[i].Bytes.ToString("###,##0").PadLeft(9, ' ')
+                    + list[i].Extents.ToString("##0").PadLeft(5, ' ')
+                    + (list[i].IsReadOnly ? "  $R/O  " : "  $R/W  ")
+                    + (list[i].IsSys ? "$SYS  " : "$DIR  ")
+                    + list[i].ClusterList.Length.ToString("##0").PadLeft(4, ' '));
+                b.Append('\r');
+                b.Append('\n');
+            }
+
+            b.Append(string.Format("{0} file{1}", list.Length, list.Length < 2 ? "" : "s"));
+
+            Console.WriteLine(b.ToString());
+        }
+
+        static void FlexDir()
+        {
+            D77Flex obj = new D77Flex(d77File, image);
+
+            StringBuilder b = new StringBuilder();
+
+            b.Append("name          prot  start   end    scts    bytes  date");
+            b.Append('\r');
+            b.Append('\n');
+
+            if (inFile.Equals(""))
+            {
+                inFile = "*.*";
+            }
+
+            D77Flex.FileInfo[] list = obj.Cat(inFile);
+
+            for (int i = 0; i < list.Length; i++)
+            {
+                b.Append(list[i].FileName.PadRight(14, ' ')
+                    + "" + ((list[i].Protect & 0x80) != 0 ? "w" : "-")
+                    + "" + ((list[i].Protect & 0x40) != 0 ? "d" : "-")
+                    + "" + ((list[i].Protect & 0x20) != 0 ? "r" : "-")
+                    + "" + ((list[i].Protect & 0x10) != 0 ? "c" : "-")
+                    + "  " + list[i].StartTrack.ToString("D2") + "/" + list[i].StartSector.ToString("D2")
+                    + "  " + list[i].EndTrack.ToString("D2") + "/" + list[i].EndSector.ToString("D2")
+                    + "" + list[i].Sectors.ToString("#,##0").PadLeft(7, ' ')
+                    + "" + list[i].Bytes.ToString("###,##0").PadLeft(9, ' ')
+                    + "  " + list[i].CreateDate);
+                b.Append('\r');
+                b.Append('\n');
+            }
+
+            b.Append(string.Format("{0} file{1}", list.Length, list.Length < 2 ? "" : "s"));
+
+            Console.WriteLine(b.ToString());
+
+        }
+
+        static void DosDir()
+        {
+            D77Dos obj = new D77Dos(d77File, image);
+
+            StringBuilder b = new StringBuilder();
+
+            b.Append("name                    last modified        attr    clsts    size");
+            b.Append('\r');
+            b.Append('\n');
+
+            if (inFile.Equals(""))
+            {
+                inFile = "*.*";
+            }
+
+            D77Dos.FileInfo[] list = obj.Dir(inFile, -1, true);
+
+            for (int i = 0; i < list.Length; i++)
+            {
+                b.Append((list[i].Path + list[i].FullFileName).PadRight(24, ' ')
+                    + list[i].UpdateDate.PadRight(19, ' ') + "  "
+                    + (((list[i].Attribute & 0x20) != 0) ? "a" : "-")
+                    + (((list[i].Attribute & 0x10) != 0) ? "d" : "-")
+                    + (((list[i].Attribute & 0x08) != 0) ? "v" : "-")
+                    + (((list[i].Attribute & 0x04) != 0) ? "s" : "-")
+                    + (((list[i].Attribute & 0x02) != 0) ? "h" : "-")
+                    + (((list[i].Attribute & 0x01) != 0) ? "r" : "-")
+                    + "" + list[i].Clusters.Length.ToString("#,##0").PadLeft(7, ' ')
+                    + "" + list[i].FileSize.ToString("###,##0").PadLeft(8, ' '));
+                b.Append('\r');
+                b.Append('\n');
+            }
+
+            b.Append(string.Format("{0} director{1} and file{2}", list.Length,
+                list.Length < 2 ? "y" : "ies", list.Length < 2 ? "" : "s"));
+
+            Console.WriteLine(b.ToString());
+        }
+
+        static void Basic()
+        {
+            D77Basic obj = new D77Basic(d77File, image);
+
+            obj.EnableV34Code = EnableV34;
+
+            D77Basic.FileInfo[] list = obj.Files(inFile);
+
+            string fileAttr;
+
+            if (!IsW)
+            {
+                if(list.Length == 0)
+                {
+                    throw new Exception(string.Format(D77Exp.FileNotFound, inFile));
+                }
+
+                fileAttr = GetBasicAttr(list[0].FileType, list[0].BinaryType, list[0].SeqType).Replace(" ", "");
+
+                if (IsB)
+                {
+                    obj.LoadBinary(inFile, outFile);
+                }
+                else
+                {
+                    switch (fileAttr)
+                    {
+                        case "0BS":
+                        case "0AS":
+                        case "1AS":
+                            if (IsN || IsRN)
+                            {
+                                FileUtility.WriteText(outFile, ModifyLineNumber(obj.Load(inFile, false)), Common.Encode.Encoding.MS_Kanji);
+                            }
+                            else
+                            {
+                                obj.Load(inFile, outFile);
+                            }
+                            break;
+
+                        case "2BS":
+                            obj.Loadm(inFile, outFile);
+                            break;
+
+                        default:
+                            obj.LoadBinary(inFile, outFile);
+                            break;
+                    }
+                }
+            }
+            else
+            {
+                outFile += (outFile.EndsWith(Path.DirectorySeparatorChar.ToString()) ? "" :
+                    Path.DirectorySeparatorChar.ToString());
+
+                for (int i = 0; i < list.Length; i++)
+                {
+                    string fName = list[i].FileName;
+                    string fPath = outFile + EscapeForbiddenChar(list[i].FileName);
+
+                    fileAttr = GetBasicAttr(list[i].FileType, list[i].BinaryType, list[i].SeqType).Replace(" ", "");
+
+                    if (IsB)
+                    {
+                        obj.LoadBinary(fName, fPath += AddExtension("bin"));
+                    }
+                    else
+                    {
+                        switch (fileAttr)
+                        {
+                            case "0BS":
+                            case "0AS":
+                            case "1AS":
+                                string ext;
+                                if (fileAttr.Equals("1AS"))
+                                {
+                                    ext = "txt";
+                                }
+                                else
+                                {
+                                    ext = "bas";
+                                }
+
+                                if (IsN || IsRN)
+                                {
+                                    FileUtility.WriteText(fPath += AddExtension(ext),
+                                        ModifyLineNumber(obj.Load(fName, false)), Common.Encode.Encoding.MS_Kanji);
+                                }
+                                else
+                                {
+                                    obj.Load(fName, fPath += AddExtension(ext));
+                                }
+
+                                break;
+
+                            case "2BS":
+                                obj.Loadm(fName, fPath += AddExtension("mot"));
+                                break;
+
+                            default:
+                                obj.LoadBinary(fName, fPath += AddExtension("bin"));
+                                break;
+                        }
+                    }
+
+                    Console.WriteLine( $"Exported '{fName}' -> '{fPath}'" );
+                }
+            }
+        }
+
+        static void Os9()
+        {
+            D77Os9 obj = new D77Os9(d77File, image);
+
+            if (!IsW)
+            {
+                if (!IsB)
+                {
+                    if (IsBinary(obj.ReadBinary(inFile)))
+                    {
+                        if(!IsS)
+                        {
+                            obj.ReadBinary(inFile, outFile);
+                        }
+                        else
+                        {
+                            obj.ReadBinary(inFile, outFile, 0);
+                        }
+                    }
+                    else
+                    {
+                        FileUtility.WriteText(outFile, ModifyLineNumber(obj.ReadText(inFile, false)), 
+                            Common.Encode.Encoding.MS_Kanji);
+                    }
+                }
+                else
+                {
+                    if (!IsS)
+                    {
+                        obj.ReadBinary(inFile, outFile);
+                    }
+                    else
+                    {
+                        obj.ReadBinary(inFile, outFile, 0);
+                    }
+                }
+
+                D77Os9.FileInfo[] list = obj.Dir(inFile, -2, false);
+
+                File.SetCreationTime(outFile, DateTime.Parse(list[0].UpdateDate));
+                File.SetLastAccessTime(outFile, DateTime.Parse(list[0].UpdateDate));
+                File.SetLastWriteTime(outFile, DateTime.Parse(list[0].UpdateDate));
+            }
+            else
+            {
+                string fold = "", folder;
+                folder = Path.DirectorySeparatorChar.ToString();
+                D77Os9.FileInfo[] list = obj.Dir(inFile, -1, false);
+
+                for(int i = 0; i < list.Length; i++)
+                {
+                    fold = list[i].Path;
+                    break;
+                }
+
+                foreach (D77Os9.FileInfo f in obj.Dir(inFile, -2, true))
+                {
+                    string baseDir = outFile.EndsWith(folder) ? outFile.Substring(0, outFile.Length - 1) : outFile;
+                    string fPath = InsideFolder(baseDir + folder, baseDir + 
+                        (f.Path + f.FileName).Substring(fold.Length - 1).Replace('/', folder[0]));
+
+                    if((f.Attribute & 0x80) != 0)
+                    {
+                        Directory.CreateDirectory(fPath);
+                        continue;
+                    }
+
+                    if (!IsB)
+                    {
+                        if (IsBinary(obj.ReadBinary(f.Path + f.FileName)))
+                        {
+                            if (!IsS)
+                            {
+                                obj.ReadBinary(f.Path + f.FileName, fPath += AddExtension("bin"));
+                            }
+                            else
+                            {
+                                obj.ReadBinary(f.Path + f.FileName, fPath += AddExtension("mot"), 0);
+                            }
+                        }
+                        else
+                        {
+                            FileUtility.WriteText(fPath += AddExtension("txt"),
+                                ModifyLineNumber(obj.ReadText(f.Path + f.FileName, false)),
+                                Common.Encode.Encoding.MS_Kanji);
+                        }
+                    }
+                    else
+                    {
+                        if(!IsS)
+                        {
+                            obj.ReadBinary(f.Path + f.FileName, fPath += AddExtension("bin"));
+                        }
+                        else
+                        {
+                            obj.ReadBinary(f.Path + f.FileName, fPath += AddExtension("mot"), 0);
+                        }
+                    }
+
+                    File.SetCreationTime(fPath, DateTime.Parse(f.UpdateDate));
+                    File.SetLastAccessTime(fPath, DateTime.Parse(f.UpdateDate));
+                    File.SetLastWriteTime(fPath, DateTime.Parse(f.UpdateDate));
+
+                    Console.WriteLine($"Exported '{f.Path + f.FileName}' -> '{fPath}'");
+                }
+            }
+        }
+
+        static void Cpm()
+        {
+            D77Cpm obj = new D77Cpm(d77File, image);
+
+            if (!IsW)
+            {
+                if (!IsB)
+                {
+                    if (IsBinaryCpm(obj.ReadBinary(inFile)))
+                    {
+                        if(!IsH)
+                        {
+                            obj.ReadBinary(inFile, outFile);
+                        }
+                        else
+                        {
+                            obj.ReadBinary(inFile, outFile, 1);
+                        }
+                    }
+                    else
+                    {
+                        FileUtility.WriteText(outFile, ModifyLineNumber(obj.ReadText(inFile, false)), 
+                            Common.Encode.Encoding.MS_Kanji);
+                    }
+                }
+                else
+                {
+                    if (!IsH)
+                    {
+                        obj.ReadBinary(inFile, outFile);
+                    }
+                    else
+                    {
+                        obj.ReadBinary(inFile, outFile, 1);
+                    }
+                }
+            }
+            else
+            {
+                char sepChr = Path.DirectorySeparatorChar;
+
+                if(!outFile[outFile.Length - 1].Equals(sepChr))
+                {
+                    outFile = outFile + sepChr.ToString();
+                }
+
+                D77Cpm.FileInfo[] list = obj.Dir(inFile);
+
+                foreach(D77Cpm.FileInfo f in list)
+                {
+                    string fPath = outFile + EscapeForbiddenChar(f.FileName);
+
+                    if (!IsB)
+                    {
+                        if (IsBinaryCpm(obj.ReadBinary(f.FileName)))
+                        {
+                            if (!IsH)
+                            {
+                                obj.ReadBinary(f.FileName, fPath += AddExtension("bin"));
+                            }
+                            else
+                            {
+                                obj.ReadBinary(f.FileName, fPath += AddExtension("hex"), 1);
+                            }
+                        }
+                        else
+                        {
+                            FileUtility.WriteText(fPath += AddExtension("txt"), ModifyLineNumber(obj.ReadText(f.FileName, false)),
+                                Common.Encode.Encoding.MS_Kanji);
+                        }
+                    }
+                    else
+                    {
+                        if (!IsH)
+                        {
+                            obj.ReadBinary(f.FileName, fPath += AddExtension("bin"));
+                        }
+                        else
+                        {
+                            obj.ReadBinary(f.FileName, fPath += AddExtension("hex"), 1);
+                        }
+                    }
+
+                    Console.WriteLine( $"Exported '{f.FileName}' -> '{fPath}'" );
+                }
+            }
+        }
+
+        static void Flex()
+        {
+            D77Flex obj = new D77Flex(d77File, image);
+
+            if (!IsW)
+            {
+                if (!IsB)
+                {
+                    if (IsBinaryFlex(obj.ReadBinary(inFile)))
+                    {
+                        obj.ReadBinary(inFile, outFile);
+                    }
+                    else
+                    {
+                        FileUtility.WriteText(outFile, ModifyLineNumber(obj.ReadText(inFile, false)),
+                            Common.Encode.Encoding.MS_Kanji);
+                    }
+                }
+                else
+                {
+                    obj.ReadBinary(inFile, outFile);
+                }
+
+                D77Flex.FileInfo[] list = obj.Cat(inFile);
+
+                File.SetCreationTime(outFile, DateTime.Parse(list[0].CreateDate));
+                File.SetLastAccessTime(outFile, DateTime.Parse(list[0].CreateDate));
+                File.SetLastWriteTime(outFile, DateTime.Parse(list[0].CreateDate));
+            }
+            else
+            {
+                char sepChr = Path.DirectorySeparatorChar;
+
+                if (!outFile[outFile.Length - 1].Equals(sepChr))
+                {
+                    outFile = outFile + sepChr.ToString();
+                }
+
+                D77Flex.FileInfo[] list = obj.Cat(inFile);
+
+                foreach (D77Flex.FileInfo f in list)
+                {
+                    string fPath = outFile + EscapeForbiddenChar(f.FileName);
+
+                    if (!IsB)
+                    {
+                        if (IsBinaryFlex(obj.ReadBinary(f.FileName)))
+                        {
+                            obj.ReadBinary(f.FileName, fPath += AddExtension("bin"));
+                        }
+                        else
+                        {
+                            FileUtility.WriteText(fPath += AddExtension("txt"), ModifyLineNumber(obj.ReadText(f.FileName, false)),
+                                Common.Encode.Encoding.MS_Kanji);
+                        }
+                    }
+                    else
+                    {
+                        obj.ReadBinary(f.FileName, fPath += AddExtension("bin"));
+                    }
+
+                    File.SetCreationTime(fPath, DateTime.Parse(f.CreateDate));
+                    File.SetLastAccessTime(fPath, DateTime.Parse(f.CreateDate));
+                    File.SetLastWriteTime(fPath, DateTime.Parse(f.CreateDate));
+
+                    Console.WriteLine($"Exported '{f.FileName}' -> '{fPath}'");
+                }
+            }
+
+        }
+
+        static void Dos()
+        {
+            D77Dos obj = new D77Dos(d77File, image);
+
+            if (!IsW)
+            {
+                if (!IsB)
+                {
+                    if (IsBinary(obj.ReadBinary(inFile)))
+                    {
+                        obj.ReadBinary(inFile, outFile);
+                    }
+                    else
+                    {
+                        FileUtility.WriteText(outFile, ModifyLineNumber(obj.ReadText(inFile, true)));
+                    }
+                }
+                else
+                {
+                    obj.ReadBinary(inFile, outFile);
+                }
+
+                D77Dos.FileInfo[] list = obj.Dir(inFile, -2, false);
+
+                File.SetCreationTime(outFile, DateTime.Parse(list[0].UpdateDate));
+                File.SetLastAccessTime(outFile, DateTime.Parse(list[0].UpdateDate));
+                File.SetLastWriteTime(outFile, DateTime.Parse(list[0].UpdateDate));
+            }
+            else
+            {
+                string fold = "";
+
+                D77Dos.FileInfo[] list = obj.Dir(inFile, -1, false);
+
+                for (int i = 0; i < list.Length; i++)
+                {
+                    fold = list[i].Path;
+                    break;
+                }
+
+                string folder = Path.DirectorySeparatorChar.ToString();
+
+                foreach (D77Dos.FileInfo f in obj.Dir(inFile, -2, true))
+                {
+                    string baseDir = outFile.EndsWith(folder) ? outFile.Substring(0, outFile.Length - 1) : outFile;
+                    string fPath = InsideFolder(baseDir + folder, baseDir +
+                        (f.Path + f.FullFileName).Substring(fold.Length - 1));
+
+                    if ((f.Attribute & 0x10) != 0)
+                    {
+                        Directory.CreateDirectory(fPath);
+                        continue;
+                    }
+
+                    if (!IsB)
+                    {
+                        if (IsBinary(obj.ReadBinary(f.Path + f.FullFileName)))
+                        {
+                            obj.ReadBinary(f.Path + f.FullFileName, fPath += AddExtension("bin"));
+                        }
+                        else
+                        {
+                            FileUtility.WriteText(fPath += AddExtension("txt"), ModifyLineNumber(obj.ReadText(f.Path + f.FullFileName, true)));
+                        }
+                    }
+                    else
+                    {
+                        obj.ReadBinary(f.Path + f.FullFileName, fPath += AddExtension("bin"));
+                    }
+
+                    File.SetCreationTime(fPath, DateTime.Parse(f.UpdateDate));
+                    File.SetLastAccessTime(fPath, DateTime.Parse(f.UpdateDate));
+                    File.SetLastWriteTime(fPath, DateTime.Parse(f.UpdateDate));
+
+                    Console.WriteLine($"Exported '{f.Path + f.FullFileName}' -> '{fPath}'");
+                }
+            }
+        }
+
+        static string GetBasicAttr(byte bsc, byte bin, byte seq)
+        {
+            return bsc.ToString() + " " + (bin == 0 ? "B" : "A") + " " + (seq == 0 ? "S" : "R");
+        }
+
+        static string EscapeForbiddenChar(string s)
+        {
+            for (int i = 0; i < forbiddenChars.Length; i++)
+            {
+                s = s.Replace(forbiddenChars[i].ToString(), escapeString.Substring(i, 1));
+            }
+
+            return s;
+        }
+
+        static string InsideFolder(string baseFolder, string path)
+        {
+            string root = Path.GetFullPath(baseFolder);
+
+            if (!root.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            {
+                root += Path.DirectorySeparatorChar;
+            }
+
+            if (!Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase))
+            {
+                throw new Exception($"'{path}' is outside of '{baseFolder}'.");
+            }
+
+            return path;
+        }
+
+        static string AddExtension(string ext)
+        {
+            return IsE ? "." + ext : "";
+        }
+
+        static bool IsBinary(byte[] obj)
+        {
+            if (obj.Contains((byte)0x00))
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        static bool IsBinaryCpm(byte[] obj)
+        {
+            int j;
+
+            for(j = 0; j < obj.Length; j++)
+            {
+                if (obj[j] != 0x00)
+                    break;
+            }
+
+            while(j < obj.Length)
+            {
+                if (obj[j++] == 0x00)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public static bool IsBinaryFlex(byte[] obj)
+        {
+            int j = 0;
+
+            while(j < obj.Length)
+            {
+                switch(obj[j])
+                {
+                    case 0x09:
+                        j += 2;
+                        break;
+
+                    case 0x01:
+                    case 0x02:
+                    case 0x03:
+                    case 0x04:
+                        return true;
+
+                    default:
+                        j++;
+                        break;
+                }
+            }
+            return false;
+        }
+
+        public static int LenB(string text)
+        {
+            return Encoding.GetEncoding("Shift_JIS").GetByteCount(text);
+        }
+
+        /// <summary>
+        /// setting line number for each line of text
+        /// </summary>
+        static string[] ModifyLineNumber(string[] text)
+        {
+            int StartLineNumber = 1;
+            int Increment = 1;
+
+            try 
+            {
+                StartLineNumber = int.Parse(ConfigurationManager.AppSettings["StartLineNumber"]);
+            } 
+            catch
+            {
+            }
+
+            try
+            {
+                Increment = int.Parse(ConfigurationManager.AppSettings["Increment"]);
+            }
+            catch
+            {
+            }
+
+            if (text.Length == 0 || !IsN && !IsRN)
+            {
+                return text;
+            }
+
+            bool bHasLineNumber = Regex.IsMatch(text[0], @"^[0-9]+\s+'");
+            bool bMatchAll = true;
+
+            foreach (string s in text)
+            {
+                if (!s.Equals("") && !Regex.IsMatch(s, @"^[0-9]+\s+'"))
+                {
+                    bMatchAll = false;
+                    break;
+                }
+            }
+
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (bHasLineNumber)
+                {
+                    if (IsRN & bMatchAll)
+                    {
+                        text[i] = text[i].Substring(text[i].IndexOf("'") + 1);
+                    }
+                }
+                else if (IsN)
+                {
+                    text[i] = StartLineNumber.ToString() + " '" + text[i];
+                    StartLineNumber += Increment;
+                }
+            }
+
+            return text;
+        }
+    }
+}
