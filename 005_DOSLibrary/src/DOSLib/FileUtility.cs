@@ -78,7 +78,7 @@ namespace Common
         {
             byte[] buf = File.ReadAllBytes(textFile);
             encode = Encode.DetectEncoding(buf);
-            if (encode == Encode.Encoding.CSM)
+            if (encode == Encode.Encoding.UNKNOWN)
                 encode = Encode.Encoding.SJIS;
             if (encode == Encode.Encoding.UTF32 || encode == Encode.Encoding.UTF32BE)
                 return Encode.Bin2Str(buf, 4, buf.Length - 4, encode);

@@ -1,4 +1,4 @@
-using DOSLibrary.Common;
+using Common;
 
 namespace DOSLibrary
 {
@@ -11,7 +11,7 @@ namespace DOSLibrary
 		/// </summary>
 		public FDFDI()
 		{
-			c = new GetBuffer(GetMBR);
+			getMBR = new GetBuffer(GetMBR);
 			volume = new DosInfo();
 			map = new SectorMap(new DosInfo());
 		}
@@ -22,7 +22,7 @@ namespace DOSLibrary
 		public FDFDI(string fileName)
 		{
 			interName = fileName;
-			c = new GetBuffer(GetMBR);
+			getMBR = new GetBuffer(GetMBR);
 			volume = VolumeInfo;
 			map = CreateMap();
 		}
@@ -41,7 +41,7 @@ namespace DOSLibrary
 		protected FDFDI(FDFDI other)
 		{
 			base.Clone();
-			c = new GetBuffer(GetMBR);
+			getMBR = new GetBuffer(GetMBR);
 			interName = other.interName;
 			volume = other.volume;
 			map = other.map;

@@ -1,4 +1,4 @@
-using DOSLibrary.Common;
+using Common;
 
 namespace DOSLibrary
 {
@@ -11,7 +11,7 @@ namespace DOSLibrary
 		/// </summary>
 		public FDXDF()
 		{
-			c = new GetBuffer(GetMBR);
+			getMBR = new GetBuffer(GetMBR);
 			volume = new DosInfo();
 			volume.ExtendDir = true;
 			map = new SectorMap(new DosInfo());
@@ -23,7 +23,7 @@ namespace DOSLibrary
 		public FDXDF(string fileName)
 		{
 			interName = fileName;
-			c = new GetBuffer(GetMBR);
+			getMBR = new GetBuffer(GetMBR);
 			volume = VolumeInfo;
 			volume.ExtendDir = true;
 			map = CreateMap();
@@ -43,7 +43,7 @@ namespace DOSLibrary
 		protected FDXDF(FDXDF other)
 		{
 			base.Clone();
-			c = new GetBuffer(GetMBR);
+			getMBR = new GetBuffer(GetMBR);
 			interName = other.interName;
 			volume = other.volume;
 			map = other.map;

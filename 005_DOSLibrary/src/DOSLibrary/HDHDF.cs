@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DOSLibrary.Common;
+using Common;
 
 namespace DOSLibrary
 {
@@ -41,7 +41,7 @@ namespace DOSLibrary
 			get {
 				try {
 					DosInfo info = new DosInfo();
-					byte[] mbr = c();
+					byte[] mbr = getMBR();
 					info.BytesPerSector = mbr[0x12] * 0x100 + mbr[0x13];
 					info.SectorsPerCluster = mbr[0x14];
 					info.Fats = mbr[0x15];

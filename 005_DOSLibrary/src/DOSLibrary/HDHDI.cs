@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DOSLibrary.Common;
+using Common;
 
 namespace DOSLibrary
 {

@@ -130,6 +130,7 @@ namespace D77Library
         int[,,] sctTable = new int[MaxTrack, 2, MaxSector];      // セクタテーブル
         int[,,] sctTable2 = new int[MaxTrack, 2, MaxSector];     // セクタテーブル（標準L0セクタ用）
 
+        protected const byte TWOD = 0x00, TWOD16 = 0x10, TWOHD = 0x20;    // 2D, 2DD, 2HD
         static int MaxTrack = 80;
         static int MaxSector = 52;
 

@@ -90,8 +90,8 @@ namespace DOSLibrary
 		protected ushort[] FAT;
 		private FileInfo fileInfo;
 		private static string DirSeparator = @"\";
-		protected GetBuffer c, e;
-		protected SetDiskIO f, g, h, i, j, k, l;
+		protected GetBuffer getMBR, getFAT;
+		protected SetDiskIO putFAT, setTSS, openRootDir, openRead, diskRead, openWrite, diskWrite;
 
 		#region プロパティ
 		/// <summary>
@@ -104,7 +104,7 @@ namespace DOSLibrary
 				try
 				{
 					DosInfo di = new DosInfo();
-					byte[] work = c();
+					byte[] work = getMBR();
 
 					di.BytesPerSector = work[0x0c] * 256 + work[0x0b];
 					di.SectorsPerCluster = work[0x0d];
@@ -162,7 +162,7 @@ namespace DOSLibrary
 
 				using (DiskIO d = new DiskIO())
 				{
-					g(d);
+					openRootDir(d);
 
 					while (!d.Eof)
 					{
@@ -201,7 +201,7 @@ namespace DOSLibrary
 
 				using (DiskIO d = new DiskIO())
 				{
-					g(d);
+					openRootDir(d);
 
 					while (!d.Eof)
 					{
@@ -210,7 +210,7 @@ namespace DOSLibrary
 						else if (!d.Current.Equals(0xe5) && (d.GetVal(0x0b) & 0x08) != 0)
 						{
 							SetVn(d, vn);
-							l(d);
+							diskWrite(d);
 							return;
 						}
 
@@ -235,7 +235,7 @@ namespace DOSLibrary
 						d.SetVal(0x18, fd[2]);
 						d.SetVal(0x19, fd[3]);
 
-						l(d);
+						diskWrite(d);
 					}
 				}
 			}
@@ -274,7 +274,7 @@ namespace DOSLibrary
 
 				using (DiskIO d = new DiskIO())
 				{
-					g(d);
+					openRootDir(d);
 
 					while (!d.Eof)
 					{
@@ -328,11 +328,11 @@ namespace DOSLibrary
 				d.Side = fileInfo.DirSide;
 				d.Sector = fileInfo.DirSector;
 				d.Offset = fileInfo.DirOffset;
-				j(d);
+				diskRead(d);
 
 				d.Position = fileInfo.DirPosition;
 				d.SetVal(0x0b, attr);
-				l(d);
+				diskWrite(d);
 			}
 		}
 
@@ -363,7 +363,7 @@ namespace DOSLibrary
 				d.Side = fileInfo.DirSide;
 				d.Sector = fileInfo.DirSector;
 				d.Offset = fileInfo.DirOffset;
-				j(d);
+				diskRead(d);
 
 				d.Position = fileInfo.DirPosition;
 				d.SetVal(0x0b, info.Attribute);
@@ -380,7 +380,7 @@ namespace DOSLibrary
 					d.SetVal(0x19, fd[3]);
 				}
 
-				l(d);
+				diskWrite(d);
 			}
 		}
 
@@ -496,7 +496,7 @@ namespace DOSLibrary
 					throw new DOSException(string.Format(DOSMsg.BadFileMode, fileName));
 
 				d.Cluster = fileInfo.Clusters[0];
-				i(d);
+				openRead(d);
 			}
 			else if (mode == "w")
 			{
@@ -504,7 +504,7 @@ namespace DOSLibrary
 					throw new DOSException(string.Format(DOSMsg.BadFileMode, fileName));
 
 				d.Cluster = fileInfo.Clusters[0];
-				k(d);
+				openWrite(d);
 			}
 			else if (mode == "wd")
 			{
@@ -515,14 +515,14 @@ namespace DOSLibrary
 				d.Side = fileInfo.DirSide;
 				d.Sector = fileInfo.DirSector;
 				d.Offset = fileInfo.DirOffset;
-				j(d);
+				diskRead(d);
 
 				d.Position = fileInfo.DirPosition;
 				d.SetVal(0x0b, 0x10);
-				l(d);
+				diskWrite(d);
 
 				d.Cluster = fileInfo.Clusters[0];
-				k(d);
+				openWrite(d);
 			}
 		}
 
@@ -681,7 +681,7 @@ namespace DOSLibrary
 						d.Next();
 				}
 
-				l(d);
+				diskWrite(d);
 			}
 		}
 
@@ -787,7 +787,7 @@ namespace DOSLibrary
 					d.SetVal(0x1f, (byte)(fileSize / 16777216));
 				}
 
-				l(d);
+				diskWrite(d);
 			}
 
 			if (fileSize > 0)
@@ -847,7 +847,7 @@ namespace DOSLibrary
 						d.Next();
 				}
 
-				l(d);
+				diskWrite(d);
 			}
 		}
 
@@ -878,10 +878,10 @@ namespace DOSLibrary
 				d.Side = fileInfo.DirSide;
 				d.Sector = fileInfo.DirSector;
 				d.Offset = fileInfo.DirOffset;
-				j(d);
+				diskRead(d);
 
 				d.Buffer[fileInfo.DirPosition] = 0xe5;
-				l(d);
+				diskWrite(d);
 			}
 
 			WriteFat();
@@ -892,7 +892,7 @@ namespace DOSLibrary
 			using (DiskIO d = new DiskIO())
 			{
 				d.Cluster = cluster;
-				i(d);
+				openRead(d);
 
 				while (!d.Eof)
 				{
@@ -959,11 +959,11 @@ namespace DOSLibrary
 				d.Side = fileInfo.DirSide;
 				d.Sector = fileInfo.DirSector;
 				d.Offset = fileInfo.DirOffset;
-				j(d);
+				diskRead(d);
 
 				d.Position = fileInfo.DirPosition;
 				d.SetVal(0xe5);
-				l(d);
+				diskWrite(d);
 			}
 
 			for (int i = 0; i < fileInfo.Clusters.Length; i++)
@@ -1008,13 +1008,13 @@ namespace DOSLibrary
 				d.Side = fileInfo.DirSide;
 				d.Sector = fileInfo.DirSector;
 				d.Offset = fileInfo.DirOffset;
-				j(d);
+				diskRead(d);
 
 				d.Position = fileInfo.DirPosition;
 
 				SetFileName(d, newName);
 
-				l(d);
+				diskWrite(d);
 			}
 		}
 
@@ -1053,7 +1053,7 @@ namespace DOSLibrary
 
 			using (DiskIO d = new DiskIO())
 			{
-				g(d);
+				openRootDir(d);
 
 				return _Dir(d, fileName, @"\", mode, getSubDir);
 			}
@@ -1090,7 +1090,7 @@ namespace DOSLibrary
 								using (DiskIO d2 = new DiskIO())
 								{
 									d2.Cluster = fb.Clusters[0];
-									i(d2);
+									openRead(d2);
 
 									rt.AddRange(_Dir(d2, @"\*.*", dirPath + fb.FullFileName + @"\", mode, true));
 								}
@@ -1116,7 +1116,7 @@ namespace DOSLibrary
 								using (DiskIO d2 = new DiskIO())
 								{
 									d2.Cluster = fb.Clusters[0];
-									i(d2);
+									openRead(d2);
 
 									string fname = "";
 									for (int n = 2; n < fn.Length; n++)
@@ -1150,7 +1150,7 @@ namespace DOSLibrary
 						using (DiskIO d2 = new DiskIO())
 						{
 							d2.Cluster = fb.Clusters[0];
-							i(d2);
+							openRead(d2);
 
 							rt.AddRange(_Dir(d2, fn[0], dirPath + fb.FullFileName + @"\", mode, true));
 						}
@@ -1285,7 +1285,7 @@ namespace DOSLibrary
 			string path = Path.GetDirectoryName(fileName);
 
 			if (path.Equals(@"\"))
-				g(d);
+				openRootDir(d);
 			else
 			{
 				fileInfo = _Dir(path);
@@ -1297,7 +1297,7 @@ namespace DOSLibrary
 					throw new DOSException(string.Format(DOSMsg.BadFileMode, fileName));
 
 				d.Cluster = fileInfo.Clusters[0];
-				i(d);
+				openRead(d);
 			}
 
 			while (!d.Eof)
@@ -1325,7 +1325,7 @@ namespace DOSLibrary
 			FAT[n] = 0xffff;
 
 			d.Cluster = n;
-			k(d);
+			openWrite(d);
 
 			for (int p = 0; p < volume.SectorsPerCluster * volume.BytesPerSector; p++)
 			{
@@ -1334,12 +1334,12 @@ namespace DOSLibrary
 			}
 
 			d.Cluster = n;
-			i(d);
+			openRead(d);
 		}
 
 		private void ReadFat()
 		{
-			byte[] work = e();
+			byte[] work = getFAT();
 
 			FAT = new ushort[volume.TotalClusters];
 
@@ -1397,7 +1397,7 @@ namespace DOSLibrary
 			using (DiskIO d = new DiskIO())
 			{
 				d.Buffer = work;
-				f(d);
+				putFAT(d);
 			}
 		}
 		#endregion
