@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using D77Library;
+using Xunit;
+
+namespace D77Tests
+{
+    public class D77BasicTests
+    {
+        static byte[] Bytes(int n, int seed)
+        {
+            byte[] b = new byte[n];
+            new Random(seed).NextBytes(b);
+            return b;
+        }
+
+        static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "D77BasicTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        static int UsedClusters(D77Basic bsc)
+        {
+            byte[] fat = bsc.Diskin(bsc.FormatType == 2 ? 0 : 1, bsc.FormatType == 2 ? 1 : 0, 1);
+            return Enumerable.Range(0, bsc.TotalClusters).Count(i => fat[i + 5] != 0xff);
+        }
+
+        // 新しいディスクが F-BASIC と判定され、各形式のファイルが一覧・読込み・改名・削除できる
+        [Theory]
+        [InlineData(0x00, 152, 8)]
+        [InlineData(0x10, 156, 16)]
+        [InlineData(0x20, 152, 26)]
+        public void FilesOfEachFormRoundTrip(byte diskType, int clusters, int sectors)
+        {
+            string dir = TempDir();
+            try
+            {
+                D77Basic bsc = new D77Basic(diskType);
+                Assert.Equal(OS.FBASIC, bsc.OSType);
+                Assert.Equal(clusters, bsc.TotalClusters);
+                Assert.Equal(sectors, bsc.SectorsPerCluster);
+                Assert.Empty(bsc.Files());
+
+                byte[] raw = Bytes(sectors * 256 + 512, diskType);     // 2 クラスタ
+                byte[] code = Bytes(300, 1);
+                bsc.SaveBinary("RAW", raw, "1BS");
+                bsc.Save("PROG", new[] { "10 PRINT \"HELLO\"", "20 END" }, true);
+                bsc.Save("DATA", new[] { "ABC,1", "", "XYZ" }, false);
+                bsc.Savem("CODE", code, 0x9000);
+
+                string path = Path.Combine(dir, "disk.d77");
+                bsc.Write(path);
+                bsc = new D77Basic(path, 0);
+
+                D77Basic.FileInfo[] files = bsc.Files();
+                Assert.Equal(new[] { "RAW", "PROG", "DATA", "CODE" }, files.Select(f => f.FileName));
+                Assert.Equal(new[] { "1BS", "0AS", "1AS", "2BS" },
+                    files.Select(f => f.FileType.ToString() + (f.BinaryType == 0xff ? "A" : "B") + (f.SeqType == 0 ? "S" : "R")));
+                Assert.Equal(2, files[0].ClusterList.Length);
+                Assert.Equal(5, UsedClusters(bsc));
+
+                Assert.Equal(raw, bsc.LoadBinary("RAW"));
+                Assert.Equal(new[] { "10 PRINT \"HELLO\"", "20 END" }, bsc.Load("PROG", true));
+                Assert.Equal(new[] { "ABC,1", "", "XYZ" }, bsc.Load("data", false));
+                string txt = Path.Combine(dir, "data.txt");
+                bsc.Load("DATA", txt);
+                Assert.Equal("ABC,1\r\n\r\nXYZ\r\n", File.ReadAllText(txt));
+
+                Assert.Equal(code, bsc.Loadm("CODE"));
+                Assert.Equal(0x9000, bsc.StartAddr);
+                Assert.Equal(0x9000 + 299, bsc.EndAddr);
+                Assert.Equal(0x9000, bsc.EntryAddr);
+                bsc.Change("CODE", 0x1000, 0x1010);
+                Assert.Equal(code, bsc.Loadm("CODE"));
+                Assert.Equal("1000 112B 1010", bsc.StartAddr.ToString("X4") + " " + bsc.EndAddr.ToString("X4") + " " + bsc.EntryAddr.ToString("X4"));
+
+                bsc.Name("RAW", "RAW2");
+                Assert.Equal(raw, bsc.LoadBinary("RAW2"));
+                bsc.Kill("RAW2");
+                bsc.Kill("PROG");
+                Assert.Equal(new[] { "DATA", "CODE" }, bsc.Files().Select(f => f.FileName));
+                Assert.Equal(2, UsedClusters(bsc));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // ディスクに入らないファイルは DiskFull、FAT は変わらない
+        [Fact]
+        public void DiskFullLeavesFatUnchanged()
+        {
+            D77Basic bsc = new D77Basic();
+            bsc.SaveBinary("A", Bytes(150 * 8 * 256, 2), "2BS");
+            var ex = Assert.Throws<D77Exception>(() => bsc.SaveBinary("B", Bytes(3 * 8 * 256, 3), "2BS"));
+            Assert.Equal(D77Msg.DiskFull, ex.Message);
+            Assert.Equal(150, UsedClusters(bsc));
+            Assert.Single(bsc.Files());
+            bsc.SaveBinary("B", Bytes(2 * 8 * 256, 3), "2BS");
+            Assert.Equal(152, UsedClusters(bsc));
+        }
+
+        // 見つからない、既にある、ワイルドカード
+        [Fact]
+        public void NameErrorsAndWildcards()
+        {
+            D77Basic bsc = new D77Basic();
+            bsc.Save("AB1", new[] { "X" }, false);
+            bsc.Save("AB2", new[] { "Y" }, false);
+            bsc.Save("C", new[] { "Z" }, false);
+
+            Assert.Equal(new[] { "AB1", "AB2" }, bsc.Files("ab*").Select(f => f.FileName));
+            Assert.Equal(new[] { "AB2" }, bsc.Files("A?2").Select(f => f.FileName));
+            Assert.Equal(string.Format(D77Msg.FileNotFound, "AB*"), Assert.Throws<D77Exception>(() => bsc.Kill("AB*")).Message);
+            Assert.Equal(string.Format(D77Msg.FileNotFound, "D"), Assert.Throws<D77Exception>(() => bsc.LoadBinary("D")).Message);
+            Assert.Equal(string.Format(D77Msg.FileAlreadyExists, "C"), Assert.Throws<D77Exception>(() => bsc.Save("C", new[] { "W" }, false)).Message);
+            Assert.Equal(string.Format(D77Msg.FileAlreadyExists, "AB2"), Assert.Throws<D77Exception>(() => bsc.Name("AB1", "AB2")).Message);
+            Assert.Equal(string.Format(D77Msg.BadFileDescriptor, "TOOLONGNAME"), Assert.Throws<D77Exception>(() => bsc.Name("AB1", "TOOLONGNAME")).Message);
+            Assert.Equal(3, bsc.Files().Length);
+        }
+
+        // F-BASIC でないディスクは DeviceIOError
+        [Fact]
+        public void OtherDiskIsRefused()
+        {
+            D77Basic bsc = new D77Flex();
+            Assert.Equal(D77Msg.DeviceIOError, Assert.Throws<D77Exception>(() => bsc.Files()).Message);
+        }
+    }
+}
