@@ -123,6 +123,44 @@ namespace D77Tests
             Assert.Equal(3, bsc.Files().Length);
         }
 
+        // 中間コードの BASIC プログラム (0BS) をテキストで読む、V3.4 の中間コードは指定時のみ
+        [Fact]
+        public void TokenisedProgramIsListed()
+        {
+            byte[] prog = {
+                0xff,
+                0x12, 0x34, 0x00, 10, 0xa3, 0x20, 0x22, 0xb1, 0x3a, 0x22, 0x3b, 0xff, 0x91, 0x28, 0x41, 0x24, 0x2c, 0x32, 0x29, 0x00,
+                0x12, 0x50, 0x00, 20, 0x81, 0x20, 0x49, 0xe5, 0x31, 0x20, 0xd1, 0x20, 0x31, 0x30, 0x3a, 0x82, 0x00,
+                0x12, 0x60, 0x00, 30, 0x89, 0x20, 0x41, 0x20, 0xd2, 0x20, 0x31, 0x30, 0x20, 0x3a, 0x8f, 0x20, 0x32, 0x30, 0x00,
+                0x12, 0x70, 0x00, 40, 0x83, 0x20, 0xc3, 0x2c, 0x42, 0x3a, 0x8c, 0x20, 0xc3, 0xbd, 0xc4, 0xa3, 0x00,
+                0x12, 0x80, 0x01, 0x00, 0xf3, 0x20, 0x31, 0x2c, 0x32, 0x00,
+                0x00, 0x00, 0x1a,
+            };
+            D77Basic bsc = new D77Basic();
+            bsc.SaveBinary("PROG", prog, "0BS");
+
+            string[] v30 = bsc.Load("PROG", true);
+            Assert.Equal(new[] {
+                "10 PRINT \"ｱ:\";LEFT$(A$,2)",
+                "20 FOR I=1 TO 10:NEXT",
+                "30 IF A THEN 10 ELSE 20",
+                "40 DATA ﾃ,B:REM ﾃｽﾄ｣",
+            }, v30.Take(4));
+            Assert.DoesNotContain("PALETTE", v30[4]);
+
+            bsc.EnableV34Code = true;
+            Assert.Equal("256 PALETTE 1,2", bsc.Load("PROG", true)[4]);
+        }
+
+        // テープ: テキストを保存して読み戻す (T77Basic.Load は D77Basic を通る)
+        [Fact]
+        public void TapeTextRoundTrip()
+        {
+            T77Basic tape = new T77Basic();
+            tape.Save("TEXT", new[] { "10 PRINT 1", "20 END" });
+            Assert.Equal(new[] { "10 PRINT 1", "20 END" }, tape.Load(0));
+        }
+
         // F-BASIC でないディスクは DeviceIOError
         [Fact]
         public void OtherDiskIsRefused()

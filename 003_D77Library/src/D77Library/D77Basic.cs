@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -716,11 +717,58 @@ namespace D77Library
         //
 
         // 中間コードの表を作る
+        //      V3.0 の表に、EnableV34Code なら V3.4 の追加分を加える
         internal void SetIntermediateCode()
         {
-            statementCode = new string[0];
-            functionCode = new string[0];
+            statementCode = new string[0x7f];
+            functionCode = new string[0x80];
+            Array.Copy(statementV30, statementCode, statementV30.Length);
+            Array.Copy(functionV30, functionCode, functionV30.Length);
+            if(enableV34Code)
+            {
+                Array.Copy(statementV34, 0, statementCode, statementV30.Length, statementV34.Length);
+                Array.Copy(functionV34, 0, functionCode, functionV30.Length, functionV34.Length);
+            }
         }
+
+        // F-BASIC V3.0 中間コード 0x80-
+        static readonly string[] statementV30 = {
+            "END",      "FOR",      "NEXT",     "DATA",     "DIM",      "READ",     "LET",      "GO",       // 80
+            "RUN",      "IF",       "RESTORE",  "RETURN",   "REM",      "'",        "STOP",     "ELSE",     // 88
+            "TRON",     "TROFF",    "DEFSTR",   "DEFINT",   "DEFSNG",   "DEFDBL",   "ON",       "WAIT",     // 90
+            "ERROR",    "RESUME",   "AUTO",     "DELETE",   "LOCATE",   "CLEAR",    "LOAD",     "SAVE",     // 98
+            "NEW",      "LIST",     "LLIST",    "PRINT",    "LPRINT",   "CONT",     "CLS",      "OPEN",     // A0
+            "CLOSE",    "FIELD",    "GET",      "PUT",      "KILL",     "NAME",     "LSET",     "RSET",     // A8
+            "SWAP",     "ERASE",    "RENUM",    "POKE",     "EXEC",     "LINE",     "PSET",     "PRESET",   // B0
+            "COLOR",    "SCREEN",   "CONSOLE",  "INPUT",    "DEF",      "WIDTH",    "SYMBOL",   "PAINT",    // B8
+            "CIRCLE",   "BEEP",     "PLAY",     "MOTOR",    "TERM",     "MON",      "FILES",    "LFILES",   // C0
+            "DEVICE",   "DSKINI",   "DSKO$",    "MERGE",    "RANDOMIZE","CHAIN",    "COMMON",   "KEY",      // C8
+            "PEN",      "TO",       "THEN",     "SUB",      "STEP",     "OFF",      "TAB(",     "SPC(",     // D0
+            "FN",       "USR",      "USING",    "NOT",      "ALL",      "AS",       "ERL",      "ERR",      // D8
+            "INKEY$",   "STRING$",  "INSTR",    "VARPTR",   ">",        "=",        "<",        "+",        // E0
+            "-",        "*",        "/",        "^",        "AND",      "OR",       "XOR",      "EQV",      // E8
+            "IMP",      "MOD",      "\\",                                                                 // F0
+        };
+
+        // F-BASIC V3.4 の追加 (0xF3-)
+        static readonly string[] statementV34 = {
+            "PALETTE",  "ROLL",     "HARDCOPY",
+        };
+
+        // F-BASIC V3.0 中間コード 0xFF 0x80-
+        static readonly string[] functionV30 = {
+            "SGN",      "INT",      "ABS",      "FRE",      "SQR",      "LOG",      "EXP",      "COS",      // 80
+            "SIN",      "TAN",      "ATN",      "PEEK",     "LEN",      "STR$",     "VAL",      "ASC",      // 88
+            "CHR$",     "LEFT$",    "RIGHT$",   "MID$",     "POS",      "RND",      "EOF",      "LOC",      // 90
+            "LOF",      "CINT",     "CSNG",     "CDBL",     "FIX",      "HEX$",     "OCT$",     "SPACE$",   // 98
+            "CVI",      "CVS",      "CVD",      "MKI$",     "MKS$",     "MKD$",     "INPUT$",   "POINT",    // A0
+            "CSRLIN",   "LPOS",     "STICK",    "STRIG",    "DSKF",     "DSKI$",    "TIME$",    "DATE$",    // A8
+        };
+
+        // F-BASIC V3.4 の追加 (0xFF 0xB0-)
+        static readonly string[] functionV34 = {
+            "ATTR$",    "KANJI$",
+        };
 
         // 読み込みの初期化
         //      中間コード: 先頭の 0xFF を飛ばす
@@ -786,12 +834,58 @@ namespace D77Library
         }
 
         // 中間コードの１行をテキストにする
-        //      リンク(2) 行番号(2) 中間コード.. 00
+        //      リンク(2) 行番号(2) 中間コード.. 00   (リンク 00 00 で終わり)
+        //      文字列, REM, ' の後, DATA の後 (: まで) は中間コードにしない
         private byte[] InputLineCode(byte[] buf, ref int point)
         {
             if(point + 4 > buf.Length || (buf[point] == 0x00 && buf[point + 1] == 0x00))
                 return new byte[] { 0x1a };
-            throw new NotImplementedException();
+
+            List<byte> line = new List<byte>();
+            line.AddRange(Encoding.ASCII.GetBytes((buf[point + 2] * 256 + buf[point + 3]).ToString() + " "));
+            point += 4;
+
+            bool quote = false;     // 文字列中
+            bool remark = false;    // REM, ' の後
+            bool data = false;      // DATA の後
+            while(point < buf.Length && buf[point] != 0x00)
+            {
+                byte c = buf[point++];
+                if(remark || c == '"' || quote || (data && c != ':') || c < 0x80)
+                {
+                    if(!remark && c == '"')
+                        quote = !quote;
+                    // ELSE と ' の前の : は表示しない
+                    if(c == ':' && !quote && !remark && point < buf.Length && buf[point] >= 0x80 && buf[point] < 0xff &&
+                        (statementCode[buf[point] - 0x80] == "ELSE" || statementCode[buf[point] - 0x80] == "'"))
+                    {
+                        data = false;
+                        continue;
+                    }
+                    if(c == ':' && !quote)
+                        data = false;
+                    line.Add(c);
+                    continue;
+                }
+
+                string word = null;
+                if(c != 0xff)
+                    word = statementCode[c - 0x80];
+                else if(point < buf.Length && buf[point] >= 0x80)
+                    word = functionCode[buf[point++] - 0x80];
+
+                if(word == null)
+                {
+                    line.Add(c);
+                    continue;
+                }
+                line.AddRange(Encoding.ASCII.GetBytes(word));
+                remark = word == "REM" || word == "'";
+                data = word == "DATA";
+            }
+            point++;    // 00
+
+            return line.ToArray();
         }
 
         // ファイル情報クラス
