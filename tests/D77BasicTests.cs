@@ -123,6 +123,19 @@ namespace D77Tests
             Assert.Equal(3, bsc.Files().Length);
         }
 
+        // FAT の鎖が壊れたファイルは一覧に出るが、読込みは IllegalFat
+        [Fact]
+        public void BrokenFatChainIsReported()
+        {
+            D77Basic bsc = new D77Basic();
+            bsc.SaveBinary("A", Bytes(300, 4), "2BS");
+            byte[] fat = bsc.Diskin(1, 0, 1);
+            fat[bsc.Files()[0].ClusterList[0] + 5] = 0xfe;
+            bsc.Diskout(1, 0, 1, fat);
+            Assert.Single(bsc.Files("A"));
+            Assert.Equal(D77Msg.IllegalFat, Assert.Throws<D77Exception>(() => bsc.LoadBinary("A")).Message);
+        }
+
         // 中間コードの BASIC プログラム (0BS) をテキストで読む、V3.4 の中間コードは指定時のみ
         [Fact]
         public void TokenisedProgramIsListed()

@@ -258,10 +258,6 @@ namespace D77Library
         // テキストファイルのイメージを返す
         //      kanji   true:漢字コード(Shift_JIS) false:英字(Windows-1252)
         //
-        public string[] Load(string fileName)
-        {
-            return Load(fileName, true);
-        }
         public string[] Load(string fileName, bool kanji)
         {
             byte[] buf = LoadBinary(fileName);
@@ -389,7 +385,7 @@ namespace D77Library
         {
             Savem(fileName, binary, start, start);
         }
-        public void Savem(string fileName, byte[] binary, int start, int entry)
+        private void Savem(string fileName, byte[] binary, int start, int entry)
         {
             byte[] buf = new byte[binary.Length + 11];
 
@@ -583,7 +579,7 @@ namespace D77Library
             {
                 disk.Cluster = c;
                 setTSS(ref disk);
-                for(int s = 0; s < SectorsPerCluster && p < data.Length; s++, p += 256)
+                for(int s = 0; s < SectorsPerCluster && (p < data.Length || p == 0); s++, p += 256)
                 {
                     byte[] buf = new byte[256];
                     Buffer.BlockCopy(data, p, buf, 0, Math.Min(256, data.Length - p));
