@@ -105,7 +105,7 @@ namespace DOSLibrary
                 header.ID = new byte[16];
                 Buffer.BlockCopy(wrkBuffer, 0, header.ID, 0, 16);
                 header.Name = Encode.Bin2Str(wrkBuffer, 0x10, 16, Encode.Encoding.SJIS).TrimEnd(new char[] { ' ', '\t', '\0' });
-                header.BytesPerSector = wrkBuffer[0x111];
+                header.BytesPerSector = wrkBuffer[0x11d];
                 header.TotalCylinders = (wrkBuffer[0x115] << 8) + wrkBuffer[0x114];
                 header.HeadsPerCylinder = wrkBuffer[0x118];
                 header.SectorsPerHead = (wrkBuffer[0x11b] << 8) + wrkBuffer[0x11a];

@@ -57,7 +57,7 @@ namespace DOSLibrary
 					int offset = 512;
 					fs.Seek(offset, System.IO.SeekOrigin.Begin);
 					fs.Read(buffer, 0, 512);
-					System.Buffer.BlockCopy(name, 0, buffer, current * 48 + 64, 16);
+					System.Buffer.BlockCopy(name, 0, buffer, (partitions[current].PartitionNo - 1) * 48 + 64, 16);
 					fs.Seek(offset, System.IO.SeekOrigin.Begin);
 					fs.Write(buffer, 0, 512);
 				}

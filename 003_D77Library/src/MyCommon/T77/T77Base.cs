@@ -82,7 +82,7 @@ namespace D77Library
 
             for (int n = 0; n < dataBuf.Length; n++)
             {
-                dataBuf[n] = other.dataBuf[n];
+                dataBuf[n] = new T77Data(other.dataBuf[n].Data, other.dataBuf[n].Marker);
             }
 
             current = other.current;

@@ -741,7 +741,7 @@ namespace D77Library
             int n, t;
 
             n = file[fileNo - 1].End + 1;
-            t = file[fileNo].End - n;
+            t = file[fileNo].End - n + 1;
             temp = new T77Data[t];
 
             for (int i = 0; i < temp.Length; i++)
@@ -750,7 +750,7 @@ namespace D77Library
             n = ((fileNo - 1) == 0 ? 0 : file[fileNo - 2].End + 1);
 
             for (int i = file[fileNo - 1].End; i >= n; i--)
-                buf[i + temp.Length + 1] = buf[i];
+                buf[i + temp.Length] = buf[i];
 
             for (int i = 0; i < temp.Length; i++)
                 buf[n++] = temp[i];
@@ -769,7 +769,7 @@ namespace D77Library
 
             n = fileNo == 0 ? 0 : file[fileNo - 1].End + 1;
             m = file[fileNo].End;
-            t = m - n;
+            t = m - n + 1;
             temp = new T77Data[t];
 
             for (int i = 0; i < temp.Length; i++)

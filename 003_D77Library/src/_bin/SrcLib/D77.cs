@@ -904,7 +904,7 @@ namespace D77Library
                             fillSize = 128;
                         }
                         else {
-                            img[s + 3] = (byte)(bytesPerSector / 256 + bytesPerSector / 1024);
+                            img[s + 3] = (byte)(bytesPerSector / 256 - bytesPerSector / 1024);
                             img[s + 6] = 0x00;
                             fillSize = bytesPerSector;
                         }
