@@ -116,6 +116,24 @@ namespace D77Tests
             Assert.Equal(3, File.ReadAllBytes(PathOf("all.d77"))[info.Take(4).Sum(i => i.DiskSize) + 0x2b0 + 3]);
         }
         [Fact]
+        public void FormatsA2hdImageThatHasAnL0Track()
+        {
+            // 2HDのトラック0サイド0は128バイトのL0セクタ: その分だけ短いイメージ
+            new D77Os9(0x20).Write(PathOf("l0.d77"));
+            byte[] image = File.ReadAllBytes(PathOf("l0.d77"));
+            Array.Resize(ref image, image.Length - 26 * 128);
+            BitConverter.GetBytes(image.Length).CopyTo(image, 0x1c);
+            File.WriteAllBytes(PathOf("l0.d77"), image);
+
+            D77Os9 os9 = new D77Os9(PathOf("l0.d77"));
+            os9.Format();
+            os9.WriteBinary("/A.BIN", Data);
+            Assert.Equal(Data, os9.ReadBinary("/A.BIN"));
+            // FLEXはトラック0も256バイトセクタなので収まらない
+            Assert.Throws<D77Exception>(() => new D77Flex(PathOf("l0.d77")).Format());
+        }
+
+        [Fact]
         public void ErrorsAreD77ExceptionsWithTheirMessage()
         {
             D77Os9 os9 = new D77Os9(0x00);

@@ -313,7 +313,7 @@ namespace D77Library
             int sectorsPerSide = ds.SectorsPerSide;
             int bytesPerSector = ds.BytesPerSector;
             int min = 0x02b0 + totalTracks * 2 * sectorsPerSide * (16 + bytesPerSector)
-                - ((formatType == 0x32) ? 13 * 256 : 0);
+                - ((os != OS.FLEX && diskType == 0x20) ? 13 * 256 : 0);
             if (DiskSize < min)
                 throw new D77Exception(D77Msg.DeviceIOError);
 
