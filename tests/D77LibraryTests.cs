@@ -115,6 +115,7 @@ namespace D77Tests
             // 新しい1024バイトセクタのIDのN (セクタ長) は3
             Assert.Equal(3, File.ReadAllBytes(PathOf("all.d77"))[info.Take(4).Sum(i => i.DiskSize) + 0x2b0 + 3]);
         }
+
         [Fact]
         public void FormatsA2hdImageThatHasAnL0Track()
         {
