@@ -519,7 +519,11 @@ namespace D77Library
         // バイナリファイルを保存 (機械語ファイルとして登録)
         public void SaveBinary(string fileName, string binaryFile)
         {
-            SaveBinary(fileName, File.ReadAllBytes(binaryFile), "2BS");
+            // 中間コード(先頭0xFF)、機械語(00 len start ... FF 00 00 entry)、それ以外はバイナリデータ
+            byte[] data = File.ReadAllBytes(binaryFile);
+            int len = data.Length > 5 ? data[1] * 0x100 + data[2] : -1;
+            bool machine = data.Length > 5 && data[0] == 0x00 && len + 10 <= data.Length && data[len + 5] == 0xff;
+            SaveBinary(fileName, data, data.Length > 0 && data[0] == 0xff ? "0BS" : machine ? "2BS" : "1BS");
         }
 
         //
