@@ -94,16 +94,16 @@ namespace D77Export
 
                         switch (obj.DiskInfo[i].OSType)
                         {
-                            case OS.Basic:
+                            case OS.FBASIC:
                                 format = "FBASIC";
                                 break;
                             case OS.OS9:
                                 format = "OS-9";
                                 break;
-                            case OS.Cpm:
+                            case OS.CPM:
                                 format = "CP/M";
                                 break;
-                            case OS.Flex:
+                            case OS.FLEX:
                                 if (fType == 0x31)
                                 {
                                     format = "FLEX (1D Format)";
@@ -114,13 +114,13 @@ namespace D77Export
                                 }
 
                                 break;
-                            case OS.Dos:
+                            case OS.MSDOS:
                                 format = "MS-DOS";
                                 break;
-                            case OS.Unknown:
+                            case OS.UNKNOWN:
                                 format = "Unknown";
                                 break;
-                            case OS.Unformat:
+                            case OS.UNFORMAT:
                                 format = "Unformat";
                                 break;
                             default://impossible to reach here
@@ -180,7 +180,7 @@ namespace D77Export
 
                     switch (obj.OSType)
                     {
-                        case OS.Basic:
+                        case OS.FBASIC:
                             BasicDir();
                             break;
 
@@ -188,19 +188,19 @@ namespace D77Export
                             Os9Dir();
                             break;
 
-                        case OS.Cpm:
+                        case OS.CPM:
                             CpmDir();
                             break;
 
-                        case OS.Flex:
+                        case OS.FLEX:
                             FlexDir();
                             break;
 
-                        case OS.Dos:
+                        case OS.MSDOS:
                             DosDir();
                             break;
 
-                        case OS.Unformat:
+                        case OS.UNFORMAT:
                             throw new Exception(D77Exp.UnformatDisk);
 
                         default:
@@ -211,7 +211,7 @@ namespace D77Export
                 {
                     switch (obj.OSType)
                     {
-                        case OS.Basic:
+                        case OS.FBASIC:
                             Basic();
                             break;
 
@@ -219,19 +219,19 @@ namespace D77Export
                             Os9();
                             break;
 
-                        case OS.Cpm:
+                        case OS.CPM:
                             Cpm();
                             break;
 
-                        case OS.Flex:
+                        case OS.FLEX:
                             Flex();
                             break;
 
-                        case OS.Dos:
+                        case OS.MSDOS:
                             Dos();
                             break;
 
-                        case OS.Unformat:
+                        case OS.UNFORMAT:
                             throw new Exception(D77Exp.UnformatDisk);
 
                         default:
@@ -307,7 +307,7 @@ namespace D77Export
                         break;
 
                     default:
-                        if (Regex.IsMatch(param, @"/\d+"))
+                        if (Regex.IsMatch(param, @"^/\d+$"))
                         {
                             image = Convert.ToInt32(param.Substring(1).ToString());
                         }
@@ -571,7 +571,7 @@ namespace D77Export
                         case "1AS":
                             if (IsN || IsRN)
                             {
-                                FileUtility.WriteText(outFile, ModifyLineNumber(obj.Load(inFile, false)), Common.Encode.Encoding.MS_Kanji);
+                                FileUtility.WriteText(outFile, ModifyLineNumber(obj.Load(inFile, false)), Common.Encode.Encoding.SJIS);
                             }
                             else
                             {
@@ -625,7 +625,7 @@ namespace D77Export
                                 if (IsN || IsRN)
                                 {
                                     FileUtility.WriteText(fPath += AddExtension(ext),
-                                        ModifyLineNumber(obj.Load(fName, false)), Common.Encode.Encoding.MS_Kanji);
+                                        ModifyLineNumber(obj.Load(fName, false)), Common.Encode.Encoding.SJIS);
                                 }
                                 else
                                 {
@@ -671,7 +671,7 @@ namespace D77Export
                     else
                     {
                         FileUtility.WriteText(outFile, ModifyLineNumber(obj.ReadText(inFile, false)), 
-                            Common.Encode.Encoding.MS_Kanji);
+                            Common.Encode.Encoding.SJIS);
                     }
                 }
                 else
@@ -733,7 +733,7 @@ namespace D77Export
                         {
                             FileUtility.WriteText(fPath += AddExtension("txt"),
                                 ModifyLineNumber(obj.ReadText(f.Path + f.FileName, false)),
-                                Common.Encode.Encoding.MS_Kanji);
+                                Common.Encode.Encoding.SJIS);
                         }
                     }
                     else
@@ -779,7 +779,7 @@ namespace D77Export
                     else
                     {
                         FileUtility.WriteText(outFile, ModifyLineNumber(obj.ReadText(inFile, false)), 
-                            Common.Encode.Encoding.MS_Kanji);
+                            Common.Encode.Encoding.SJIS);
                     }
                 }
                 else
@@ -825,7 +825,7 @@ namespace D77Export
                         else
                         {
                             FileUtility.WriteText(fPath += AddExtension("txt"), ModifyLineNumber(obj.ReadText(f.FileName, false)),
-                                Common.Encode.Encoding.MS_Kanji);
+                                Common.Encode.Encoding.SJIS);
                         }
                     }
                     else
@@ -860,7 +860,7 @@ namespace D77Export
                     else
                     {
                         FileUtility.WriteText(outFile, ModifyLineNumber(obj.ReadText(inFile, false)),
-                            Common.Encode.Encoding.MS_Kanji);
+                            Common.Encode.Encoding.SJIS);
                     }
                 }
                 else
@@ -898,7 +898,7 @@ namespace D77Export
                         else
                         {
                             FileUtility.WriteText(fPath += AddExtension("txt"), ModifyLineNumber(obj.ReadText(f.FileName, false)),
-                                Common.Encode.Encoding.MS_Kanji);
+                                Common.Encode.Encoding.SJIS);
                         }
                     }
                     else

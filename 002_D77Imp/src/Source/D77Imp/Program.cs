@@ -353,6 +353,7 @@ namespace D77Import {
                     outFile = "";
                 }
                 if (inFile.EndsWith("\\")) inFile += "*";
+                if (Path.GetDirectoryName(inFile).Equals("")) inFile = Path.Combine(".", inFile);
                 String dir = Path.GetDirectoryName(inFile);
                 foreach (String infile in Directory.GetFiles(Path.GetDirectoryName(inFile),
                         Path.GetFileName(inFile), SearchOption.AllDirectories)) {
@@ -383,7 +384,7 @@ namespace D77Import {
                         bsc.Savem(outfile, infile);
                 } else {                                                    // テキスト
                     bsc.Save(outfile, ModifyLineNumber(
-                        FileUtility.ReadText(infile, Common.Encode.Encoding.US_ANSI)), false);
+                        FileUtility.ReadText(infile, Common.Encode.Encoding.ASCII)), !ext.Equals(".txt"));
                 }
             }
             return ret;
@@ -401,6 +402,7 @@ namespace D77Import {
                     outFile = "/";
                 }
                 if (inFile.EndsWith("\\")) inFile += "*";
+                if (Path.GetDirectoryName(inFile).Equals("")) inFile = Path.Combine(".", inFile);
                 if (!outFile.EndsWith("/")) outFile += "/";
                 String dir = Path.GetDirectoryName(inFile);
                 foreach (String infile in Directory.GetFiles(Path.GetDirectoryName(inFile),
@@ -435,9 +437,9 @@ namespace D77Import {
                 } else {                                                      // テキスト
                     if (IsS && IsMotorolaS(infile) &&
                         (ext.Equals("") || ext.Equals(".mot") || ext.Equals(".s19")))
-                        os9.WriteBinary(outfile, infile, 1);                  // Motorola S
+                        os9.WriteBinary(outfile, infile, 0);                  // Motorola S
                     else {
-                        String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.US_ANSI);
+                        String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.ASCII);
                         os9.WriteText(outfile, t);
                     }
                 }
@@ -471,6 +473,7 @@ namespace D77Import {
             } else {
                 if (inFile.Equals(""))  inFile = outFile;
                 if (inFile.EndsWith("\\")) inFile += "*";
+                if (Path.GetDirectoryName(inFile).Equals("")) inFile = Path.Combine(".", inFile);
                 foreach (String infile in Directory.GetFiles(Path.GetDirectoryName(inFile),
                         Path.GetFileName(inFile))) {
                     String outfile = GetOutFileName(infile);
@@ -503,7 +506,7 @@ namespace D77Import {
                         cpm.WriteBinary(outfile, infile, 1);                  // Intel Hex format
                     else {
                         String ext2 = Path.GetExtension(infile).ToLower();
-                        String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.US_ANSI);
+                        String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.ASCII);
                         cpm.WriteText(outfile, t);
                     }
                 }
@@ -519,6 +522,7 @@ namespace D77Import {
             } else {
                 if (inFile.Equals(""))  inFile = outFile;
                 if (inFile.EndsWith("\\")) inFile += "*";
+                if (Path.GetDirectoryName(inFile).Equals("")) inFile = Path.Combine(".", inFile);
                 foreach (String infile in Directory.GetFiles(Path.GetDirectoryName(inFile),
                         Path.GetFileName(inFile))) {
                     String outfile = GetOutFileName(infile);
@@ -543,7 +547,7 @@ namespace D77Import {
                     flex.WriteBinary(outfile, infile);
                 } else {                                                      // テキスト
                     String ext2 = Path.GetExtension(infile).ToLower();
-                        String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.US_ANSI);
+                        String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.ASCII);
                         flex.WriteText(outfile, t);
                 }
             }
@@ -565,6 +569,7 @@ namespace D77Import {
                     outFile = "\\";
                 }
                 if (inFile.EndsWith("\\")) inFile += "*.*";
+                if (Path.GetDirectoryName(inFile).Equals("")) inFile = Path.Combine(".", inFile);
                 if (!outFile.EndsWith("\\")) outFile += "\\";
                 String dir = Path.GetDirectoryName(inFile);
                 foreach (String infile in Directory.GetFiles(Path.GetDirectoryName(inFile),
@@ -591,7 +596,7 @@ namespace D77Import {
                 if (IsBinary(infile)) {                                     // バイナリ
                     dos.WriteBinary(outfile, infile);
                 } else {                                                    // テキスト
-                    String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.Japanese_Shift_JIS);
+                    String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.SJIS);
                     dos.WriteText(outfile, t);
                 }
             }
