@@ -313,7 +313,7 @@ namespace D77Library
             int sectorsPerSide = ds.SectorsPerSide;
             int bytesPerSector = ds.BytesPerSector;
             int min = 0x02b0 + totalTracks * 2 * sectorsPerSide * (16 + bytesPerSector)
-                - ((formatType == 0x32) ? 13 * 256 : 0);
+                - ((os != OS.FLEX && diskType == 0x20) ? 13 * 256 : 0);
             if (DiskSize < min)
                 throw new D77Exception(D77Msg.DeviceIOError);
 
@@ -904,7 +904,7 @@ namespace D77Library
                             fillSize = 128;
                         }
                         else {
-                            img[s + 3] = (byte)(bytesPerSector / 256 + bytesPerSector / 1024);
+                            img[s + 3] = (byte)(bytesPerSector / 256 - bytesPerSector / 1024);
                             img[s + 6] = 0x00;
                             fillSize = bytesPerSector;
                         }

@@ -1,0 +1,185 @@
+using System;
+using System.IO;
+using System.Linq;
+using D77Library;
+using Xunit;
+
+namespace D77Tests
+{
+    public class D77BasicTests
+    {
+        static byte[] Bytes(int n, int seed)
+        {
+            byte[] b = new byte[n];
+            new Random(seed).NextBytes(b);
+            return b;
+        }
+
+        static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "D77BasicTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        static int UsedClusters(D77Basic bsc)
+        {
+            byte[] fat = bsc.Diskin(bsc.FormatType == 2 ? 0 : 1, bsc.FormatType == 2 ? 1 : 0, 1);
+            return Enumerable.Range(0, bsc.TotalClusters).Count(i => fat[i + 5] != 0xff);
+        }
+
+        // 新しいディスクが F-BASIC と判定され、各形式のファイルが一覧・読込み・改名・削除できる
+        [Theory]
+        [InlineData(0x00, 152, 8)]
+        [InlineData(0x10, 156, 16)]
+        [InlineData(0x20, 152, 26)]
+        public void FilesOfEachFormRoundTrip(byte diskType, int clusters, int sectors)
+        {
+            string dir = TempDir();
+            try
+            {
+                D77Basic bsc = new D77Basic(diskType);
+                Assert.Equal(OS.FBASIC, bsc.OSType);
+                Assert.Equal(clusters, bsc.TotalClusters);
+                Assert.Equal(sectors, bsc.SectorsPerCluster);
+                Assert.Empty(bsc.Files());
+
+                byte[] raw = Bytes(sectors * 256 + 512, diskType);     // 2 クラスタ
+                byte[] code = Bytes(300, 1);
+                bsc.SaveBinary("RAW", raw, "1BS");
+                bsc.Save("PROG", new[] { "10 PRINT \"HELLO\"", "20 END" }, true);
+                bsc.Save("DATA", new[] { "ABC,1", "", "XYZ" }, false);
+                bsc.Savem("CODE", code, 0x9000);
+
+                string path = Path.Combine(dir, "disk.d77");
+                bsc.Write(path);
+                bsc = new D77Basic(path, 0);
+
+                D77Basic.FileInfo[] files = bsc.Files();
+                Assert.Equal(new[] { "RAW", "PROG", "DATA", "CODE" }, files.Select(f => f.FileName));
+                Assert.Equal(new[] { "1BS", "0AS", "1AS", "2BS" },
+                    files.Select(f => f.FileType.ToString() + (f.BinaryType == 0xff ? "A" : "B") + (f.SeqType == 0 ? "S" : "R")));
+                Assert.Equal(2, files[0].ClusterList.Length);
+                Assert.Equal(5, UsedClusters(bsc));
+
+                Assert.Equal(raw, bsc.LoadBinary("RAW"));
+                Assert.Equal(new[] { "10 PRINT \"HELLO\"", "20 END" }, bsc.Load("PROG", true));
+                Assert.Equal(new[] { "ABC,1", "", "XYZ" }, bsc.Load("data", false));
+                string txt = Path.Combine(dir, "data.txt");
+                bsc.Load("DATA", txt);
+                Assert.Equal("ABC,1\r\n\r\nXYZ\r\n", File.ReadAllText(txt));
+
+                Assert.Equal(code, bsc.Loadm("CODE"));
+                Assert.Equal(0x9000, bsc.StartAddr);
+                Assert.Equal(0x9000 + 299, bsc.EndAddr);
+                Assert.Equal(0x9000, bsc.EntryAddr);
+                bsc.Change("CODE", 0x1000, 0x1010);
+                Assert.Equal(code, bsc.Loadm("CODE"));
+                Assert.Equal("1000 112B 1010", bsc.StartAddr.ToString("X4") + " " + bsc.EndAddr.ToString("X4") + " " + bsc.EntryAddr.ToString("X4"));
+
+                bsc.Name("RAW", "RAW2");
+                Assert.Equal(raw, bsc.LoadBinary("RAW2"));
+                bsc.Kill("RAW2");
+                bsc.Kill("PROG");
+                Assert.Equal(new[] { "DATA", "CODE" }, bsc.Files().Select(f => f.FileName));
+                Assert.Equal(2, UsedClusters(bsc));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // ディスクに入らないファイルは DiskFull、FAT は変わらない
+        [Fact]
+        public void DiskFullLeavesFatUnchanged()
+        {
+            D77Basic bsc = new D77Basic();
+            bsc.SaveBinary("A", Bytes(150 * 8 * 256, 2), "2BS");
+            var ex = Assert.Throws<D77Exception>(() => bsc.SaveBinary("B", Bytes(3 * 8 * 256, 3), "2BS"));
+            Assert.Equal(D77Msg.DiskFull, ex.Message);
+            Assert.Equal(150, UsedClusters(bsc));
+            Assert.Single(bsc.Files());
+            bsc.SaveBinary("B", Bytes(2 * 8 * 256, 3), "2BS");
+            Assert.Equal(152, UsedClusters(bsc));
+        }
+
+        // 見つからない、既にある、ワイルドカード
+        [Fact]
+        public void NameErrorsAndWildcards()
+        {
+            D77Basic bsc = new D77Basic();
+            bsc.Save("AB1", new[] { "X" }, false);
+            bsc.Save("AB2", new[] { "Y" }, false);
+            bsc.Save("C", new[] { "Z" }, false);
+
+            Assert.Equal(new[] { "AB1", "AB2" }, bsc.Files("ab*").Select(f => f.FileName));
+            Assert.Equal(new[] { "AB2" }, bsc.Files("A?2").Select(f => f.FileName));
+            Assert.Equal(string.Format(D77Msg.FileNotFound, "AB*"), Assert.Throws<D77Exception>(() => bsc.Kill("AB*")).Message);
+            Assert.Equal(string.Format(D77Msg.FileNotFound, "D"), Assert.Throws<D77Exception>(() => bsc.LoadBinary("D")).Message);
+            Assert.Equal(string.Format(D77Msg.FileAlreadyExists, "C"), Assert.Throws<D77Exception>(() => bsc.Save("C", new[] { "W" }, false)).Message);
+            Assert.Equal(string.Format(D77Msg.FileAlreadyExists, "AB2"), Assert.Throws<D77Exception>(() => bsc.Name("AB1", "AB2")).Message);
+            Assert.Equal(string.Format(D77Msg.BadFileDescriptor, "TOOLONGNAME"), Assert.Throws<D77Exception>(() => bsc.Name("AB1", "TOOLONGNAME")).Message);
+            Assert.Equal(3, bsc.Files().Length);
+        }
+
+        // FAT の鎖が壊れたファイルは一覧に出るが、読込みは IllegalFat
+        [Fact]
+        public void BrokenFatChainIsReported()
+        {
+            D77Basic bsc = new D77Basic();
+            bsc.SaveBinary("A", Bytes(300, 4), "2BS");
+            byte[] fat = bsc.Diskin(1, 0, 1);
+            fat[bsc.Files()[0].ClusterList[0] + 5] = 0xfe;
+            bsc.Diskout(1, 0, 1, fat);
+            Assert.Single(bsc.Files("A"));
+            Assert.Equal(D77Msg.IllegalFat, Assert.Throws<D77Exception>(() => bsc.LoadBinary("A")).Message);
+        }
+
+        // 中間コードの BASIC プログラム (0BS) をテキストで読む、V3.4 の中間コードは指定時のみ
+        [Fact]
+        public void TokenisedProgramIsListed()
+        {
+            byte[] prog = {
+                0xff,
+                0x12, 0x34, 0x00, 10, 0xa3, 0x20, 0x22, 0xb1, 0x3a, 0x22, 0x3b, 0xff, 0x91, 0x28, 0x41, 0x24, 0x2c, 0x32, 0x29, 0x00,
+                0x12, 0x50, 0x00, 20, 0x81, 0x20, 0x49, 0xe5, 0x31, 0x20, 0xd1, 0x20, 0x31, 0x30, 0x3a, 0x82, 0x00,
+                0x12, 0x60, 0x00, 30, 0x89, 0x20, 0x41, 0x20, 0xd2, 0x20, 0x31, 0x30, 0x20, 0x3a, 0x8f, 0x20, 0x32, 0x30, 0x00,
+                0x12, 0x70, 0x00, 40, 0x83, 0x20, 0xc3, 0x2c, 0x42, 0x3a, 0x8c, 0x20, 0xc3, 0xbd, 0xc4, 0xa3, 0x00,
+                0x12, 0x80, 0x01, 0x00, 0xf3, 0x20, 0x31, 0x2c, 0x32, 0x00,
+                0x00, 0x00, 0x1a,
+            };
+            D77Basic bsc = new D77Basic();
+            bsc.SaveBinary("PROG", prog, "0BS");
+
+            string[] v30 = bsc.Load("PROG", true);
+            Assert.Equal(new[] {
+                "10 PRINT \"ｱ:\";LEFT$(A$,2)",
+                "20 FOR I=1 TO 10:NEXT",
+                "30 IF A THEN 10 ELSE 20",
+                "40 DATA ﾃ,B:REM ﾃｽﾄ｣",
+            }, v30.Take(4));
+            Assert.DoesNotContain("PALETTE", v30[4]);
+
+            bsc.EnableV34Code = true;
+            Assert.Equal("256 PALETTE 1,2", bsc.Load("PROG", true)[4]);
+        }
+
+        // テープ: テキストを保存して読み戻す (T77Basic.Load は D77Basic を通る)
+        [Fact]
+        public void TapeTextRoundTrip()
+        {
+            T77Basic tape = new T77Basic();
+            tape.Save("TEXT", new[] { "10 PRINT 1", "20 END" });
+            Assert.Equal(new[] { "10 PRINT 1", "20 END" }, tape.Load(0));
+        }
+
+        // F-BASIC でないディスクは DeviceIOError
+        [Fact]
+        public void OtherDiskIsRefused()
+        {
+            D77Basic bsc = new D77Flex();
+            Assert.Equal(D77Msg.DeviceIOError, Assert.Throws<D77Exception>(() => bsc.Files()).Message);
+        }
+    }
+}
