@@ -199,7 +199,42 @@ namespace D77Tests
             Assert.Equal(D77Console.Bin, File.ReadAllBytes(Path.Combine(dir, "out", bin)).Take(6));
         }
 
+        [Fact]
+        public void ExportsFbasicProgramDataAndMachineCode()
+        {
+            string dir = D77Console.NewDir();
+            string[] prog = { "10 PRINT \"HI\"", "20 END" };
+            D77Basic bas = new D77Basic((byte)0);
+            bas.Save("PROG", prog, true);
+            bas.Save("DATA", D77Console.Text, false);
+            bas.Savem("MC", D77Console.Bin, 0x1000);
+            bas.Write(Path.Combine(dir, "a.d77"));
+            Directory.CreateDirectory(Path.Combine(dir, "out"));
+            int s = 0, e = 0;
+            string h = "";
+
+            Assert.Matches(@"MC +2 B S +1  1000  1005  1000", Exp(dir, "a.d77", "/F").output);
+
+            Exp(dir, "a.d77", "PROG", "prog.bas");
+            Assert.Equal(prog, File.ReadAllLines(Path.Combine(dir, "prog.bas")));
+
+            Exp(dir, "a.d77", "MC", "mc.mot");
+            Assert.Equal(D77Console.Bin, FileUtility.ReadMotorolaS(Path.Combine(dir, "mc.mot"), ref s, ref e, ref h));
+            Assert.Equal(0x1000, s);
+
+            Exp(dir, "a.d77", "MC", "mc.bin", "/B");
+            Assert.Equal(new byte[] { 0x00, 0x00, 0x06, 0x10, 0x00 }, File.ReadAllBytes(Path.Combine(dir, "mc.bin")).Take(5));
+
+            Exp(dir, "a.d77", "DATA", "n.txt", "/N");
+            Assert.Equal(new[] { "1 'hello", "2 'world" }, File.ReadAllLines(Path.Combine(dir, "n.txt")));
+
+            Exp(dir, "a.d77", "*", "out", "/W", "/E");
+            Assert.Equal(new[] { "DATA.txt", "MC.mot", "PROG.bas" },
+                Directory.GetFiles(Path.Combine(dir, "out")).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
+        }
+
         [Theory]
+        [InlineData("nofile", "File 'X' not found.")]
         [InlineData("missing", "Could not find")]
         [InlineData("unformat", "The disk image is not formatted.")]
         [InlineData("unknown", "Unknown disk format.")]
@@ -210,6 +245,7 @@ namespace D77Tests
             string d77 = Path.Combine(dir, "a.d77");
             if (kind == "unformat") D77Console.MakeUnformat(d77);
             if (kind == "unknown") new D77Base((byte)0).Write(d77);
+            if (kind == "nofile") new D77Basic((byte)0).Write(d77);
 
             var r = kind == "toomany" ? Exp(dir, "a.d77", "X", "y", "z") : Exp(dir, "a.d77", "X", "y");
             Assert.Equal(-2, r.rc);

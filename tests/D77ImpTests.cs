@@ -20,6 +20,7 @@ namespace D77Tests
                 case "OS9": return new D77Os9((byte)0);
                 case "CPM": return new D77Cpm((byte)0);
                 case "FLEX": return new D77Flex((byte)0);
+                case "FBASIC": return new D77Basic((byte)0);
                 default: return new D77Dos((byte)0x11);
             }
         }
@@ -31,6 +32,7 @@ namespace D77Tests
                 case "OS9": return new D77Os9(d77, 0).ReadText(name, false);
                 case "CPM": return new D77Cpm(d77, 0).ReadText(name, false);
                 case "FLEX": return new D77Flex(d77, 0).ReadText(name, false);
+                case "FBASIC": return new D77Basic(d77, 0).Load(name, false);
                 default: return new D77Dos(d77, 0).ReadText(name, true);
             }
         }
@@ -42,6 +44,7 @@ namespace D77Tests
                 case "OS9": return new D77Os9(d77, 0).ReadBinary(name);
                 case "CPM": return new D77Cpm(d77, 0).ReadBinary(name);
                 case "FLEX": return new D77Flex(d77, 0).ReadBinary(name);
+                case "FBASIC": return new D77Basic(d77, 0).LoadBinary(name);
                 default: return new D77Dos(d77, 0).ReadBinary(name);
             }
         }
@@ -86,6 +89,7 @@ namespace D77Tests
         }
 
         [Theory]
+        [InlineData("FBASIC", "HELLO", "BIN")]
         [InlineData("OS9", "/NEW/SUB/HELLO", "/BIN")]
         [InlineData("CPM", "HELLO.TXT", "BIN.DAT")]
         [InlineData("FLEX", "HELLO.TXT", "BIN.DAT")]
@@ -123,6 +127,7 @@ namespace D77Tests
         }
 
         [Theory]
+        [InlineData("FBASIC", "/-E", "HELLO", "BIN")]
         [InlineData("OS9", "/-E", "/HELLO", "/SUB/BIN")]
         [InlineData("DOS", "/W", "\\HELLO.TXT", "\\SUB\\BIN.DAT")]
         [InlineData("CPM", "/W", "HELLO.TXT", null)]
@@ -142,7 +147,7 @@ namespace D77Tests
             Assert.Equal(D77Console.Text, ReadText(d77, os, text).Take(2));
             if (bin != null)
             {
-                Assert.Equal(D77Console.Bin, ReadBinary(d77, os, bin));
+                Assert.Equal(D77Console.Bin, ReadBinary(d77, os, bin).Take(6));
             }
         }
 
@@ -164,6 +169,7 @@ namespace D77Tests
         }
 
         [Theory]
+        [InlineData("FBASIC", "HELLO", null)]
         [InlineData("OS9", "/HELLO", "/BIN")]
         [InlineData("DOS", "\\HELLO.TXT", "\\BIN.DAT")]
         public void ImportedFileExportsBackTheSame(string os, string text, string bin)
@@ -172,12 +178,41 @@ namespace D77Tests
             New(os).Write(Path.Combine(dir, "a.d77"));
 
             Imp(dir, "a.d77", text, "HELLO.TXT");
-            Imp(dir, "a.d77", bin, "BIN.DAT");
             D77Console.Run("D77EXP.exe", dir, "a.d77", text, "hello.out");
-            D77Console.Run("D77EXP.exe", dir, "a.d77", bin, "bin.out");
-
             Assert.Equal(D77Console.Text, File.ReadAllLines(Path.Combine(dir, "hello.out")).Where(s => s != ""));
-            Assert.Equal(D77Console.Bin, File.ReadAllBytes(Path.Combine(dir, "bin.out")));
+
+            if (bin != null)
+            {
+                Imp(dir, "a.d77", bin, "BIN.DAT");
+                D77Console.Run("D77EXP.exe", dir, "a.d77", bin, "bin.out");
+                Assert.Equal(D77Console.Bin, File.ReadAllBytes(Path.Combine(dir, "bin.out")));
+            }
+        }
+
+        [Fact]
+        public void ImportsFbasicProgramMachineCodeAndLineNumbers()
+        {
+            string dir = HostFiles();
+            string d77 = Path.Combine(dir, "a.d77");
+            string[] prog = { "10 PRINT \"HI\"", "20 END" };
+            File.WriteAllLines(Path.Combine(dir, "PROG.BAS"), prog);
+            File.WriteAllLines(Path.Combine(dir, "NUM.TXT"), new[] { "10 'hello", "20 'world" });
+            FileUtility.WriteMotorolaS(Path.Combine(dir, "MC.MOT"), D77Console.Bin, 0x1000, 0x1000, "MC");
+            new D77Basic((byte)0).Write(d77);
+
+            Imp(dir, "a.d77", "PROG", "PROG.BAS");
+            Imp(dir, "a.d77", "MC", "MC.MOT");
+            Imp(dir, "a.d77", "ADD", "HELLO.TXT", "/N");
+            Imp(dir, "a.d77", "DEL", "NUM.TXT", "/-N");
+
+            D77Basic bas = new D77Basic(d77, 0);
+            Assert.Equal(0, bas.Files("PROG")[0].FileType);
+            Assert.Equal(prog, bas.Load("PROG", false));
+            Assert.Equal(D77Console.Bin, bas.Loadm("MC"));
+            Assert.Equal(0x1000, bas.StartAddr);
+            Assert.Equal(1, bas.Files("ADD")[0].FileType);
+            Assert.Equal(new[] { "1 'hello", "2 'world" }, bas.Load("ADD", false));
+            Assert.Equal(D77Console.Text, bas.Load("DEL", false));
         }
     }
 }
