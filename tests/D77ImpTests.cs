@@ -108,6 +108,7 @@ namespace D77Tests
             string d77 = Path.Combine(dir, "a.d77");
             Assert.Equal(D77Console.Text, ReadText(d77, os, text).Take(2));
             Assert.Equal(D77Console.Bin, ReadBinary(d77, os, bin).Take(6));
+            Assert.DoesNotContain("Not open", Imp(dir, "a.d77", "/F").output);
         }
 
         [Fact]
