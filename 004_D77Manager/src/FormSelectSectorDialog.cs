@@ -31,8 +31,8 @@ namespace D77Manager
                 this.cmbSide.Enabled = true;
                 switch ((this.Disk.D77 as D77Base).FormatType)
                 {
-                    case D77Base.D77Format.FM_2D:
-                    case D77Base.D77Format.FM_2DD:
+                    case 0x00:
+                    case 0x01:
                         this.cmbSelectTSS.Items.Add("ID (0/0/3)");
                         this.cmbSelectTSS.Items.Add("FAT (1/0/1)");
                         this.cmbSelectTSS.Items.Add("DIRECTORY (1/0/4)");
@@ -40,7 +40,7 @@ namespace D77Manager
                         this.txtCluster.Enabled = true;
                         this.txtCluster.Text = "$00";
                         break;
-                    case D77Base.D77Format.FM_2HD:
+                    case 0x02:
                         this.cmbSelectTSS.Items.Add("ID (0/1/2)");
                         this.cmbSelectTSS.Items.Add("FAT (0/1/1)");
                         this.cmbSelectTSS.Items.Add("DIRECTORY (0/1/4)");
@@ -48,35 +48,35 @@ namespace D77Manager
                         this.txtCluster.Enabled = true;
                         this.txtCluster.Text = "$00";
                         break;
-                    case D77Base.D77Format.X1_2D:
-                    case D77Base.D77Format.X1_2DD:
-                    case D77Base.D77Format.X1_2HD:
+                    case 0x10:
+                    case 0x11:
+                    case 0x12:
                         this.cmbSelectTSS.Items.Add("VOLUME HEADER (1/0/1)");
                         this.cmbSelectTSS.Items.Add("ALLOCATION MAP (1/0/2)");
-                        this.cmbSelectTSS.Items.Add("ROOT FD SECTOR (1/0/" + ((this.Disk.D77 as D77Base).FormatType == D77Base.D77Format.X1_2D ? 3 : 4) + ")");
+                        this.cmbSelectTSS.Items.Add("ROOT FD SECTOR (1/0/" + ((this.Disk.D77 as D77Base).FormatType == 0x10 ? 3 : 4) + ")");
                         this.lblCluster.Text = "Cluster";
                         this.txtCluster.Enabled = false;
                         break;
-                    case D77Base.D77Format.X1_H0:
-                    case D77Base.D77Format.X1_H2:
+                    case 0x20:
+                    case 0x22:
                         this.cmbSelectTSS.Items.Add("DIRECTORY (2/0/1)");
                         this.lblCluster.Text = "Cluster";
                         this.txtCluster.Enabled = false;
                         break;
-                    case D77Base.D77Format.X1_H1:
-                    case D77Base.D77Format.X1_ANAPEC:
-                    case D77Base.D77Format.X1_H1_2:
+                    case 0x30:
+                    case 0x31:
+                    case 0x32:
                         this.cmbSelectTSS.Items.Add("VOLUME HEADER (0/0/3)");
                         this.cmbSelectTSS.Items.Add("DIRECTORY (0/0/5)");
                         this.lblCluster.Text = "Cluster";
                         this.txtCluster.Enabled = false;
                         break;
-                    case D77Base.D77Format.MZ_1:
-                    case D77Base.D77Format.MZ_2:
-                    case D77Base.D77Format.MZ_3:
-                    case D77Base.D77Format.MZ_4:
+                    case 0x40:
+                    case 0x41:
+                    case 0x42:
+                    case 0x43:
                         {
-                            D77Dos.DosInfo di = (Disk.D77 as D77Dos).VolumeInfo;
+                            D77Dos.DosInfo di = ((D77Dos)Disk.D77).VolumeInfo;
                             int fat1 = di.SectorsPerFat + 2;
                             int fat2 = fat1 + di.SectorsPerFat;
                             this.cmbSelectTSS.Items.Add("MBR (0/0/1)");
@@ -132,18 +132,18 @@ namespace D77Manager
 
                 switch ((Disk.D77 as D77Base).FormatType)
                 {
-                    case D77Base.D77Format.X1_H1: this.maxsct = 32; break;
-                    case D77Base.D77Format.X1_ANAPEC: this.maxside = 1; break;
-                    case D77Base.D77Format.FM_2DD:
-                    case D77Base.D77Format.X1_2DD: this.maxtrk = 80; break;
-                    case D77Base.D77Format.FM_2HD:
-                    case D77Base.D77Format.X1_2HD:
-                    case D77Base.D77Format.X1_H2: this.maxtrk = 77; this.maxsct = 26; break;
-                    case D77Base.D77Format.X1_H1_2: this.maxtrk = 77; this.maxsct = 52; break;
-                    case D77Base.D77Format.MZ_1: this.maxtrk = 80; this.maxsct = 16; break;
-                    case D77Base.D77Format.MZ_2: this.maxtrk = 80; this.maxsct = 18; break;
-                    case D77Base.D77Format.MZ_3: this.maxtrk = 77; this.maxsct = 16; break;
-                    case D77Base.D77Format.MZ_4: this.maxtrk = 80; this.maxsct = 36; break;
+                    case 0x30: this.maxsct = 32; break;
+                    case 0x31: this.maxside = 1; break;
+                    case 0x01:
+                    case 0x11: this.maxtrk = 80; break;
+                    case 0x02:
+                    case 0x12:
+                    case 0x22: this.maxtrk = 77; this.maxsct = 26; break;
+                    case 0x32: this.maxtrk = 77; this.maxsct = 52; break;
+                    case 0x40: this.maxtrk = 80; this.maxsct = 16; break;
+                    case 0x41: this.maxtrk = 80; this.maxsct = 18; break;
+                    case 0x42: this.maxtrk = 77; this.maxsct = 16; break;
+                    case 0x43: this.maxtrk = 80; this.maxsct = 36; break;
 
                 }
                 for (int i = 0; i < maxtrk; i++)
@@ -189,7 +189,7 @@ namespace D77Manager
 
         private void cmbSelectTSS_SelectionChangeCommitted(object sender, EventArgs e)
         {
-            if ((this.Disk.D77 as D77Base).FormatType != D77Base.D77Format.X1_2ROM)
+            if ((this.Disk.D77 as D77Base).FormatType != (byte)OS.UNFORMAT)
             {
                 string[] tss;
                 string tmp = cmbSelectTSS.SelectedItem.ToString();
@@ -220,27 +220,27 @@ namespace D77Manager
                 {
                     switch ((this.Disk.D77 as D77Base).FormatType)
                     {
-                        case D77Base.D77Format.FM_2D:
+                        case 0x00:
                             this.cmbTrack.Text = (c / 4 + 2).ToString();
                             this.cmbSide.Text = ((c & 0b10) / 2).ToString();
                             this.cmbSector.Text = ((c & 0b01) * 8 + 1).ToString();
                             break;
-                        case D77Base.D77Format.FM_2DD:
+                        case 0x01:
                             this.cmbTrack.Text = (c / 2 + 2).ToString();
                             this.cmbSide.Text = (c & 0b01).ToString();
                             this.cmbSector.Text = "1";
                             break;
-                        case D77Base.D77Format.FM_2HD:
+                        case 0x02:
                             this.cmbTrack.Text = (c / 2 + 1).ToString();
                             this.cmbSide.Text = (c & 0b01).ToString();
                             this.cmbSector.Text = "1";
                             break;
-                        case D77Base.D77Format.MZ_1:
-                        case D77Base.D77Format.MZ_2:
-                        case D77Base.D77Format.MZ_3:
-                        case D77Base.D77Format.MZ_4:
+                        case 0x40:
+                        case 0x41:
+                        case 0x42:
+                        case 0x43:
                             {
-                                D77Dos.DosInfo di = (this.Disk.D77 as D77Dos).VolumeInfo;
+                                D77Dos.DosInfo di = ((D77Dos)this.Disk.D77).VolumeInfo;
                                 c = (c - 2) * di.SectorsPerCluster + di.BootSectors + di.Fats * di.SectorsPerFat + di.RootDirSectors;
                                 int t2p = di.SectorsPerTrack * 2;
                                 this.cmbTrack.Text = (c / t2p).ToString();

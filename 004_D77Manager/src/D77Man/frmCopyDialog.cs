@@ -17,6 +17,7 @@ namespace D77Manager
 		private Disk disk;
 		private System.ComponentModel.IContainer components;
 		private D77Library.OS ostype;
+		private const D77Library.OS CMT = (D77Library.OS)0xF0;	// テープ (ディスクのOSに無い値)
 		private int destno;
 		private int imageno;
 		private System.Windows.Forms.Button btnFileCopyOK;
@@ -52,13 +53,13 @@ namespace D77Manager
 				case 0:
 					this.Text = D77Man.CopyFiles;
 					this.lblFileCopy.Text = D77Man.CopyTo;
-					ostype = disk.Type==0 ? (disk.D77.OSType) : disk.Type==1 ? OS.CMT : OS.FM;
+					ostype = disk.Type==0 ? (disk.D77.OSType) : disk.Type==1 ? CMT : OS.MSDOS;
 					break;
 
 				case 1:
 					this.Text = D77Man.MoveFiles;
 					this.lblFileCopy.Text = D77Man.MoveTo;
-					ostype = disk.Type==0 ? (disk.D77.OSType) : disk.Type==1 ? OS.CMT : OS.FM;
+					ostype = disk.Type==0 ? (disk.D77.OSType) : disk.Type==1 ? CMT : OS.MSDOS;
 					break;
 
 				case 16:
@@ -104,7 +105,7 @@ namespace D77Manager
 										nodes[nodes.Length-1] = AddOs9DirTree(nodes[nodes.Length-1], j, "/*");
 									}
 									// FM
-									if( ostype == OS.FM )
+									if( ostype == OS.MSDOS )
 									{
 										nodes[nodes.Length-1] = this.AddDosDirTree(nodes[nodes.Length-1], j, "\\*.*");
 									}
@@ -121,7 +122,7 @@ namespace D77Manager
 								this.treeFileCopy.Nodes.Add( DnNode );
 							}
 						}
-						if( disk.Type == 1 && ostype == OS.CMT )
+						if( disk.Type == 1 && ostype == CMT )
 						{
 							TreeNode DriveNode = new TreeNode(
 								Path.GetFileName(disk.FilePath),
@@ -130,7 +131,7 @@ namespace D77Manager
 							DriveNode.Tag = i;
 							this.treeFileCopy.Nodes.Add( DriveNode );
 						}
-						if( disk.Type == 2 && ostype == OS.FM )
+						if( disk.Type == 2 && ostype == OS.MSDOS )
 						{
 							TreeNode[] nodes = new TreeNode[0];
 							
@@ -266,7 +267,7 @@ namespace D77Manager
 
 							switch(disk.D77.OSType)
 							{
-								case OS.CMT:
+								case CMT:
 									path = "";
 									break;
 
@@ -274,12 +275,12 @@ namespace D77Manager
 									path = PathChar;
 									break;
 
-								case OS.TUT:
-								case OS.Dragon:
+								case OS.CPM:
+								case OS.FLEX:
 									path = "";
 									break;
 
-								case OS.FM:
+								case OS.MSDOS:
 									path = PathChar;
 									break;
 							}
@@ -294,7 +295,7 @@ namespace D77Manager
 									node = node.Parent;
 								}
 							}
-							if( disk.D77.OSType==OS.OS9 || disk.D77.OSType==OS.FM)
+							if( disk.D77.OSType==OS.OS9 || disk.D77.OSType==OS.MSDOS)
 							{
 								path = PathChar + path;
 							}
@@ -347,7 +348,7 @@ namespace D77Manager
 
 			d77.CurrentImage = imageno;
 
-			ArrayList List = d77.Dir(path, 1, false);
+			D77Os9.FileInfo[] List = d77.Dir(path, 1, false);
 
 			foreach(D77Os9.FileInfo f in List)
 			{

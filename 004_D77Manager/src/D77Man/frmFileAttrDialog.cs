@@ -97,11 +97,11 @@ namespace D77Manager
 								   (cbxAttr5.Checked ? 0x20 : 0) +
 								   (cbxAttr6.Checked ? 0x40 : 0) +
 								   (cbxAttr7.Checked ? 0x80 : 0));
-				if (OSType == OS.Dragon)
+				if (OSType == OS.FLEX)
 				{
 					attr &= 0xf0;
 				}
-				if (OSType == OS.FM)
+				if (OSType == OS.MSDOS)
 				{
 					attr >>= 2;
 				}
@@ -110,11 +110,11 @@ namespace D77Manager
 			set
 			{
 				byte attr = value;
-				if (OSType == OS.Dragon)
+				if (OSType == OS.FLEX)
 				{
 					attr &= 0xf0;
 				}
-				if (OSType == OS.FM)
+				if (OSType == OS.MSDOS)
 				{
 					attr <<= 2;
 				}
@@ -167,7 +167,7 @@ namespace D77Manager
 					break;
 
 				// Dragon 属性
-				case OS.Dragon:
+				case OS.FLEX:
 					lblAttr.Text = attrText[ 1 ];
 					cbxAttr0.Enabled = false;
 					cbxAttr0.Visible = false;
@@ -189,7 +189,7 @@ namespace D77Manager
 					break;
 
 				// FM 属性
-				case OS.FM:
+				case OS.MSDOS:
 					lblAttr.Text = attrText[ 2 ];
 					cbxAttr0.Enabled = false;
 					cbxAttr0.Visible = false;

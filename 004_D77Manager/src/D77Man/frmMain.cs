@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Text;
 using Common;
-using Common.Data;
 
 namespace D77Manager
 {
@@ -37,7 +36,7 @@ namespace D77Manager
                 #endregion
                 #region テキストを読み込む
                 HDFM hddFormat = disk.DOS;
-                if (lvItem.ImageIndex == (int)ItemType.HHD_TextFile)
+                if (lvItem.ImageIndex == (int)iconType.HHD_TextFile)
                 {
                     linesSjis = hddFormat.ReadText(doscd + file, true);
                     lines
@@ -74,8 +73,8 @@ namespace D77Manager
                         #region テキストを一時ファイルに保存して、外部テキストエディタを起動する
                         FileUtility.WriteText(tempfile,
                             kanjiMode ? linesSjis : lines,
-                            kanjiMode ? Common.Encode.Encoding.SHIFT_JIS :
-                            Common.Encode.Encoding.LATIN1);
+                            kanjiMode ? Common.Encode.Encoding.SJIS :
+                            Common.Encode.Encoding.ASCII);
                         DateTime editTime = File.GetLastWriteTime(tempfile);
                         HDFM savedDisk = (HDFM)hddFormat.Clone();
                         Process.Start(textSoft, editArg).WaitForExit();
@@ -153,7 +152,7 @@ namespace D77Manager
                 OpenBinary(false);
             else if (status == Selected.TreeDisk || status == Selected.ListDisk)
             {
-                if (disk.D77.OSType != OS.Unknown)
+                if (disk.D77.OSType != OS.UNKNOWN)
                 {
                     new frmBinaryViewerDialog((D77Basic)
                         (disk.D77.Clone()))
@@ -208,7 +207,7 @@ namespace D77Manager
                           && !Settings.Default.BinaryEditor.Equals(""));
             else if (status == Selected.TreeDisk || status == Selected.ListDisk)
             {
-                if (disk.D77.OSType != OS.Unknown)
+                if (disk.D77.OSType != OS.UNKNOWN)
                 {
                     new frmBinaryViewerDialog((D77Basic)(disk.D77.Clone()))
                     {
@@ -274,7 +273,7 @@ namespace D77Manager
                         opened = true;
                         break;
                     case OS.OS9:
-                        if (lvItem.ImageIndex != (int)ItemType.DOS_TextFile)
+                        if (lvItem.ImageIndex != (int)iconType.DOS_TextFile)
                         {
                             data = ((D77Os9)disk.D77).ReadBinary(os9cd + file);
                             file = os9cd + file;
@@ -289,9 +288,9 @@ namespace D77Manager
                         data = (byte[])((D77Flex)disk.D77).ReadBinary(file);
                         opened = true;
                         break;
-                    case OS.DOS:
+                    case OS.MSDOS:
                         if (lvItem.ImageIndex
-                            != (int)ItemType.DOS_TextFile)
+                            != (int)iconType.DOS_TextFile)
                         {
                             data = (byte[])((D77Dos)disk.D77).ReadBinary(doscd + file);
                             file = doscd + file;
@@ -367,7 +366,7 @@ namespace D77Manager
                                             flex.Delete(file);
                                             flex.WriteBinary(file, tempfile);
                                             break;
-                                        case OS.DOS:
+                                        case OS.MSDOS:
                                             D77Dos dos = (D77Dos)disk.D77;
                                             dos.Del(file);
                                             dos.WriteBinary(file, tempfile);
@@ -467,7 +466,7 @@ namespace D77Manager
                 #endregion
                 #region バイナリを読み込む
                 if (lvItem.ImageIndex
-                    != (int)ItemType.DOS_TextFile)
+                    != (int)iconType.DOS_TextFile)
                 {
                     data = disk.DOS.ReadBinary(doscd + file);
                     opened = true;
@@ -687,7 +686,7 @@ namespace D77Manager
             List<ListViewItem> items
                     = new List<ListViewItem>();
             foreach (ListViewItem item in lstvMain.SelectedItems)
-                if (item.ImageIndex != (int)ItemType.SearchFolder)
+                if (item.ImageIndex != (int)iconType.SearchFolder)
                     items.Add(item);
             return items;
         }
@@ -753,10 +752,10 @@ namespace D77Manager
             #region メイン処理
             filePropertyDlg.Disk = disk;
             filePropertyDlg.Items = items;
-            if (disk.Type == DiskType.d77_dos_with_partition ||
-                (disk.Type == DiskType.d77 && disk.D77.OSType == OS.DOS))
+            if (disk.Type == Disk.DiskType.HDD ||
+                (disk.Type == Disk.DiskType.D77 && disk.D77.OSType == OS.MSDOS))
                 filePropertyDlg.Directory = doscd;
-            if (disk.Type == DiskType.d77 && disk.D77.OSType == OS.OS9)
+            if (disk.Type == Disk.DiskType.D77 && disk.D77.OSType == OS.OS9)
                 filePropertyDlg.Directory = os9cd;
             if (filePropertyDlg.ShowDialog() == DialogResult.OK)
             {
@@ -838,7 +837,7 @@ namespace D77Manager
                         ((D77Flex)disk.D77).Format(
                             formatDlg.VolumeName, 1);
                         break;
-                    case OS.DOS:
+                    case OS.MSDOS:
                         ((D77Dos)disk.D77).Format(formatDlg.VolumeName);
                         break;
                 }

@@ -60,7 +60,7 @@ namespace D77Manager
 			this.d77 = d77;
 			this.fname = fname;
 
-			if (d77.OSType == OS.N88Basic)
+			if (d77.OSType == OS.FBASIC)
 			{
 				D77Basic.FileInfo[] info = d77.Files(fname);
 				isMac = (info[0].FileType == 2 || info[0].FileType == 9) &&
@@ -551,7 +551,7 @@ namespace D77Manager
 
 			switch (os)
 			{
-				case OS.N88Basic:
+				case OS.FBASIC:
 
 					if (isMac && mnuBinaryViewerMemDump.Checked)
 					{
@@ -579,14 +579,14 @@ namespace D77Manager
 					start = 0;
 					break;
 
-				case OS.FLex:
+				case OS.FLEX:
 
 					D77Flex flex = (D77Flex)d77;
 					binary = flex.ReadBinary(fname);
 					start = 0;
 					break;
 
-				case OS.DOS:
+				case OS.MSDOS:
 
 					D77Dos dos = (D77Dos)d77;
 					binary = dos.ReadBinary(fname);
@@ -616,7 +616,7 @@ namespace D77Manager
 
 			switch (d77.OSType)
 			{
-				case OS.N88Basic:
+				case OS.FBASIC:
 
 					cst = GetCluster();
 					if (cst >= 0)
@@ -625,7 +625,7 @@ namespace D77Manager
 					}
 					break;
 
-				case OS.DOS:
+				case OS.MSDOS:
 
 					cst = GetCluster();
 					if (cst >= 2)
@@ -915,25 +915,25 @@ namespace D77Manager
 
 				switch (ftyp)
 				{
-					case (byte)FormatTypes.Double_2D:
+					case 0x00:
 
 						cst = (track - 2) * 4 + ((sector - 1) + side * 16) / 8;
 						break;
 
-					case (byte)FormatTypes.fd_Hd:
+					case 0x01:
 
 						cst = (track - 2) * 2 + ((sector - 1) + side * 16) / 16;
 						break;
 
-					case (byte)FormatTypes.cpm:
+					case 0x02:
 
 						cst = (track - 1) * 2 + ((sector - 1) + side * 26) / 26;
 						break;
 
-					case (byte)FormatTypes.dos_2D:
-					case (byte)FormatTypes.dos_2DD:
-					case (byte)FormatTypes.dos_2HD:
-					case (byte)FormatTypes.dos_2ED:
+					case 0x40:
+					case 0x41:
+					case 0x42:
+					case 0x43:
 
 						D77Dos x = (D77Dos)d77;
 						int css = (track * x.VolumeInfo.Headers + side) * x.VolumeInfo.SectorsPerTrack + sector - 1;

@@ -78,7 +78,7 @@ namespace D77Manager
         {
             get {
                 if (rdbFbasic.Checked)
-                    return OS.BASIC;
+                    return OS.FBASIC;
                 if (rdbOs9.Checked)
                     return OS.OS9;
                 if (rdbCpm.Checked)
@@ -86,12 +86,12 @@ namespace D77Manager
                 if (rdbFlex.Checked)
                     return OS.FLEX;
                 if (rdbDos.Checked)
-                    return OS.FMDOS;
+                    return OS.MSDOS;
                 return OS.UNFORMAT;
             }
             set {
                 switch (value) {
-                case OS.BASIC:
+                case OS.FBASIC:
                     this.rdbFbasic.Checked = true;
                     break;
                 case OS.OS9:
@@ -103,7 +103,7 @@ namespace D77Manager
                 case OS.FLEX:
                     this.rdbFlex.Checked = true;
                     break;
-                case OS.FMDOS:
+                case OS.MSDOS:
                     this.rdbDos.Checked = true;
                     break;
                 default:
@@ -223,7 +223,7 @@ namespace D77Manager
                 }
                 else {
                     try {
-                        if (new D77Basic(this.txtSysFile.Text).FormatType != OS.BASIC)
+                        if (new D77Basic(this.txtSysFile.Text).OSType != OS.FBASIC)
                             throw new D77Exception(D77Man.NotSystemDisk);
                     }
                     catch (Exception exp) {
@@ -296,7 +296,7 @@ namespace D77Manager
             byte media = this.Media;
 
             switch (this.OSType) {
-            case OS.BASIC:
+            case OS.FBASIC:
             case OS.OS9:
             case OS.CPM:
             case OS.FLEX:
@@ -305,7 +305,7 @@ namespace D77Manager
                 else
                     this.btnFormatOk.Enabled = true;
                 break;
-            case OS.FMDOS:
+            case OS.MSDOS:
                 if (media == 0x00 || media == 0x20)
                     this.btnFormatOk.Enabled = false;
                 else

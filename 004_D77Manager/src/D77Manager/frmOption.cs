@@ -53,7 +53,7 @@ namespace D77Manager
             Properties.Settings.Default["DumpBinaryOnRam"] = cbxBinaryMode.Checked;
             Properties.Settings.Default["OverWrite"] = cbxOverWrite.Checked;
             Properties.Settings.Default["TextKanji"] = cbxKanjiMode.Checked;
-            Properties.Settings.Default["CreateBackup"] = cbxBackup.Checked;
+            Properties.Settings.Default["CreateBackUp"] = cbxBackup.Checked;
             Properties.Settings.Default["EditDirect"] = cbxTempFile.Checked;
             Properties.Settings.Default["OpenFileEditor"] = cbxOpenFileEditor.Checked;
             Properties.Settings.Default["OverwriteEditor"] = cbxOverwriteEditor.Checked;

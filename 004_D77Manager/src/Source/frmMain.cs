@@ -72,7 +72,6 @@ namespace D77Manager
             if (this.copyDlg.ShowDialog() == DialogResult.OK)
             {
                 int fileCurNo = this.disk.Current;
-                int imageCurNo = this.disk.D77.CurrentImage;
                 string outFile = "";
                 bool confirm = Settings.Default.OverWrite;
                 bool overWrite = true ;    // overwrite confirm
@@ -123,7 +122,6 @@ namespace D77Manager
                     MessageBox.Show(ex.Message, title,
                         MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                     this.disk.Current = fileCurNo;
-                    this.disk.D77.CurrentImage = imageCurNo;
                 }
                 finally
                 {
@@ -234,7 +232,7 @@ namespace D77Manager
                     switch(this.disk.D77.OSType)
                     {
                         // N60
-                        case D77Library.OS.N60:
+                        case D77Library.OS.FBASIC:
                             if (this.disk.D77.CurrentImage ==
                                 this.copyDlg.ImageNo && this.disk.Current == this.copyDlg.DestFileNo)
                                 throw new D77Library.D77Exception(
@@ -400,7 +398,7 @@ namespace D77Manager
                             break;
                             
                         // MS-DOS
-                        case D77Library.OS.DOS:
+                        case D77Library.OS.MSDOS:
                             if (this.disk.D77.CurrentImage ==
                                 this.copyDlg.ImageNo && this.doscd.Equals(this.copyDlg.CopyPath)
                                 && this.disk.Current == this.copyDlg.DestFileNo)

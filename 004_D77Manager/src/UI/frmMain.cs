@@ -1,6 +1,6 @@
 namespace D77Manager {
     using D77Library;
-    using DOSLib;
+    using DOSLibrary;
 	using System;
     using System.IO;
 	using System.Windows.Forms;
@@ -67,7 +67,7 @@ namespace D77Manager {
 			case Selected.TreeDisk:
 				EnableMenuItem(mnuMainFile);
 				EnableMenuItem(mnuMainEdit, GUI.Menu.Edit.CopyMoveDel + GUI.Menu.Edit.Rename + GUI.Menu.Edit.SelAll +
-						((disk.D77.OSType == OS.Anex86 || disk.D77.OSType == OS.NEC_PCDOS) ? GUI.Menu.Edit.MkDir : 0));
+						((disk.D77.OSType == OS.OS9 || disk.D77.OSType == OS.MSDOS) ? GUI.Menu.Edit.MkDir : 0));
 				EnableMenuItem(mnuMainView, GUI.Menu.View.Layout + GUI.Menu.View.Sort + GUI.Menu.View.Dump + GUI.Menu.View.Property);
 				EnableMenuItem(mnuMainDisk);
 				EnableMenuItem(mnuMainTool, GUI.Menu.Tool.Disk);
@@ -163,14 +163,14 @@ namespace D77Manager {
 			case Selected.ListFile:
 				if (lstvMain.SelectedItems.Count == 0 || (lstvMain.SelectedItems.Count == 1 && lstvMain.SelectedItems[0].ImageIndex == 7)) {
 					EnableMenuItem(mnuMainEdit, GUI.Menu.Edit.SelAll +
-						((disk.D77.OSType == OS.Anex86 || disk.D77.OSType == OS.NEC_PCDOS) ? GUI.Menu.Edit.MkDir : 0));
+						((disk.D77.OSType == OS.OS9 || disk.D77.OSType == OS.MSDOS) ? GUI.Menu.Edit.MkDir : 0));
 					EnableMenuItem(mnuMainView, GUI.Menu.View.Layout + GUI.Menu.View.Sort);
 					EnableMenuItem(mnuMainDisk);
 					DisableMenuItem(mnuMainTool);
 					EnableMenuItem(mnuMainImport);
 					EnableMenuItem(mnuMainExport, GUI.Menu.Export.Disk);
 					DisableContextItem(ctxMainDisk);
-					EnableContextItem(ctxMainFile, ((disk.D77.OSType == OS.Anex86 || disk.D77.OSType == OS.NEC_PCDOS )? GUI.Context.File.MkDir : 0));
+					EnableContextItem(ctxMainFile, ((disk.D77.OSType == OS.OS9 || disk.D77.OSType == OS.MSDOS )? GUI.Context.File.MkDir : 0));
 					EnableToolButton(GUI.Tool.NewOpenReloadSave +  GUI.Tool.DiskExp + GUI.Tool.DiskImp + GUI.Tool.FileImp);
 					status = Selected.ListNoFile;
 				} else {
@@ -182,19 +182,19 @@ namespace D77Manager {
 					EnableToolButton();
 					if (lstvMain.SelectedItems.Count == 1) {
 						EnableMenuItem(mnuMainEdit, GUI.Menu.Edit.CopyMoveDel + GUI.Menu.Edit.Rename + GUI.Menu.Edit.SelAll +
-							((disk.D77.OSType == OS.FBasic) ? GUI.Menu.Edit.ChgAddr + GUI.Menu.Edit.CnvFBas : 0) +
-							((disk.D77.OSType == OS.Anex86 || disk.D77.OSType == OS.NEC_PCDOS) ? GUI.Menu.Edit.MkDir : 0));
+							((disk.D77.OSType == OS.FBASIC) ? GUI.Menu.Edit.ChgAddr + GUI.Menu.Edit.CnvFBas : 0) +
+							((disk.D77.OSType == OS.OS9 || disk.D77.OSType == OS.MSDOS) ? GUI.Menu.Edit.MkDir : 0));
 						EnableMenuItem(mnuMainView);
 						EnableMenuItem(mnuMainTool, GUI.Menu.Tool.Binary + GUI.Menu.Tool.Text);
 						EnableContextItem(ctxMainFile, GUI.Context.File.CopyMoveDel + GUI.Context.File.Open +
-							GUI.Context.File.Property + GUI.Context.File.Rename +((disk.D77.OSType == OS.Anex86 || disk.D77.OSType == OS.NEC_PCDOS )? GUI.Context.File.MkDir : 0));
+							GUI.Context.File.Property + GUI.Context.File.Rename +((disk.D77.OSType == OS.OS9 || disk.D77.OSType == OS.MSDOS )? GUI.Context.File.MkDir : 0));
 						status = Selected.ListFile;
 					} else {
 						EnableMenuItem(mnuMainEdit, GUI.Menu.Edit.CopyMoveDel + GUI.Menu.Edit.SelAll +
-							((disk.D77.OSType == OS.Anex86 || disk.D77.OSType == OS.NEC_PCDOS) ? GUI.Menu.Edit.MkDir : 0));
+							((disk.D77.OSType == OS.OS9 || disk.D77.OSType == OS.MSDOS) ? GUI.Menu.Edit.MkDir : 0));
 						EnableMenuItem(mnuMainView, GUI.Menu.View.Layout + GUI.Menu.View.Property + GUI.Menu.View.Sort);
 						DisableMenuItem(mnuMainTool);
-						EnableContextItem(ctxMainFile, GUI.Context.File.CopyMoveDel + GUI.Context.File.Property + ((disk.D77.OSType == OS.Anex86 || disk.D77.OSType == OS.NEC_PCDOS )? GUI.Context.File.MkDir : 0));
+						EnableContextItem(ctxMainFile, GUI.Context.File.CopyMoveDel + GUI.Context.File.Property + ((disk.D77.OSType == OS.OS9 || disk.D77.OSType == OS.MSDOS )? GUI.Context.File.MkDir : 0));
 						EnableToolButton(GUI.Tool.CopyMoveDel + GUI.Tool.DiskImp + GUI.Tool.DiskExp + GUI.Tool.FileExp + GUI.Tool.FileImp + GUI.Tool.NewOpenReloadSave);
 						status = Selected.ListFiles;
 					}

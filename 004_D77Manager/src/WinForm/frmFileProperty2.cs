@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using D77Library;
-using DOSLib;
+using DOSLibrary;
 
 namespace D77Manager {
     public partial class frmFilePropertyDialog : Form {
@@ -90,13 +90,13 @@ namespace D77Manager {
             this.lstvFileProperty.Columns.Add(D77Man.Property);
             this.lstvFileProperty.Columns.Add(D77Man.Value);
 
-            if (this.Disk.Type == TYPE_TRACK && this.Disk.D77.OSType != OS.Dos) {
+            if (this.Disk.Type == TYPE_TRACK && this.Disk.D77.OSType != OS.MSDOS) {
                 SetFileProperty();
             }
             if (this.Disk.Type == TYPE_TAPE) {
                 SetTapeProperty();
             }
-            if (this.Disk.Type == TYPE_DOS || (this.Disk.Type == TYPE_TRACK && this.Disk.D77.OSType == OS.Dos)) {
+            if (this.Disk.Type == TYPE_DOS || (this.Disk.Type == TYPE_TRACK && this.Disk.D77.OSType == OS.MSDOS)) {
                 SetDosFileProperty();
             }
 
@@ -119,14 +119,14 @@ namespace D77Manager {
                 if (this.Disk.Type == TYPE_TRACK) {
                     switch (this.Disk.D77.OSType) {
                         // BASIC
-                        case OS.N88:
+                        case OS.FBASIC:
                             if (IsText && !Items[0].Text.Equals(this.txtFileName.Text)) {
                                 this.Disk.D77.Name(Directory + "\\" + Items[0].Text, Directory + "\\" + this.txtFileName.Text);
                             }
                             // N88-BASICの属性とファイル日付は未サポート
                             break;
                         // OS9
-                        case OS.Os9:
+                        case OS.OS9:
                             D77Os9 d = (D77Os9)this.Disk.D77;
                             if (IsText && !Items[0].Text.Equals(this.txtFileName.Text)) {
                                 d.Rename(Directory + Items[0].Text, Directory + this.txtFileName.Text);
@@ -149,14 +149,14 @@ namespace D77Manager {
                             }
                             break;
                         // CP/M
-                        case OS.Cpm:
+                        case OS.CPM:
                             if (IsText && !Items[0].Text.Equals(this.txtFileName.Text)) {
                                 ((D77Cpm)this.Disk.D77).Ren(Items[0].Text, this.txtFileName.Text);
                             }
                             // CP/Mの属性とファイル日付は未サポート
                             break;
                         // FLEX
-                        case OS.Flex:
+                        case OS.FLEX:
                             D77Flex f = (D77Flex)this.Disk.D77;
                             if (IsText && !Items[0].Text.Equals(this.txtFileName.Text)) {
                                 f.Rename(Items[0].Text, this.txtFileName.Text);
@@ -184,7 +184,7 @@ namespace D77Manager {
                         Items[0].Text = this.txtFileName.Text;
                     }
                 }
-                if (this.Disk.Type == TYPE_DOS || (this.Disk.Type == TYPE_TRACK && this.Disk.D77.OSType == OS.Dos)) {
+                if (this.Disk.Type == TYPE_DOS || (this.Disk.Type == TYPE_TRACK && this.Disk.D77.OSType == OS.MSDOS)) {
                     Disk d = this.Disk;
                     if (IsText && !Items[0].Text.Equals(this.txtFileName.Text)) {
                         d.DosRen(Directory + Items[0].Text, Directory + this.txtFileName.Text);
@@ -225,7 +225,7 @@ namespace D77Manager {
         private void btnAttr_Click(object sender, EventArgs e) {
             frmFileAttrDialog dialog = new frmFileAttrDialog();
 
-            dialog.OSType = this.Disk.Type == TYPE_TRACK ? this.Disk.D77.OSType : OS.Dos;
+            dialog.OSType = this.Disk.Type == TYPE_TRACK ? this.Disk.D77.OSType : OS.MSDOS;
             dialog.Attr = Attr;
             dialog.Date = Date;
             if (dialog.ShowDialog(this) == DialogResult.OK) {
@@ -236,14 +236,14 @@ namespace D77Manager {
                 Date = IsDate ? dialog.Date : Date;
                 if (IsAttr && Items.Count == 1) {
                     if (this.Disk.Type == TYPE_TRACK) {
-                        if (this.Disk.D77.OSType == OS.Os9) {
+                        if (this.Disk.D77.OSType == OS.OS9) {
                             this.txtAttr.Text = CommonCode.GetOs9Attr(Attr);
                         }
-                        if (this.Disk.D77.OSType == OS.Flex) {
+                        if (this.Disk.D77.OSType == OS.FLEX) {
                             this.txtAttr.Text = CommonCode.GetFlexAttr(Attr);
                         }
                     }
-                    if (this.Disk.Type == TYPE_DOS || (this.Disk.Type == TYPE_TRACK && this.Disk.D77.OSType == OS.Dos)) {
+                    if (this.Disk.Type == TYPE_DOS || (this.Disk.Type == TYPE_TRACK && this.Disk.D77.OSType == OS.MSDOS)) {
                         this.txtAttr.Text = CommonCode.GetDosAttr(Attr);
                     }
                 }
@@ -261,18 +261,18 @@ namespace D77Manager {
                 // D77トラック
                 if (this.Disk.Type == TYPE_TRACK) {
                     // OS-9
-                    if (this.Disk.D77.OSType == OS.Os9) {
+                    if (this.Disk.D77.OSType == OS.OS9) {
                         this.lstvFileProperty.Items[3].SubItems[1].Text = this.txtAttr.Text;
                         this.lstvFileProperty.Items[(Attr & 0x80) != 0 ? 11 : 9].SubItems[1].Text = Date.ToString();
                     }
                     // Flex
-                    if (this.Disk.D77.OSType == OS.Flex) {
+                    if (this.Disk.D77.OSType == OS.FLEX) {
                         this.lstvFileProperty.Items[2].SubItems[1].Text = this.txtAttr.Text;
                         this.lstvFileProperty.Items[7].SubItems[1].Text = Date.ToString();
                     }
                 }
                 // DOS
-                if (this.Disk.Type == TYPE_DOS || (this.Disk.Type == TYPE_TRACK && this.Disk.D77.OSType == OS.Dos)) {
+                if (this.Disk.Type == TYPE_DOS || (this.Disk.Type == TYPE_TRACK && this.Disk.D77.OSType == OS.MSDOS)) {
                     this.lstvFileProperty.Items[3].SubItems[1].Text = this.txtAttr.Text;
                     this.lstvFileProperty.Items[(Attr & 0x10) != 0 ? 9 : 7].SubItems[1].Text = Date.ToString();
                 }
@@ -288,7 +288,7 @@ namespace D77Manager {
         /// </summary>
         private void SetFileProperty() {
             OS osType = this.Disk.D77.OSType;
-            if (osType == OS.N88) {
+            if (osType == OS.FBASIC) {
                 this.btnAttr.Enabled = false;
                 this.btnAttr.Visible = false;
                 this.lblCluster.Text = D77Man.Clusters;
@@ -322,7 +322,7 @@ namespace D77Manager {
                 } else {
                     SetMultiFilesProperty(this.Disk.D77.SectorsPerCluster * 256);
                 }
-            } else if (osType == OS.Os9) {
+            } else if (osType == OS.OS9) {
                 this.btnAttr.Enabled = true;
                 this.btnAttr.Visible = true;
                 this.lblCluster.Text = D77Man.Sectors;
@@ -380,7 +380,7 @@ namespace D77Manager {
                     AddList(D77Man.Sectors, this.txtCluster.Text);
                     AddList(D77Man.Size, this.txtSize.Text);
                 }
-            } else if (osType == OS.Cpm) {
+            } else if (osType == OS.CPM) {
                 this.btnAttr.Enabled = false;
                 this.btnAttr.Visible = false;
                 this.lblCluster.Text = D77Man.Clusters;
@@ -409,7 +409,7 @@ namespace D77Manager {
                 } else {
                     SetMultiFilesProperty(((D77Cpm)this.Disk.D77).SectorsPerCluster * 256);
                 }
-            } else if (osType == OS.Flex) {
+            } else if (osType == OS.FLEX) {
                 this.btnAttr.Enabled = true;
                 this.btnAttr.Visible = true;
                 this.lblCluster.Text = D77Man.Sectors;

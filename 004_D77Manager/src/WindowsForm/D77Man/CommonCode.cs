@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using D77Library;
-using DOSLib;
+using DOSLibrary;
 using Common;
 using System.Text.RegularExpressions;
 
@@ -258,22 +258,22 @@ namespace D77Manager
 
             switch (ostype)
             {
-                case OS.Fbasic:
+                case OS.FBASIC:
                     strType = "FBASIC";
                     break;
-                case OS.Os9:
+                case OS.OS9:
                     strType = "OS-9";
                     break;
-                case OS.Cpm:
+                case OS.CPM:
                     strType = "CP/M";
                     break;
-                case OS.Flex:
+                case OS.FLEX:
                     strType = "FLEX";
                     break;
-                case OS.MsDos:
+                case OS.MSDOS:
                     strType = "MS-DOS";
                     break;
-                case OS.Unknown:
+                case OS.UNKNOWN:
                     strType = D77Man.Unformatted;
                     break;
                 default:
@@ -623,7 +623,7 @@ namespace D77Manager
 
             try
             {
-                byte[] buf = Common.FileUtility.ReadMotorolaS(path, out startAddress, out execAddress, out comment);
+                byte[] buf = Common.FileUtility.ReadMotorolaS(path, ref startAddress, ref execAddress, ref comment);
                 if (buf.Length == 0)
                     return false;
             }
@@ -645,7 +645,7 @@ namespace D77Manager
 
             try
             {
-                byte[] buf = Common.FileUtility.ReadIntelHex(path, out startAddress, out execAddress);
+                byte[] buf = Common.FileUtility.ReadIntelHex(path, ref startAddress, ref execAddress);
             }
             catch
             {

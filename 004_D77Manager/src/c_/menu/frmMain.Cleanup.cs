@@ -4,7 +4,7 @@ using System.IO;
 using Microsoft.Win32;
 using D77Library;
 using Common;
-using Common.Encode;
+using static Common.Encode;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
@@ -37,7 +37,7 @@ namespace D77Manager
 
                     switch (disk.D77.OSType)
                     {
-                        case OS.BASIC:
+                        case OS.FBASIC:
                             outfiles = BasicImport(fnames);
                             break;
                         case OS.OS9:
@@ -49,7 +49,7 @@ namespace D77Manager
                         case OS.FLEX:
                             outfiles = FlexImport(fnames);
                             break;
-                        case OS.DOS:
+                        case OS.MSDOS:
                             outfiles = DosImport(disk, fnames, doscd, ref aysure);
                             break;
                     }
@@ -156,7 +156,7 @@ namespace D77Manager
                             if (fileImportDlg.AddNumber)
                             {
                                 disk.D77.Save(tmpfile, CommonCode.AddLineNumber(
-                                    FileUtility.ReadText(fname, Encoding.SHIFT_JIS)), false);
+                                    FileUtility.ReadText(fname, Encoding.SJIS)), false);
                             }
                             else
                             {
@@ -168,7 +168,7 @@ namespace D77Manager
                             if (fileImportDlg.AddNumber)
                             {
                                 disk.D77.Save(tmpfile, CommonCode.AddLineNumber(
-                                    FileUtility.ReadText(fname, Encoding.SHIFT_JIS)), true);
+                                    FileUtility.ReadText(fname, Encoding.SJIS)), true);
                             }
                             else
                             {
@@ -618,7 +618,7 @@ namespace D77Manager
                             if (fileImportDlg.AddNumber)
                             {
                                 disk.T77.Save(outfile, CommonCode.AddLineNumber(
-                                    FileUtility.ReadText(fname, Encoding.SHIFT_JIS)), false);
+                                    FileUtility.ReadText(fname, Encoding.SJIS)), false);
                                 treeMain.Nodes[disk.Current].Nodes.Add(new TreeNode(outfile, 15, 15));
                             }
                             else
@@ -632,7 +632,7 @@ namespace D77Manager
                             if (fileImportDlg.AddNumber)
                             {
                                 disk.T77.Save(outfile, CommonCode.AddLineNumber(
-                                    FileUtility.ReadText(fname, Encoding.SHIFT_JIS)), true);
+                                    FileUtility.ReadText(fname, Encoding.SJIS)), true);
                                 treeMain.Nodes[disk.Current].Nodes.Add(new TreeNode(outfile, 14, 14));
                             }
                             else
@@ -682,7 +682,7 @@ namespace D77Manager
             String[] outfiles = new String[0];
             DialogResult aysure = DialogResult.Retry;
 
-            fileImportDlg.OSType = OS.DOS;
+            fileImportDlg.OSType = OS.MSDOS;
             fileImportDlg.Type = 0;
 
             if (fileImportDlg.ShowDialog(this) == DialogResult.OK)
@@ -766,7 +766,7 @@ namespace D77Manager
 
                         switch (disk.D77.OSType)
                         {
-                            case OS.BASIC:
+                            case OS.FBASIC:
                                 BasicExport();
                                 break;
                             case OS.OS9:
@@ -778,7 +778,7 @@ namespace D77Manager
                             case OS.FLEX:
                                 FlexExport();
                                 break;
-                            case OS.DOS:
+                            case OS.MSDOS:
                                 DosExport();
                                 break;
                         }
@@ -827,7 +827,7 @@ namespace D77Manager
             }
             else if (disk.Type == 2)
             {
-                fileExportDlg.OSType = OS.DOS;
+                fileExportDlg.OSType = OS.MSDOS;
                 fileExportDlg.Type = 0;
 
                 if (fileExportDlg.ShowDialog() == DialogResult.OK)
@@ -901,7 +901,7 @@ namespace D77Manager
                         {
                             // 行番号を削除する
                             FileUtility.WriteText(outfile + (addext ? ".bas" : ""),
-                                CommonCode.DelLineNumber(disk.D77.Load(infile, false)), Encoding.SHIFT_JIS);
+                                CommonCode.DelLineNumber(disk.D77.Load(infile, false)), Encoding.SJIS);
                         }
                         else
                         {
@@ -915,7 +915,7 @@ namespace D77Manager
                         {
                             // 行番号を削除する
                             FileUtility.WriteText(outfile + (addext ? ".txt" : ""),
-                                CommonCode.DelLineNumber(disk.D77.Load(infile, false)), Encoding.SHIFT_JIS);
+                                CommonCode.DelLineNumber(disk.D77.Load(infile, false)), Encoding.SJIS);
                         }
                         else
                         {
@@ -1015,7 +1015,7 @@ namespace D77Manager
 
             if (fileExportDlg.AutoType)
             {
-                string s = os9.ReadBinary(infile);
+                byte[] s = os9.ReadBinary(infile);
                 if (CommonCode.IsBinary(s))
                 {
                     // バイナリファイルとして処理

@@ -46,7 +46,7 @@ namespace D77Manager
                 case Selected.ListNoTape:
 				case Selected.TreeHdd:
 				case Selected.ListNoPartition:
-                    if (disk.Type == DiskType.D77)
+                    if (disk.Type == Disk.DiskType.D77)
                     {
                         // D77
                         stsMainDiskInfo.Text = string.Format("{0} ({1} {2})",
@@ -56,7 +56,7 @@ namespace D77Manager
                             (disk.D77.DiskInfo.Length < 2) ? D77Man.Disk : D77Man.Disks);
 
                     }
-					else if (disk.Type == DiskType.T77)
+					else if (disk.Type == Disk.DiskType.T77)
                     {
                         // T77
                         stsMainDiskInfo.Text = GetT77DiskInfoText();
@@ -80,7 +80,7 @@ namespace D77Manager
                     switch (disk.D77.OSType)
                     {
                         // N60
-                        case OS.N60:
+                        case OS.FBASIC:
                             // Get a total of clusters
                             intClusters = disk.D77.TotalClusters;
 
@@ -162,7 +162,7 @@ namespace D77Manager
                             break;
 
                         // HuDisk
-                        case OS.HuDisk:
+                        case OS.MSDOS:
                             // Get the dos disk
                             D77Dos dosDisk = (D77Dos)disk.D77;
 
@@ -269,7 +269,7 @@ namespace D77Manager
                     switch (disk.D77.OSType)
                     {
                         // N60
-                        case OS.N60:
+                        case OS.FBASIC:
                             if (!lstvMain.SelectedItems[0].SubItems[1].Text.Equals(D77Man.Directory))
                             {
                                 intClusters = int.Parse(lstvMain.SelectedItems[0].SubItems[3].Text);
@@ -327,7 +327,7 @@ namespace D77Manager
                             break;
 
                         // HuDisk
-                        case OS.HuDisk:
+                        case OS.MSDOS:
                             // Set a tool bar for HuDisk
                             strCurrentDir = doscd;
 
@@ -365,7 +365,7 @@ namespace D77Manager
                     switch (disk.D77.OSType)
                     {
                         // N60
-                        case OS.N60:
+                        case OS.FBASIC:
                             // Get a total of clusters
                             foreach (ListViewItem lvi in lstvMain.SelectedItems)
                             {
@@ -441,7 +441,7 @@ namespace D77Manager
                             break;
 
                         // HuDisk
-                        case OS.HuDisk:
+                        case OS.MSDOS:
                             // Set a tool bar for HuDisk
                             strCurrentDir = doscd;
 
@@ -491,7 +491,7 @@ namespace D77Manager
                             break;
 
 						// HuDisk
-                        case OS.HuDisk:
+                        case OS.MSDOS:
                             // Set a tool bar for HuDisk
                             strCurrentDir = doscd;
                             break;

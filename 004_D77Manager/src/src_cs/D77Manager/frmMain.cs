@@ -18,7 +18,8 @@ namespace D77Manager
 
         // 選択状態の列挙・文字列配列
         private enum Selected { Unread, TreeDisk, ListDisk, TreePartition, ListPartition,
-            TreeTape, ListTape, ListTapes, ListFile, ListFiles, ListHddFile, ListHddFiles }
+            TreeTape, ListTape, ListTapes, ListFile, ListFiles, ListHddFile, ListHddFiles,
+            TreeD77, TreeT77, TreeHdd, ListNoDisk, ListNoPartition, ListNoFile, ListNoTape, ListNoHddFile, None }
         private const int MaxRecentFiles = 10;
         private string[] recentFiles;   // 最近使ったファイル
 
@@ -805,31 +806,31 @@ namespace D77Manager
                 switch (disk.D77.OSType)
                 {
                     // N88-BASIC
-                    case D77Lib.OS.N88:
+                    case D77Lib.OS.FBASIC:
                         disk.D77.Name(beforeFile, afterFile);
                         break;
 
                     // OS-9
-                    case D77Lib.OS.Xm2:
+                    case D77Lib.OS.OS9:
                         ((D77Lib.D77Os9)disk.D77).Rename(os9cd + beforeFile, os9cd + afterFile);
                         break;
 
                     // CP/M
-                    case D77Lib.OS.Cpm:
+                    case D77Lib.OS.CPM:
                         D77Lib.D77Cpm cpm = (D77Lib.D77Cpm)(disk.D77);
                         afterFile = afterFile.ToUpper();
                         cpm.Ren(beforeFile, afterFile);
                         break;
 
                     // Flex
-                    case D77Lib.OS.Flex:
+                    case D77Lib.OS.FLEX:
                         D77Lib.D77Flex flex = (D77Lib.D77Flex)(disk.D77);
                         afterFile = afterFile.ToUpper();
                         flex.Rename(beforeFile, afterFile);
                         break;
 
                     // N88-DOS
-                    case D77Lib.OS.NDos:
+                    case D77Lib.OS.MSDOS:
                         ((D77Lib.D77Dos)disk.D77).Ren(doscd + beforeFile, doscd + afterFile);
                         break;
 

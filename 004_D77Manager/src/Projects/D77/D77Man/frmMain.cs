@@ -33,17 +33,17 @@ namespace D77Manager
       this.formatDlg.OSType = this.disk.D77.OSType;
 
       // ボリューム名を取得
-      if (this.disk.D77.OSType == OS.Os9)
+      if (this.disk.D77.OSType == OS.OS9)
       {
         D77Os9 os9 = (D77Os9)this.disk.D77;
         this.formatDlg.VolumeName = os9.VolumeInfo.VolumeName;
       }
-      if (this.disk.D77.OSType == OS.Flex)
+      if (this.disk.D77.OSType == OS.FLEX)
       {
         D77Flex flex = (D77Flex)this.disk.D77;
         this.formatDlg.VolumeName = flex.VolumeInfo.VolumeName;
       }
-      if (this.disk.D77.OSType == OS.Dos)
+      if (this.disk.D77.OSType == OS.MSDOS)
       {
         D77Dos dos = (D77Dos)this.disk.D77;
         this.formatDlg.VolumeName = dos.VolumeInfo.VolumeName;
@@ -61,7 +61,7 @@ namespace D77Manager
           switch (this.formatDlg.OSType)
           {
             // BASIC
-            case OS.Basic:
+            case OS.FBASIC:
               this.disk.D77.Format();
               // BASICシステムディスクのコピー
               if (this.formatDlg.SysFBASICv3)
@@ -82,7 +82,7 @@ namespace D77Manager
               }
               break;
             // OS-9
-            case OS.Os9:
+            case OS.OS9:
               ((D77Os9)this.disk.D77).Format(this.formatDlg.VolumeName);
               // ディスクツリー＆ファイルリストのアイコン変更
               this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 2;
@@ -94,7 +94,7 @@ namespace D77Manager
               this.disk.D77.CurrentImage = this.disk.D77.CurrentImage;
               break;
             // CP/M
-            case OS.Cpm:
+            case OS.CPM:
               ((D77Cpm)this.disk.D77).Format();
               // ディスクツリー＆ファイルリストのアイコン変更
               this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 3;
@@ -106,7 +106,7 @@ namespace D77Manager
               this.disk.D77.CurrentImage = this.disk.D77.CurrentImage;
               break;
             // FLEX
-            case OS.Flex:
+            case OS.FLEX:
               ((D77Flex)this.disk.D77).Format(this.formatDlg.VolumeName, 1);
               // ディスクツリー＆ファイルリストのアイコン変更
               this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 18;
@@ -119,7 +119,7 @@ namespace D77Manager
               this.disk.D77.CurrentImage = this.disk.D77.CurrentImage;
               break;
             // MS-DOS
-            case OS.Dos:
+            case OS.MSDOS:
               ((D77Dos)this.disk.D77).Format(this.formatDlg.VolumeName);
               // ディスクツリー＆ファイルリストのアイコン変更
               this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 19;
@@ -488,7 +488,7 @@ namespace D77Manager
                 MessageBoxDefaultButton.Button1) == DialogResult.Yes)
               {
                 b = File.ReadAllBytes(temp);
-                int sectorSize = this.disk.D77.OSType == OS.Dos ? ((D77Dos)this.disk.D77).VolumeInfo.BytesPerSector : 256;
+                int sectorSize = this.disk.D77.OSType == OS.MSDOS ? ((D77Dos)this.disk.D77).VolumeInfo.BytesPerSector : 256;
                 Array.Resize<byte>(ref b, sectorSize);
                 this.disk.D77.Diskout(track, side, sector, b);
                 this.AddFileToList();
@@ -748,8 +748,8 @@ namespace D77Manager
         CoCoOs9 coCoOs9 = new CoCoOs9(fileName);
         switch (coCoOs9.OSType)
         {
-          case OS.Os9:
-            this.disk.D77.AddDisk(coCoOs9.VolumeInfo.DiskName, (int)OS.Os9, imageNo);
+          case OS.OS9:
+            this.disk.D77.AddDisk(coCoOs9.VolumeInfo.DiskName, (int)OS.OS9, imageNo);
             D77Os9 d7Os9 = (D77Os9)this.disk.D77;
             d7Os9.CurrentImage = imageNo;
             d7Os9.Format(coCoOs9.VolumeInfo.DiskName);
@@ -775,7 +775,7 @@ namespace D77Manager
               }
             }
             break;
-          case OS.Flex:
+          case OS.FLEX:
             CoCoFlex cocoD = (CoCoFlex)coCoOs9;
             this.disk.D77.AddDisk(cocoD.VolumeInfo.VolumeName, 0, imageNo);
             D77Flex d7Flex = (D77Flex)this.disk.D77;
@@ -842,8 +842,8 @@ namespace D77Manager
       // 不明・未フォーマットのディスクにはインポートできない
       if (this.disk.Type == Disk.DiskType.D77)
       {
-        if (this.disk.D77.OSType == OS.Unknown ||
-          this.disk.D77.OSType == OS.Unformat)
+        if (this.disk.D77.OSType == OS.UNKNOWN ||
+          this.disk.D77.OSType == OS.UNFORMAT)
         {
           MessageBox.Show(
             D77Msg.DeviceIOError,

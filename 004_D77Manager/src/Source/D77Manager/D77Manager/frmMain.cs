@@ -5,11 +5,9 @@ using System.IO;
 using System.Resources;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Common.Encode;
-using Common.Xi;
+using static Common.Encode;
 using DOSLibrary;
 using D77Library;
-using IconExtractor;
 
 namespace D77Manager {
     public partial class frmMain : Form {
@@ -140,7 +138,7 @@ namespace D77Manager {
                 if (item.ImageIndex != 7) {
                     OS os = disk.D77.OSType;
                     switch (os) {
-                    case OS.N60: {
+                    case OS.FBASIC: {
                             disk.D77.Kill(item.Text);
                             break;
                         }
@@ -161,7 +159,7 @@ namespace D77Manager {
                             ((D77Flex)disk.D77).Delete(item.Text);
                             break;
                         }
-                    case OS.DOS: {
+                    case OS.MSDOS: {
                             D77Dos dosDisk = (D77Dos)disk.D77;
                             if (item.ImageIndex != 6) {
                                 dosDisk.Del(doscd + item.Text);
@@ -567,7 +565,7 @@ namespace D77Manager {
                 string fileName = item.Text;
                 bool outFlag = false;
                 switch (disk.D77.OSType) {
-                case OS.N60:
+                case OS.FBASIC:
                     if (item.ImageIndex == 14 || item.ImageIndex == 15 || item.ImageIndex == 13) {
                         disk.D77.EnableV34Code = D77Manager.Properties.Settings.Default.EnableV34Code;
                         data_a = disk.D77.Load(fileName, true);
@@ -599,7 +597,7 @@ namespace D77Manager {
                         outFlag = true;
                     }
                     break;
-                case OS.DOS:
+                case OS.MSDOS:
                     if (item.ImageIndex == 10) {
                         D77Dos dosDisk = (D77Dos)disk.D77;
                         data_a = dosDisk.ReadText(doscd + fileName, true);
@@ -625,7 +623,7 @@ namespace D77Manager {
                         string path = Path.GetTempFileName();
                         string param = string.Format("\"{0}\"", path) + " " + D77Manager.Properties.Settings.Default.TextEditorParameter;
                         bool isKanji = D77Manager.Properties.Settings.Default.TextKanji;
-                        Common.FileUtility.WriteText(path, isKanji ? data_a : data_j, isKanji ? Encoding.ShiftJIS : Encoding.Ascii);
+                        Common.FileUtility.WriteText(path, isKanji ? data_a : data_j, isKanji ? Encoding.SJIS : Encoding.ASCII);
                         DateTime updated = File.GetLastWriteTime(path);
                         
                         D77Basic backup = (D77Basic)disk.D77.Clone();
@@ -637,7 +635,7 @@ namespace D77Manager {
                             if (D77Manager.Properties.Settings.Default.OverwriteEditor || MessageBox.Show(string.Format(D77Man.ConfirmOverwrite, fileName), D77Man.DisplayText, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1) == DialogResult.Yes) {
                                 try {
                                     switch (disk.D77.OSType) {
-                                    case OS.N60:
+                                    case OS.FBASIC:
                                         disk.D77.Kill(fileName);
                                         disk.D77.Save(fileName, path, (!item.ImageIndex.Equals(15)));
                                         break;
@@ -656,7 +654,7 @@ namespace D77Manager {
                                         flxDisk.Delete(fileName);
                                         flxDisk.WriteText(fileName, path);
                                         break;
-                                    case OS.DOS:
+                                    case OS.MSDOS:
                                         D77Dos dosDisk = (D77Dos)disk.D77;
                                         dosDisk.Del(doscd + fileName);
                                         dosDisk.WriteText(doscd + fileName, path);

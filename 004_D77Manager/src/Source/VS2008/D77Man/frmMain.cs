@@ -190,7 +190,7 @@ namespace D77Manager
             int num = 0;
             switch (info.OSType)
             {
-                case OS.N88BASIC:
+                case OS.FBASIC:
                     num = 1;
                     break;
                 case OS.OS9:
@@ -199,10 +199,10 @@ namespace D77Manager
                 case OS.CPM:
                     num = 3;
                     break;
-                case OS.Flex:
+                case OS.FLEX:
                     num = 0x12;
                     break;
-                case OS.DOS:
+                case OS.MSDOS:
                     num = 0x13;
                     break;
                 case OS.UNKNOWN:
@@ -348,7 +348,7 @@ namespace D77Manager
                 item.Tag = i++;
                 switch (t.OSType)
                 {
-                    case OS.N88BASIC:
+                    case OS.FBASIC:
                         item.ImageIndex = 1;
                         break;
                     case OS.OS9:
@@ -357,10 +357,10 @@ namespace D77Manager
                     case OS.CPM:
                         item.ImageIndex = 3;
                         break;
-                    case OS.Flex:
+                    case OS.FLEX:
                         item.ImageIndex = 18;
                         break;
-                    case OS.DOS:
+                    case OS.MSDOS:
                         item.ImageIndex = 19;
                         break;
                     case OS.UNKNOWN:
@@ -387,6 +387,32 @@ namespace D77Manager
                 item.SubItems.Add(media);
                 item.SubItems.Add(t.Protect ? "ON" : "OFF");
                 item.SubItems.Add(t.DiskSize.ToString("###,##0"));
+                this.lstvMain.Items.Add(item);
+            }
+            this.lstvMain.ListViewItemSorter = new ListViewItemComparer(sortColumn, sortColumn < lstvMain.Columns.Count ? this.lstvMain.Columns[sortColumn].Tag : null, sortOrder);
+            this.lstvMain.AutoResizeColumns(ColumnHeaderAutoResizeStyle.HeaderSize);
+            this.lstvMain.EndUpdate();
+            this.lstvMain.MultiSelect = false;
+        }
+
+        private void AddPartitionToList()
+        {
+            this.lstvMain.BeginUpdate();
+            this.lstvMain.Columns.Clear();
+            this.lstvMain.Items.Clear();
+            lstvMain.ListViewItemSorter = null;
+            this.lstvMain.Columns.Add(D77Man.DiskName);
+            this.lstvMain.Columns.Add(D77Man.Format);
+            this.lstvMain.Columns.Add(D77Man.Size);
+            this.lstvMain.Columns[2].Tag = "N";
+            this.lstvMain.Columns[2].TextAlign = HorizontalAlignment.Right;
+            for (int i = 0; i < disk.DOS.PartitionTable.Length; i++)
+            {
+                ListViewItem item = new ListViewItem(disk.DOS.PartitionTable[i].PartitionName);
+                item.Tag = i;
+                item.ImageIndex = 20;
+                item.SubItems.Add(disk.DOS.PartitionTable[i].FormatName);
+                item.SubItems.Add(this.SubItem(disk.DOS.PartitionTable[i].Bytes.ToString("###,##0"), disk.DOS.PartitionTable[i].Bytes));
                 this.lstvMain.Items.Add(item);
             }
             this.lstvMain.ListViewItemSorter = new ListViewItemComparer(sortColumn, sortColumn < lstvMain.Columns.Count ? this.lstvMain.Columns[sortColumn].Tag : null, sortOrder);
@@ -487,7 +513,7 @@ namespace D77Manager
             lstvMain.ListViewItemSorter = null;
             switch (disk.D77.OSType)
             {
-                case OS.N88BASIC:
+                case OS.FBASIC:
                     {
                         this.lstvMain.Columns.Add(D77Man.FileName);
                         this.lstvMain.Columns.Add(D77Man.Type);
@@ -684,7 +710,7 @@ namespace D77Manager
                         this.stsMainDirectoryInfo.Text = "";
                         break;
                     }
-                case OS.Flex:
+                case OS.FLEX:
                     {
                         this.lstvMain.Columns.Add(D77Man.FileName);
                         this.lstvMain.Columns.Add(D77Man.Type);
@@ -748,7 +774,7 @@ namespace D77Manager
                         this.stsMainDirectoryInfo.Text = "";
                         break;
                     }
-                case OS.DOS:
+                case OS.MSDOS:
                     {
                         AddDosFileToList();
                         break;
@@ -853,10 +879,10 @@ namespace D77Manager
         private bool SelectListItem(string item, Selected sts)
         {
             int num1 = -1;
-            string lcase = (disk.Type == 0 && disk.D77.OSType == OS.N88BASIC) ? item : item.ToLower();
+            string lcase = (disk.Type == 0 && disk.D77.OSType == OS.FBASIC) ? item : item.ToLower();
             foreach (ListViewItem lvitem in lstvMain.Items)
             {
-                string s = (disk.Type == 0 && disk.D77.OSType == OS.N88BASIC) ? lvitem.Text : lvitem.Text.ToLower();
+                string s = (disk.Type == 0 && disk.D77.OSType == OS.FBASIC) ? lvitem.Text : lvitem.Text.ToLower();
                 if (lcase.Equals(s))
                 {
                     num1 = lvitem.Index;

@@ -226,7 +226,7 @@ namespace D77Manager
 				case iconType.BasicAsc:
 					if (this.fileExportDlg.DelNumber)
 					{
-						FileUtility.WriteText(outfile + ((addext) ? ".bas" : ""), CommonCode.DelLineNumber(disk.T77.Load(fileNo, false)), Encode.Encoding.ShiftJIS);
+						FileUtility.WriteText(outfile + ((addext) ? ".bas" : ""), CommonCode.DelLineNumber(disk.T77.Load(fileNo, false)), Encode.Encoding.SJIS);
 					}
 					else
 					{
@@ -237,7 +237,7 @@ namespace D77Manager
 				case iconType.Ascii:
 					if (this.fileExportDlg.DelNumber)
 					{
-						FileUtility.WriteText(outfile + ((addext) ? ".txt" : ""), CommonCode.DelLineNumber(disk.T77.Load(fileNo, false)), Encode.Encoding.ShiftJIS);
+						FileUtility.WriteText(outfile + ((addext) ? ".txt" : ""), CommonCode.DelLineNumber(disk.T77.Load(fileNo, false)), Encode.Encoding.SJIS);
 					}
 					else
 					{
@@ -552,7 +552,7 @@ namespace D77Manager
 				{
 					D77Library.OS os = ((D77Library.D77Base)disk.D77).OSType;
 					if (os == D77Library.OS.OS9
-						|| os == D77Library.OS.DOS)
+						|| os == D77Library.OS.MSDOS)
 					{
 						basiccd = "";
 						os9cd = "/";
@@ -591,7 +591,7 @@ namespace D77Manager
 				switch (((D77Library.D77Base)disk.D77).OSType)
 				{
 					#region LEVEL3 BASIC
-					case D77Library.OS.Basic:
+					case D77Library.OS.FBASIC:
 						if (li.ImageIndex == (int)iconType.BasicBin
 							|| li.ImageIndex == (int)iconType.BasicAsc
 							|| li.ImageIndex == (int)iconType.Ascii)
@@ -653,7 +653,7 @@ namespace D77Manager
 					#endregion
 
 					#region CP/M
-					case D77Library.OS.CP_M:
+					case D77Library.OS.CPM:
 						if (li.ImageIndex == 10/*テキスト*/)
 						{
 							OpenText((Settings.Default.OpenFileEditor && !Settings.Default.TextEditor.Equals("")));
@@ -666,7 +666,7 @@ namespace D77Manager
 					#endregion
 
 					#region DOS
-					case D77Library.OS.DOS:
+					case D77Library.OS.MSDOS:
 						if (li.ImageIndex == 7)
 						{
 							string tpath = doscd.Substring(0, doscd.Length - 1);
@@ -797,8 +797,8 @@ namespace D77Manager
 			}
 			if (disk.Type == 0)
 			{
-				if (((D77Library.D77Base)disk.D77).OSType == D77Library.OS.None
-					|| ((D77Library.D77Base)disk.D77).OSType == D77Library.OS.Track0)
+				if (((D77Library.D77Base)disk.D77).OSType == D77Library.OS.UNKNOWN
+					|| ((D77Library.D77Base)disk.D77).OSType == D77Library.OS.UNFORMAT)
 				{
 					MessageBox.Show(D77Library.D77Msg.DeviceIOError, D77Man.ImportFiles, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
 					return;
