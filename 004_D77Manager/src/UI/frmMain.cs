@@ -340,7 +340,7 @@ namespace D77Manager {
 		private void SetRecentFiles() {
 			mnuMainFileRecentFilesFile = new ToolStripMenuItem[MaxRecentFiles];
 			for (int i = 0; i < MaxRecentFiles; i++) {
-				mnuMainFileRecentFilesFile[i] = new ToolStripMenuItem();
+				mnuMainFileRecentFilesFile[i] = new ToolStripMenuItem("");
 				if (i < recentFiles.Length && !recentFiles[i].Equals("")) {
 					mnuMainFileRecentFilesFile[i].Text = (i + 1).ToString() + " " + recentFiles[i];
 					mnuMainFileRecentFilesFile[i].Visible = true;

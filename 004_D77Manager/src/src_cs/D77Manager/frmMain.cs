@@ -293,7 +293,7 @@ namespace D77Manager
             Properties.Settings.Default["RecentFiles"] = recentFilesString;
             Properties.Settings.Default.Save();
 
-            Application.Exit();
+            if (e.CloseReason != CloseReason.ApplicationExitCall) Application.Exit();
         }
         #endregion
 
