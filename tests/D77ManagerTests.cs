@@ -8,8 +8,9 @@ using Xunit;
 
 namespace D77Tests
 {
-    // D77Manager.exe is started as the README says (mono, Xvfb display from xvfb-run), because frmMain_Load
-    // reads the process command line. The window is found and closed through Xlib like a window manager would.
+    // D77Manager.exe is started as the README says (mono on an Xvfb display of its own, so that the windows of
+    // other tests do not mix in), because frmMain_Load reads the process command line. The window is found and
+    // closed through Xlib like a window manager would.
     public class D77ManagerTests
     {
         [Theory]
@@ -34,8 +35,16 @@ namespace D77Tests
             psi.EnvironmentVariables.Remove("XDG_DATA_HOME");
 
             XSetErrorHandler(ignoreErrors);    // windows of the other process may vanish while they are read
-            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            var xvfb = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -nolisten tcp -screen 0 1024x768x24")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            });
+            psi.EnvironmentVariables["DISPLAY"] = ":" + xvfb.StandardOutput.ReadLine();    // written when ready
+            IntPtr display = XOpenDisplay(psi.EnvironmentVariables["DISPLAY"]);
             Assert.NotEqual(IntPtr.Zero, display);
+            using (xvfb)
             using (Process p = Process.Start(psi))
             {
                 try
@@ -73,6 +82,7 @@ namespace D77Tests
                     if (!p.HasExited)
                         p.Kill();
                     XCloseDisplay(display);
+                    xvfb.Kill();
                 }
             }
             string[] config = Directory.GetFiles(dir, "user.config", SearchOption.AllDirectories);
@@ -159,7 +169,7 @@ namespace D77Tests
         private static readonly XErrorHandler ignoreErrors = (d, e) => 0;
 
         [DllImport("libX11.so.6")] private static extern IntPtr XSetErrorHandler(XErrorHandler handler);
-        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
         [DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
         [DllImport("libX11.so.6")] private static extern IntPtr XDefaultRootWindow(IntPtr display);
         [DllImport("libX11.so.6")] private static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out uint count);
