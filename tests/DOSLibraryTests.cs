@@ -44,7 +44,9 @@ namespace D77Tests
 
         // FM HDD: "IPL4"、512バイト目から「富士通」と10スロットのパーティションテーブル、
         // パーティションはシリンダ(128KB)単位で先頭に1536バイト。スロット0は空き。
-        private string FmHdd()
+        private string FmHdd() { return Save("fm.hdd", FmHddImage()); }
+
+        internal static byte[] FmHddImage()
         {
             const int cylinder = 131072;
             byte[] img = new byte[1536 + 3 * cylinder];
@@ -60,7 +62,7 @@ namespace D77Tests
                 Encode.Str2Bin(("PART" + slot).PadRight(16), Encode.Encoding.SJIS).CopyTo(img, e + 32);
                 HdVolume().CopyTo(img, slot * cylinder + 1536);
             }
-            return Save("fm.hdd", img);
+            return img;
         }
 
         [Fact]
