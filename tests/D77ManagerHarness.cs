@@ -155,6 +155,10 @@ namespace D77Tests
             foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
             {
                 if (f == Main || !f.Visible || !f.Modal || !answering.Add(f)) continue;
+                // a reused dialog (rename, copy...) can be shown again before the next tick: forget it as soon as it hides
+                EventHandler hidden = null;
+                hidden = (s, a) => { if (!f.Visible) { answering.Remove(f); f.VisibleChanged -= hidden; } };
+                f.VisibleChanged += hidden;
                 // answered from the message loop, so that a box it opens in turn gets its own tick
                 Main.BeginInvoke((Action)(() => AnswerForm(f)));
             }
