@@ -181,7 +181,7 @@ namespace D77Manager
             else
             {
                 ((D77Library.T77Base)(this.disk.T77)).FastFoward();
-                this.disk.T77.SaveBinary(info.FileName, data, info.FileType, info.BinaryType, info.BinaryType);
+                this.disk.T77.SaveBinary(info.FileName, data, info.FileType, info.BinaryType, info.FileMode);
                 this.treeMain.Nodes[this.disk.Current].Nodes.Add(this.GetTapeNode(info.FileName, info.FileType, info.BinaryType));
                 if (this.disk.Current == fileCurNo)
                 {
@@ -870,8 +870,8 @@ namespace D77Manager
                 this.DelDisk(this.treeMain.SelectedNode.Index);
             else if (this.status == Selected.ListDisk)
             {
-                this.DelDisk((int)this.lstvMain.SelectedItems[0].Tag);
-                this.lstvMain.SelectedItems[0].Remove();
+                if (this.DelDisk((int)this.lstvMain.SelectedItems[0].Tag))
+                    this.lstvMain.SelectedItems[0].Remove();
             }
             if (this.status == Selected.TreeTape)
                 this.DelTape(this.treeMain.SelectedNode.Index);
