@@ -343,59 +343,89 @@ namespace D77Manager
                 ((D77Dos)D77).Attr(fileName, new D77Dos.FileInfo() { Attribute = info.Attribute, UpdateDate = info.UpdateDate });
         }
 
+        /// <summary>
+        /// バイナリファイルを読み込む
+        /// </summary>
         public byte[] DosReadBinary(string fileName)
         {
             return Type == DiskType.HDD ? DOS.ReadBinary(fileName) : ((D77Dos)D77).ReadBinary(fileName);
         }
 
+        /// <summary>
+        /// バイナリファイルを読み込んでファイルに保存する
+        /// </summary>
         public void DosReadBinary(string fileName, string binaryFile)
         {
             if (Type == DiskType.HDD) DOS.ReadBinary(fileName, binaryFile);
             else ((D77Dos)D77).ReadBinary(fileName, binaryFile);
         }
 
+        /// <summary>
+        /// テキストファイルを読み込んでファイルに保存する
+        /// </summary>
         public void DosReadText(string fileName, string textFile)
         {
             if (Type == DiskType.HDD) DOS.ReadText(fileName, textFile);
             else ((D77Dos)D77).ReadText(fileName, textFile);
         }
 
+        /// <summary>
+        /// バイナリファイルを書き込む
+        /// </summary>
         public void DosWriteBinary(string fileName, byte[] binary)
         {
             if (Type == DiskType.HDD) DOS.WriteBinary(fileName, binary);
             else ((D77Dos)D77).WriteBinary(fileName, binary);
         }
 
+        /// <summary>
+        /// ファイルをバイナリファイルとして書き込む
+        /// </summary>
         public void DosWriteBinary(string fileName, string binaryFile)
         {
             if (Type == DiskType.HDD) DOS.WriteBinary(fileName, binaryFile);
             else ((D77Dos)D77).WriteBinary(fileName, binaryFile);
         }
 
+        /// <summary>
+        /// ファイルをテキストファイルとして書き込む
+        /// </summary>
         public void DosWriteText(string fileName, string textFile)
         {
             if (Type == DiskType.HDD) DOS.WriteText(fileName, textFile);
             else ((D77Dos)D77).WriteText(fileName, textFile);
         }
 
+        /// <summary>
+        /// ファイルを削除する
+        /// </summary>
         public void DosDel(string fileName)
         {
             if (Type == DiskType.HDD) DOS.Del(fileName);
             else ((D77Dos)D77).Del(fileName);
         }
 
+        /// <summary>
+        /// ディレクトリを作成する
+        /// </summary>
         public void DosMkDir(string fileName)
         {
             if (Type == DiskType.HDD) DOS.MkDir(fileName);
             else ((D77Dos)D77).MkDir(fileName);
         }
 
+        /// <summary>
+        /// ディレクトリを削除する
+        /// </summary>
         public void DosRmDir(string fileName)
         {
             if (Type == DiskType.HDD) DOS.RmDir(fileName);
             else ((D77Dos)D77).RmDir(fileName);
         }
 
+        /// <summary>
+        /// ファイル名を変更する
+        /// </summary>
         public void DosRen(string oldName, string newName)
         {
             if (Type == DiskType.HDD) DOS.Ren(oldName, newName);
