@@ -511,7 +511,7 @@ namespace D77Manager
             // ノードがまだある場合、選択中のディスクをカレントにする
             if (treeMain.Nodes.Count > 0)
             {
-                disk.Current = treeMain.SelectedNode.Index;
+                treeMain.SelectedNode = treeMain.Nodes[0];
                 return;
             }
 
