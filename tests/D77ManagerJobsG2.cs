@@ -78,6 +78,17 @@ namespace D77Tests
             h.Click("ctxMainDiskRename");
             Assert.Equal("MYDISK", h.Tree.Nodes[0].Nodes[0].Text);
             Assert.Equal(2, h.Messages.Count);
+
+            // an empty CP/M name is refused, not written over the directory entry
+            string cpm = h.InDir("cpm.d77");
+            D77Console.Make(cpm, "CPM");
+            h.Open(cpm);
+            h.Select(1, 0);
+            h.SelectItems(0);
+            Ren("");
+            h.Click("mnuMainEditRename");
+            Assert.Equal(new[] { "HELLO.TXT", "BIN.DAT" }, h.Items);
+            Assert.Contains(string.Format(D77Msg.BadFileDescriptor, ""), h.Messages.Last());
         }
 
         [Fact]
@@ -193,6 +204,16 @@ namespace D77Tests
             h.AnswerBox(DialogResult.Yes);
             h.Click("tlsMainDelete");
             Assert.Equal(new[] { "TWO" }, h.Items);
+
+            // the last file of the tape through the tree, with another image open after it
+            h.Open(h.MakeHdd("h.h0"));
+            h.Select(1, 0);
+            h.AnswerBox(DialogResult.Yes);
+            h.Click("mnuMainEditDelete");
+            Disk d = h.Disk.Clone();
+            d.Current = 1;
+            Assert.Empty(d.T77.Files());
+            Assert.True(d.Update);
             Assert.Empty(h.Messages.Where(m => !m.Contains("?")));
 
         }

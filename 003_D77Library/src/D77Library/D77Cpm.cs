@@ -646,7 +646,7 @@ namespace D77Library
                 extension = fileName.Substring(fileName.LastIndexOf('.') + 1);
             }
 
-            if(fileName.EndsWith("."))
+            if(fileName.EndsWith(".") || fname.Length == 0)
                 throw new D77Exception(string.Format(D77Msg.BadFileDescriptor, fileName));
 
             if(Regex.IsMatch(fname + extension, @"[_<>.,;:=?*\[\]]"))

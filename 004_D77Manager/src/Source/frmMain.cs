@@ -105,6 +105,7 @@ namespace D77Manager
                     {
                         Array.Sort(realDelFile);
                         Array.Reverse(realDelFile);
+                        this.disk.Update = true;
                         for (int i = 0; i < realDelFile.Length; i++)
                         {
                             this.disk.T77.Kill(realDelFile[i]);
@@ -112,7 +113,6 @@ namespace D77Manager
                         }
                         this.AddTapeToList();
                         this.ChangeMenuOnOff(Selected.ListTape);
-                        this.disk.Update = true;
                         this.status = Selected.ListNoTape;
                         this.SetStatusInformation();
                     }

@@ -33,11 +33,12 @@ namespace D77Manager {
                     MessageBox.Show(ex.Message, D77Man.DeleteDisk, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                     return false;
                 }
+                // 選択中のノードを消すと次のファイルが選ばれることがあるので先に更新する
+                disk.Update = true;
                 treeMain.Nodes[disk.Current].Nodes[imageNo].Remove();
 
                 treeMain.Update();
 
-                disk.Update = true;
                 SetTitle();
 
                 return true;
@@ -54,13 +55,14 @@ namespace D77Manager {
                     MessageBox.Show(ex.Message, D77Man.DeleteFiles, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                     return false;
                 }
+                // 選択中のノードを消すと次のファイルが選ばれることがあるので先に更新する
+                AddTapeToList();
+
+                disk.Update = true;
                 treeMain.Nodes[disk.Current].Nodes[fileNo].Remove();
 
                 treeMain.Update();
 
-                AddTapeToList();
-
-                disk.Update = true;
                 SetTitle();
 
                 return true;
