@@ -189,7 +189,7 @@ namespace D77Manager
 
         private void cmbSelectTSS_SelectionChangeCommitted(object sender, EventArgs e)
         {
-            if ((this.Disk.D77 as D77Base).FormatType != (byte)OS.UNFORMAT)
+            if (this.Disk.Type != Disk.DiskType.D77 || (this.Disk.D77 as D77Base).FormatType != (byte)OS.UNFORMAT)
             {
                 string[] tss;
                 string tmp = cmbSelectTSS.SelectedItem.ToString();

@@ -523,7 +523,7 @@ namespace D77Manager
                                     SelectListItem(lvItem.Text, Selected.ListHddFile);
                                     lstvMain.EnsureVisible(
                                         lstvMain.SelectedItems[0].Index);
-                                    status = Selected.TreeDisk;
+                                    status = Selected.TreePartition;
                                     SetStatusInformation();
                                     status = Selected.ListHddFile;
                                     SetStatusInformation();
