@@ -627,7 +627,10 @@ namespace D77Manager
             {
                 // テープのプロパティダイアログを開く
                 List<ListViewItem> items
-                    = GetSelectedNodes();
+                    = new List<ListViewItem>();
+                foreach (ListViewItem item in lstvMain.Items)
+                    if ((int)item.Tag == treeMain.SelectedNode.Index)
+                        items.Add(item);
                 if (FileProperty(items))
                 {
                     treeMain.SelectedNode.Text

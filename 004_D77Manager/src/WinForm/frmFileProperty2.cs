@@ -121,7 +121,7 @@ namespace D77Manager {
                         // BASIC
                         case OS.FBASIC:
                             if (IsText && !Items[0].Text.Equals(this.txtFileName.Text)) {
-                                this.Disk.D77.Name(Directory + "\\" + Items[0].Text, Directory + "\\" + this.txtFileName.Text);
+                                this.Disk.D77.Name(Items[0].Text, this.txtFileName.Text);
                             }
                             // N88-BASICの属性とファイル日付は未サポート
                             break;
