@@ -22,7 +22,7 @@ namespace D77Tests
         public readonly frmMain Main;
         public readonly List<string> Messages = new List<string>();  // "caption: text" of each MessageBox shown
         readonly Queue<Action<Form>> answers = new Queue<Action<Form>>();
-        readonly HashSet<Form> answering = new HashSet<Form>();
+        readonly Dictionary<Form, DateTime> answering = new Dictionary<Form, DateTime>();   // answered, still shown
         readonly Timer timer = new Timer { Interval = 30 };
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
@@ -72,6 +72,12 @@ namespace D77Tests
                 return string.Join(" | ", new[] { "stsMainDiskInfo", "stsMainDirectoryInfo", "stsMainFileInfo", "stsMainMessage" }
                     .Select(n => Get<ToolStripStatusLabel>(n).Text));
             }
+        }
+
+        // the program's user settings (Properties.Settings.Default)
+        public static System.Configuration.ApplicationSettingsBase Settings
+        {
+            get { return (System.Configuration.ApplicationSettingsBase)typeof(frmMain).Assembly.GetType("D77Manager.Properties.Settings").GetProperty("Default").GetValue(null, null); }
         }
 
         // calls a private method of frmMain by name (an exception comes out as itself)
@@ -130,15 +136,21 @@ namespace D77Tests
         // fills a dialog of type T and presses the named button
         public void Answer<T>(Action<T> fill, string button) where T : Form
         {
-            Answer(f => { fill((T)f); Find<Button>(f, button).PerformClick(); });
+            Answer(f => { fill((T)f); Press(Find<Button>(f, button)); });
         }
+
+        // a click on the button (PerformClick under Mono does nothing until the button can take the focus)
+        public static void Press(Button b) { typeof(Button).GetMethod("OnClick", Any).Invoke(b, new object[] { EventArgs.Empty }); }
 
         // Mono's Open/Save file dialog: types the path into the file name box and presses Open/Save
         public void AnswerFile(string path)
         {
             Answer(f => {
-                ((ComboBox)Field(FileDialogOf(f), "fileNameComboBox")).Text = path;
-                ((Button)Field(FileDialogOf(f), "openSaveButton")).PerformClick();
+                object d = FileDialogOf(f), view = Field(d, "mwfFileView");    // its folder first: it may not exist
+                view.GetType().GetMethod("ChangeDirectory", new[] { typeof(object), typeof(string) })
+                    .Invoke(view, new object[] { null, Path.GetDirectoryName(path) });
+                ((ComboBox)Field(d, "fileNameComboBox")).Text = path;
+                Press((Button)Field(d, "openSaveButton"));
             });
         }
 
@@ -151,14 +163,26 @@ namespace D77Tests
 
         void Tick(object sender, EventArgs e)
         {
-            answering.RemoveWhere(f => !f.Visible);
+            foreach (Form f in answering.Keys.ToArray())
+                if (!f.Visible)
+                    answering.Remove(f);
+                else if (DateTime.Now - answering[f] > TimeSpan.FromSeconds(5))
+                {
+                    // the answer left it open (a wrong answer or an error): cancel it rather than hang the run
+                    Messages.Add("stuck " + f.GetType().Name);
+                    answering[f] = DateTime.Now;
+                    f.DialogResult = DialogResult.Cancel;
+                }
             foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
             {
-                if (f == Main || !f.Visible || !f.Modal || !answering.Add(f)) continue;
+                if (f == Main || !f.Visible || !f.Modal || Closing(f) || answering.ContainsKey(f)) continue;
+                answering[f] = DateTime.Now;
                 // answered from the message loop, so that a box it opens in turn gets its own tick
                 Main.BeginInvoke((Action)(() => AnswerForm(f)));
             }
         }
+
+        static bool Closing(Form f) { return (bool)Field(f, "closing"); }
 
         void AnswerForm(Form f)
         {
@@ -181,6 +205,10 @@ namespace D77Tests
                 Messages.Add("answer failed: " + ex);
                 f.DialogResult = DialogResult.Cancel;
             }
+            // closing: a reused dialog may be shown anew before the next tick (Mono clears "closing" then)
+            if (Closing(f))
+                answering.Remove(f);
+
         }
 
         // ---- images made by the project's own code ----
