@@ -287,7 +287,7 @@ namespace D77Manager
                 if (mnuMainFileRecentFilesFile[i].Text.Equals("") == false)
                 {
                     recentFilesString = recentFilesString +
-                        mnuMainFileRecentFilesFile[i].Text.Substring(2) + "|";
+                        mnuMainFileRecentFilesFile[i].Text.Substring(i < 9 ? 2 : 3) + "|";
                 }
             }
             Properties.Settings.Default["RecentFiles"] = recentFilesString;
@@ -511,7 +511,11 @@ namespace D77Manager
             // ノードがまだある場合、選択中のディスクをカレントにする
             if (treeMain.Nodes.Count > 0)
             {
-                disk.Current = treeMain.SelectedNode.Index;
+                if (treeMain.SelectedNode == null)
+                {
+                    treeMain.SelectedNode = treeMain.Nodes[0];
+                }
+                disk.Current = (treeMain.SelectedNode.Level == 0 ? treeMain.SelectedNode : treeMain.SelectedNode.Parent).Index;
                 return;
             }
 
@@ -545,7 +549,7 @@ namespace D77Manager
             // "&"を取り除く
             try
             {
-                ReadD77File(((ToolStripMenuItem)sender).Text.Substring(2));
+                ReadD77File(((ToolStripMenuItem)sender).Text.Substring(((ToolStripMenuItem)sender).Text.IndexOf(' ') + 1));
             }
             catch (Exception ex)
             {
