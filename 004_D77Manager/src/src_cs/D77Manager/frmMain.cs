@@ -511,11 +511,7 @@ namespace D77Manager
             // ノードがまだある場合、選択中のディスクをカレントにする
             if (treeMain.Nodes.Count > 0)
             {
-                if (treeMain.SelectedNode == null)
-                {
-                    treeMain.SelectedNode = treeMain.Nodes[0];
-                }
-                disk.Current = (treeMain.SelectedNode.Level == 0 ? treeMain.SelectedNode : treeMain.SelectedNode.Parent).Index;
+                treeMain.SelectedNode = treeMain.Nodes[0];
                 return;
             }
 
