@@ -88,7 +88,20 @@ namespace D77Tests
             Assert.Equal(1, h.Tree.Nodes.Count);
             h.Select(0, 0);
             Assert.Contains("NEW", h.Items);
+            h.Open(h.MakeHdd("r.h0"));
+            h.Click("tlsMainReload");
+            h.Select(1);
+            Assert.Equal(new[] { "PART1", "PART2" }, h.Items);
+            h.Click("tlsMainSave");
+            Assert.Equal(2, h.Tree.Nodes.Count);
             Assert.Empty(h.Messages);
+            // the same file again while it is edited: asks first, Cancel keeps the edits
+            h.Select(0, 0);
+            h.Disk.Update = true;
+            h.AnswerBox(DialogResult.Cancel);
+            h.Open(path);
+            Assert.True(h.Disk.Update);
+            Assert.Single(h.Messages);
         }
 
         [Fact]
@@ -187,6 +200,10 @@ namespace D77Tests
             h.Answer<frmConfirmSaveDialog>(d => { }, "btnCancel");
             h.Click("mnuMainFileExit");
             Assert.True(h.Main.Visible && !h.Main.IsDisposed);
+            var closing = new FormClosingEventArgs(CloseReason.UserClosing, false);   // the window's close box
+            h.Answer<frmConfirmSaveDialog>(d => { }, "btnCancel");
+            h.Call("frmMain_FormClosing", h.Main, closing);
+            Assert.True(closing.Cancel);
 
             // Yes saves the untitled disk through the Save dialog, No leaves the edited file as it is
             string path = h.InDir("exit.d77");
@@ -210,6 +227,9 @@ namespace D77Tests
             Assert.Equal(3, h.List.SelectedItems.Count);
             h.Handler("lstvMain_SelectedIndexChanged");
             Assert.Equal("ListFiles", h.Status);
+            h.SelectItems(1);
+            Assert.Equal("ListFile", h.Status);
+            Assert.NotEqual("", h.Get<ToolStripStatusLabel>("stsMainFileInfo").Text);
         }
 
         [Fact]
@@ -275,6 +295,12 @@ namespace D77Tests
                 h.Handler("lstvMain_KeyDown", new KeyEventArgs(Keys.OemPipe));   // to the root
                 Assert.DoesNotContain("..", h.Items);
             }
+            h.Open(h.MakeHdd("n.h0"));
+            h.Select(2);
+            h.SelectItems(1);
+            Assert.Equal("ListPartition", h.Status);
+            h.Handler("lstvMain_KeyDown", new KeyEventArgs(Keys.Return));
+            Assert.Equal(h.Tree.Nodes[2].Nodes[1], h.Tree.SelectedNode);
             Assert.Empty(h.Messages);
         }
 
