@@ -265,6 +265,11 @@ namespace D77Tests
             h.Handler("lstvMain_ColumnClick", new ColumnClickEventArgs(0));
             Assert.Equal(new[] { "CC", "BB", "AA" }, h.Items);
             Assert.True(h.Get<ToolStripMenuItem>("mnuMainViewSortDesending").Checked);
+            h.Open(h.MakeHdd("sort.h0"));
+            h.Select(1);     // the partition list has no 5th (size) column
+            h.Click("mnuMainViewSortSize");
+            h.Click("mnuMainViewSortUnsort");
+            Assert.Equal(new[] { "PART1", "PART2" }, h.Items);
         }
 
         [Fact]

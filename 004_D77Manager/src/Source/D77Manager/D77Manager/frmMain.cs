@@ -448,14 +448,14 @@ namespace D77Manager {
             SetMenuSortType();
 
             sortColumn = 4;
-            lstvMain.ListViewItemSorter = new ListViewItemComparer(sortColumn, lstvMain.Columns[sortColumn].Tag, sortOrder);
+            lstvMain.ListViewItemSorter = new ListViewItemComparer(sortColumn, sortColumn < lstvMain.Columns.Count ? lstvMain.Columns[sortColumn].Tag : null, sortOrder);
         }
 
         private void mnuMainViewSortUnsort_Click(object sender, EventArgs e) {
             sortType = 0;
             SetMenuSortType();
 
-            lstvMain.ListViewItemSorter = new ListViewItemComparer(sortColumn, lstvMain.Columns[sortColumn].Tag, SortOrder.None);
+            lstvMain.ListViewItemSorter = new ListViewItemComparer(sortColumn, sortColumn < lstvMain.Columns.Count ? lstvMain.Columns[sortColumn].Tag : null, SortOrder.None);
         }
 
         private void SetMenuSortType() {
@@ -505,14 +505,14 @@ namespace D77Manager {
             sortOrder = SortOrder.Ascending;
             SetMenuSortOrder();
 
-            lstvMain.ListViewItemSorter = new ListViewItemComparer(sortColumn, lstvMain.Columns[sortColumn].Tag, sortOrder);
+            lstvMain.ListViewItemSorter = new ListViewItemComparer(sortColumn, sortColumn < lstvMain.Columns.Count ? lstvMain.Columns[sortColumn].Tag : null, sortOrder);
         }
 
         private void mnuMainViewSortDesending_Click(object sender, EventArgs e) {
             sortOrder = SortOrder.Descending;
             SetMenuSortOrder();
 
-            lstvMain.ListViewItemSorter = new ListViewItemComparer(sortColumn, lstvMain.Columns[sortColumn].Tag, sortOrder);
+            lstvMain.ListViewItemSorter = new ListViewItemComparer(sortColumn, sortColumn < lstvMain.Columns.Count ? lstvMain.Columns[sortColumn].Tag : null, sortOrder);
         }
 
         private void SetMenuSortOrder() {
