@@ -101,12 +101,6 @@ namespace D77Tests
             Application.DoEvents();
         }
 
-        // the program's user settings (Properties.Settings is internal): Settings["TextEditor"] = ...
-        public static System.Configuration.ApplicationSettingsBase Settings
-        {
-            get { return (System.Configuration.ApplicationSettingsBase)typeof(frmMain).Assembly.GetType("D77Manager.Properties.Settings").GetProperty("Default").GetValue(null); }
-        }
-
         public bool Enabled(string item) { return Get<ToolStripItem>(item).Enabled; }
 
         // opens an image as the command line, Open dialog and drop do

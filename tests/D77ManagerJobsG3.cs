@@ -78,7 +78,7 @@ namespace D77Tests
             ((ToolStripItem)D77ManagerHarness.Field(view, "mnuBinaryFindFind")).PerformClick();
             frmFindDialog find = Shown<frmFindDialog>();
             D77ManagerHarness.Find<TextBox>(find, "txtFind").Text = "41 42";
-            D77ManagerHarness.Find<Button>(find, "btnFindNext").PerformClick();
+            D77ManagerHarness.Press(D77ManagerHarness.Find<Button>(find, "btnFindNext"));
             Assert.Equal("41 42", D77ManagerHarness.Find<TextBox>(view, "txtBinary").SelectedText);
 
             Set("BinaryEditor", Editor());
@@ -133,7 +133,7 @@ namespace D77Tests
         {
             h.Answer(d => {
                 fill((T)d);
-                D77ManagerHarness.Find<Button>(d, button).PerformClick();
+                D77ManagerHarness.Press(D77ManagerHarness.Find<Button>(d, button));
                 if (d.DialogResult == DialogResult.None)
                 {
                     h.Messages.Add("left open " + typeof(T).Name);
@@ -162,7 +162,7 @@ namespace D77Tests
             // MS-DOS file: read-only attribute through the attribute dialog
             h.Select(0, 1);
             h.SelectItems(h.Item("HELLO.TXT").Index);
-            Answer<frmFilePropertyDialog>(d => D77ManagerHarness.Find<Button>(d, "btnAttr").PerformClick(), "btnFilePropertyOK");
+            Answer<frmFilePropertyDialog>(d => D77ManagerHarness.Press(D77ManagerHarness.Find<Button>(d, "btnAttr")), "btnFilePropertyOK");
             Answer<frmFileAttrDialog>(d => D77ManagerHarness.Find<CheckBox>(d, "cbxAttr2").Checked = true, "btnOk");
             h.Click("mnuMainViewProperty");
             Assert.Equal(1, h.Disk.DosDir("\\HELLO.TXT", -1, false)[0].Attribute & 1);
@@ -279,21 +279,22 @@ namespace D77Tests
         public void ReorderDisksAndTapeFiles()
         {
             h.Open(Disks("A", "B", "C"));
-            h.Select(0, 1);
-            h.Click("mnuMainDiskUp");
-            Assert.Equal(new[] { "B", "A", "C" }, Nodes(0));
-            Assert.Equal(new[] { "B", "A", "C" }, h.Disk.D77.DiskInfo.Select(i => i.DiskName));
-            h.Click("mnuMainDiskDown");
-            h.Click("mnuMainDiskDown");
-            Assert.Equal(new[] { "A", "C", "B" }, h.Disk.D77.DiskInfo.Select(i => i.DiskName));
             T77Basic tape = new T77Basic();
             tape.Save("ONE", new[] { "1" });
             tape.Save("TWO", new[] { "2" });
             h.Open(h.MakeT77("t.t77", tape));
+            // the last disk of the first file: its node goes before the tape's
+            h.Select(0, 2);
+            h.Click("mnuMainDiskUp");
+            Assert.Equal(new[] { "A", "C", "B" }, Nodes(0));
+            Assert.Equal(new[] { "A", "C", "B" }, h.Disk.D77.DiskInfo.Select(i => i.DiskName));
+            h.Click("mnuMainDiskDown");
+            Assert.Equal(new[] { "A", "B", "C" }, h.Disk.D77.DiskInfo.Select(i => i.DiskName));
             h.Select(1, 0);
             h.Click("mnuMainDiskDown");
             Assert.Equal(new[] { "TWO", "ONE" }, h.Disk.T77.Files().Select(f => f.FileName.Trim()));
             Assert.Equal(new[] { "TWO", "ONE" }, Nodes(1));
+            Assert.Equal(new[] { "A", "B", "C" }, Nodes(0));
             Assert.Empty(h.Messages);
         }
     }

@@ -340,6 +340,7 @@ namespace D77Manager
       temp.DiskCopy(this.disk.D77, imageNo, 0);
       this.disk.D77.DelDisk(imageNo);
       this.disk.D77.DiskCopy(temp, 0, imageNo - 1);
+      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
       this.treeMain.Nodes[(int)this.disk.Current].Nodes[imageNo].Remove();
       this.disk.D77.CurrentImage = imageNo - 1;
       this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(imageNo - 1, this.GetDiskNode());
@@ -361,6 +362,7 @@ namespace D77Manager
       temp.DiskCopy(this.disk.D77, imageNo, 0);
       this.disk.D77.DelDisk(imageNo);
       this.disk.D77.DiskCopy(temp, 0, imageNo + 1);
+      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
       this.treeMain.Nodes[(int)this.disk.Current].Nodes[imageNo].Remove();
       this.disk.D77.CurrentImage = imageNo + 1;
       this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(imageNo + 1, this.GetDiskNode());
@@ -381,6 +383,7 @@ namespace D77Manager
       string text = this.treeMain.SelectedNode.Text;
       int image = this.treeMain.SelectedNode.ImageIndex;
       this.disk.T77.MoveUp(fileNo);
+      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
       this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo].Remove();
       this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(fileNo - 1, new TreeNode(text, image, image));
       this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo - 1];
@@ -400,6 +403,7 @@ namespace D77Manager
       string text = this.treeMain.SelectedNode.Text;
       int image = this.treeMain.SelectedNode.ImageIndex;
       this.disk.T77.MoveDown(fileNo);
+      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
       this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo].Remove();
       this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(fileNo + 1, new TreeNode(text, image, image));
       this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo + 1];
