@@ -106,16 +106,27 @@ namespace D77Tests
             // a tape file to another tape keeps its file mode
             T77Basic t = new T77Basic();
             t.SaveBinary("DATA", new byte[] { 0x41, 0x0d }, 2, 0xff, 0);
+            t.Save("TAPE", new[] { "A" }, false);
             h.Open(h.MakeT77("a.t77", t));
             h.Open(h.MakeT77("b.t77", new T77Basic()));
             h.Select(1);
             h.SelectItems(0);
-            CopyTo(1);
+            CopyTo(2);
             h.Click("tlsMainCopy");
             Disk clone = h.Disk.Clone();
             clone.Current = 2;
             T77Basic.FileInfo copied = clone.T77.Files()[0];
             Assert.Equal(new object[] { "DATA", (byte)0xff, (byte)0 }, new object[] { copied.FileName, copied.BinaryType, copied.FileMode });
+
+            // a tape file to an F-BASIC disk, converted to the disk's form
+            h.Select(1);
+            h.SelectItems(1);
+            CopyTo(0, 0);
+            h.Click("tlsMainCopy");
+            clone = h.Disk.Clone();
+            clone.Current = 0;
+            clone.D77.CurrentImage = 0;
+            Assert.Equal(new[] { "A" }, clone.D77.Load("TAPE", false));
 
             // an OS-9 directory tree to the second disk
             h.Open(Two("OS9", new D77Os9((byte)0)));

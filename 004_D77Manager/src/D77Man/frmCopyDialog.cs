@@ -17,7 +17,7 @@ namespace D77Manager
 		private Disk disk;
 		private System.ComponentModel.IContainer components;
 		private D77Library.OS ostype;
-		private const D77Library.OS CMT = (D77Library.OS)0xF0;	// テープ (ディスクのOSに無い値)
+		private const D77Library.OS CMT = D77Library.OS.FBASIC;	// テープ (F-BASICのファイル)
 		private int destno;
 		private int imageno;
 		private System.Windows.Forms.Button btnFileCopyOK;
@@ -259,13 +259,13 @@ namespace D77Manager
 						int level = treeFileCopy.SelectedNode.Level;
 						TreeNode node;
 
-						if( disk.Type == 0 )
+						if( disk.Type != 2 )
 						{
-							PathChar = disk.D77.OSType==OS.OS9 ? "/" : "\\";
+							PathChar = ostype==OS.OS9 ? "/" : "\\";
 							destno = treeFileCopy.SelectedNode.ImageIndex;
 							imageno = (int)treeFileCopy.SelectedNode.Tag;
 
-							switch(disk.D77.OSType)
+							switch(ostype)
 							{
 								case CMT:
 									path = "";
@@ -295,7 +295,7 @@ namespace D77Manager
 									node = node.Parent;
 								}
 							}
-							if( disk.D77.OSType==OS.OS9 || disk.D77.OSType==OS.MSDOS)
+							if( ostype==OS.OS9 || ostype==OS.MSDOS)
 							{
 								path = PathChar + path;
 							}
