@@ -639,9 +639,9 @@ namespace D77Manager
         }
         // ソリッドイメージの読み込み
         byte[] buf = File.ReadAllBytes(fileName);
-        if (buf.Length < 676528)
+        if (buf.Length < 655360)
         {
-          throw new D77Exception(D77Msg.BadFileFormat);
+          throw new D77Exception(string.Format(D77Msg.BadFileFormat, fileName));
         }
         int BytesPerSector = (buf[12] << 8) + buf[11];
         int SectorsPerDisk = (buf[20] << 8) + buf[19];

@@ -199,7 +199,7 @@ namespace D77Manager
 		private void TapeExport()
 		{
 			string outfile = "";
-			disk.D77.EnableV34Code = this.fileExportDlg.EnableV34;
+			disk.T77.EnableV34Code = this.fileExportDlg.EnableV34;
 
 			if (status == Selected.TreeTape)
 			{
