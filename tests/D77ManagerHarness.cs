@@ -29,6 +29,10 @@ namespace D77Tests
         public D77ManagerHarness()
         {
             Directory.CreateDirectory(Dir);
+            // the in/out folders saved by an earlier run may be gone: Mono's file dialogs hang on a missing folder
+            var settings = (System.Configuration.ApplicationSettingsBase)typeof(frmMain).Assembly
+                .GetType("D77Manager.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["DiskInOutPath"] = settings["FileInOutPath"] = Dir;
             timer.Tick += Tick;
             timer.Start();
             Main = new frmMain();
