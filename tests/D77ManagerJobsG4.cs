@@ -101,5 +101,94 @@ namespace D77Tests
             Assert.Equal(OS.OS9, h.Disk.D77.OSType);
             Assert.Equal("HELLO", string.Join("", ((D77Os9)h.Disk.D77).ReadBinary("/HELLO").Select(b => (char)b)));
         }
+
+        // host files of each kind: BASIC text, Motorola S, Intel HEX, binary
+        string[] HostFiles()
+        {
+            string d = h.InDir("in");
+            Directory.CreateDirectory(d);
+            File.WriteAllText(Path.Combine(d, "PROG.bas"), "10 PRINT \"HI\"\r\n20 END\r\n");
+            File.WriteAllText(Path.Combine(d, "M.mot"), "S107100041424344DE\r\nS9030000FC\r\n");
+            File.WriteAllText(Path.Combine(d, "X.hex"), ":0401000041424344F1\r\n:00000001FF\r\n");
+            File.WriteAllBytes(Path.Combine(d, "B.bin"), new byte[] { 0, 1, 2, 0xFF, 0x80, 0x1A, 3 });
+            return new[] { "PROG.bas", "M.mot", "X.hex", "B.bin" }.Select(n => Path.Combine(d, n)).ToArray();
+        }
+
+        void Drop(params string[] files)
+        {
+            h.Call("lstvMain_DragDrop", h.Main, new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, 0, 0,
+                DragDropEffects.Copy, DragDropEffects.Copy));
+        }
+
+        string OpenImage(string os)
+        {
+            string path = os == "T77" ? h.MakeT77("a.t77", new T77Basic()) : os == "HDD" ? h.MakeHdd("a.h0") : h.MakeD77("a.d77", New(os));
+            h.Open(path);
+            if (os == "T77") h.Select(0); else h.Select(0, 0);
+            return path;
+        }
+
+        // job 28: files dropped on the list come in with their type found from the contents
+        [Theory]
+        [InlineData("FBASIC", "PROG.bas/BASIC (ASCII),M.mot/Machine language,X.hex/BASIC (ASCII),B.bin/Unknown")]
+        [InlineData("OS9", "PROG.bas/Text file,M.mot/Text file,X.hex/Text file,B.bin/Executable file")]
+        [InlineData("CPM", "PROG.BAS/Text file,M.MOT/Text file,X.HEX/Binary file,B.BIN/Binary file")]
+        [InlineData("FLEX", "PROG.BAS/Text file,M.MOT/Text file,X.HEX/Text file,B.BIN/Binary file")]
+        [InlineData("MSDOS", "PROG.BAS/Text file,M.MOT/Text file,X.HEX/Text file,B.BIN/Binary file")]
+        [InlineData("T77", "PROG.bas/BASIC (ASCII),M.mot/Machine language,X.hex/BASIC (ASCII)")]
+        [InlineData("HDD", "PROG.BAS/Text file,M.MOT/Text file,X.HEX/Text file,B.BIN/Binary file")]
+        public void ImportFilesFindTheirType(string os, string types)
+        {
+            string[] files = HostFiles();
+            OpenImage(os);
+            h.Answer<frmFileImportDialog>(d => {
+                D77ManagerHarness.Find<CheckBox>(d, "chkMotorolaS").Checked = true;
+                D77ManagerHarness.Find<CheckBox>(d, "chkIntelHex").Checked = true;
+            }, "btnImportOk");
+            Drop(os == "T77" ? files.Take(3).ToArray() : files);
+            Assert.Empty(h.Messages);
+            Assert.Equal(types, string.Join(",", h.List.Items.Cast<ListViewItem>().Select(i => i.Text + "/" + i.SubItems[1].Text)));
+        }
+
+        // job 30: files imported and exported again come back the same (auto type; text only where the OS keeps whole
+        // sectors), OS-9 and MS-DOS trees too; a tape exports with its own V3.4 flag
+        [Theory]
+        [InlineData("FBASIC")]
+        [InlineData("OS9")]
+        [InlineData("CPM")]
+        [InlineData("FLEX")]
+        [InlineData("MSDOS")]
+        [InlineData("T77")]
+        [InlineData("HDD")]
+        public void ExportFilesGivesBackTheImported(string os)
+        {
+            string[] files = HostFiles();
+            bool tree = os == "OS9" || os == "MSDOS" || os == "HDD";
+            if (tree)
+            {
+                string sub = h.InDir("in/SUB");
+                Directory.CreateDirectory(sub);
+                File.WriteAllText(Path.Combine(sub, "T.TXT"), "IN A TREE\r\n");
+                files = files.Concat(new[] { sub }).ToArray();
+            }
+            OpenImage(os);
+            h.Answer<frmFileImportDialog>(d => { }, "btnImportOk");
+            Drop(tree ? files : files.Take(1).ToArray());
+            string outDir = h.InDir("out");
+            Directory.CreateDirectory(outDir);
+            h.SelectItems(Enumerable.Range(0, h.List.Items.Count).ToArray());
+            h.Answer<frmFileExportDialog>(d => {
+                D77ManagerHarness.Find<TextBox>(d, "txtPath").Text = outDir;
+                D77ManagerHarness.Find<CheckBox>(d, "chkEnableV34").Checked = true;
+            }, "btnExportOk");
+            h.Click("mnuMainExportFile");
+            Assert.Single(h.Messages);
+            foreach (string f in tree ? Directory.GetFiles(h.InDir("in"), "*", SearchOption.AllDirectories) : files.Take(1))
+            {
+                string o = Path.Combine(outDir, f.Substring(h.InDir("in").Length + 1));
+                if (!File.Exists(o)) o = o.ToUpper().Replace(outDir.ToUpper(), outDir);
+                Assert.Equal(File.ReadAllBytes(f), File.ReadAllBytes(o));
+            }
+        }
     }
 }

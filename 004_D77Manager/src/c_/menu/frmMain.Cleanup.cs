@@ -962,7 +962,7 @@ namespace D77Manager
                         info = os9.Dir(os9cd + item.Text + "/*", -1, true);
                         foreach (D77Os9.FileInfo af in info)
                         {
-                            String wkpath = path + af.Path.Substring(os9cd.Length).Replace("/", "\\");
+                            String wkpath = path + af.Path.Substring(os9cd.Length).Replace('/', Path.DirectorySeparatorChar);
                             if ((af.Attribute & 0x80) != 0)
                             {
                                 // ディレクトリだったら処理
