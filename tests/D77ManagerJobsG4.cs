@@ -190,5 +190,68 @@ namespace D77Tests
                 Assert.Equal(File.ReadAllBytes(f), File.ReadAllBytes(o));
             }
         }
+
+        // job 29: the checked disks of the open .d77 go out to a new .d77 file
+        [Fact]
+        public void ExportDisksWritesTheCheckedOnes()
+        {
+            D77Base three = new D77Basic((byte)0);
+            three.DiskCopy(new D77Os9((byte)0), 0, 1);
+            three.DiskCopy(new D77Cpm((byte)0), 0, 2);
+            h.Open(h.MakeD77("a.d77", three));
+            h.Select(0);
+            string outFile = h.InDir("out.d77");
+            h.Answer<frmDiskExportDialog>(d => {
+                CheckedListBox l = D77ManagerHarness.Find<CheckedListBox>(d, "clbDisk");
+                for (int i = 0; i < l.Items.Count; i++) l.SetItemChecked(i, i != 0);
+                D77ManagerHarness.Find<TextBox>(d, "txtFile").Text = outFile;
+            }, "btnExportOk");
+            h.Click("mnuMainExportDisk");
+            Assert.Empty(h.Messages);
+            D77Base back = new D77Base(outFile);
+            Assert.Equal(2, back.DiskInfo.Length);
+            Assert.Equal(OS.OS9, new D77Base(outFile, 0).OSType);
+            Assert.Equal(OS.CPM, new D77Base(outFile, 1).OSType);
+        }
+
+        // job 33: OK in the settings dialog stores the settings (CreateBackUp under that very name)
+        [Fact]
+        public void SettingsOkStoresTheSettings()
+        {
+            var settings = (System.Configuration.ApplicationSettingsBase)typeof(frmMain).Assembly
+                .GetType("D77Manager.Properties.Settings").GetProperty("Default").GetValue(null);
+            object editor = settings["TextEditor"], backup = settings["CreateBackUp"];
+            try
+            {
+                h.Answer<frmSettingDialog>(d => {
+                    D77ManagerHarness.Find<TextBox>(d, "txtTextEditor").Text = "g4editor";
+                    D77ManagerHarness.Find<CheckBox>(d, "cbxBackup").Checked = !(bool)backup;
+                }, "btnSettingOK");
+                h.Click("mnuMainOtherEnvironment");
+                Assert.Empty(h.Messages);
+                Assert.Equal("g4editor", settings["TextEditor"]);
+                Assert.Equal(!(bool)backup, settings["CreateBackUp"]);
+            }
+            finally
+            {
+                settings["TextEditor"] = editor;
+                settings["CreateBackUp"] = backup;
+                settings.Save();
+            }
+        }
+
+        // jobs 34, 35: help (D77Man.chm is not there: the error is ignored) and the version box
+        [Fact]
+        public void HelpAndVersion()
+        {
+            h.Click("mnuMainOtherHelp");
+            Assert.All(h.Messages, m => Assert.Contains("help viewer", m));  // Mono's own notice that it has no chm viewer
+            h.Messages.Clear();
+            string version = null;
+            h.Answer<frmVersionDialog>(d => version = D77ManagerHarness.Find<Label>(d, "lblVersion").Text, "btnVersionOk");
+            h.Click("mnuMainOtherVersion");
+            Assert.Empty(h.Messages);
+            Assert.StartsWith("Version ", version);
+        }
     }
 }
