@@ -128,7 +128,7 @@ namespace D77Tests
             return path;
         }
 
-        // job 28: files dropped on the list come in with their type found from the contents
+        // job 28: files dropped on the list and picked with Import>File come in with their type found from the contents
         [Theory]
         [InlineData("FBASIC", "PROG.bas/BASIC (ASCII),M.mot/Machine language,X.hex/BASIC (ASCII),B.bin/Unknown")]
         [InlineData("OS9", "PROG.bas/Text file,M.mot/Text file,X.hex/Text file,B.bin/Executable file")]
@@ -145,7 +145,13 @@ namespace D77Tests
                 D77ManagerHarness.Find<CheckBox>(d, "chkMotorolaS").Checked = true;
                 D77ManagerHarness.Find<CheckBox>(d, "chkIntelHex").Checked = true;
             }, "btnImportOk");
-            Drop(os == "T77" ? files.Take(3).ToArray() : files);
+            Drop(files.Take(3).ToArray());
+            if (os != "T77")
+            {
+                h.AnswerFile(files[3]);
+                h.Answer<frmFileImportDialog>(d => { }, "btnImportOk");
+                h.Click("mnuMainImportFile");
+            }
             Assert.Empty(h.Messages);
             Assert.Equal(types, string.Join(",", h.List.Items.Cast<ListViewItem>().Select(i => i.Text + "/" + i.SubItems[1].Text)));
         }
