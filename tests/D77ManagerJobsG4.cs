@@ -259,5 +259,21 @@ namespace D77Tests
             Assert.Empty(h.Messages);
             Assert.StartsWith("Version ", version);
         }
+
+        // job 28, its error path: a file bigger than the disk gives the library's own message, not a crash
+        [Theory]
+        [InlineData("FBASIC")]
+        [InlineData("OS9")]
+        [InlineData("MSDOS")]
+        public void ImportIntoAFullDiskShowsTheMessage(string os)
+        {
+            h.Open(h.MakeD77("f.d77", New(os)));
+            string big = h.InDir("BIG.bin");
+            File.WriteAllBytes(big, Enumerable.Range(0, 1300000).Select(i => (byte)i).ToArray());
+            h.Select(0, 0);
+            h.Answer<frmFileImportDialog>(x => { }, "btnImportOk");
+            Drop(big);
+            Assert.Equal(new[] { "Import files: " + D77Msg.DiskFull }, h.Messages);
+        }
     }
 }
