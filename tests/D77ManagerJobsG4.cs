@@ -93,6 +93,14 @@ namespace D77Tests
             h.Click("mnuMainImportDisk");
             Assert.Empty(h.Messages);
             Assert.Equal(5, h.Tree.Nodes[0].Nodes.Count);
+            // a solid image too small for any media is refused with the library's message naming the file
+            string bad = h.InDir("bad.hdm");
+            File.WriteAllBytes(bad, new byte[4096]);
+            h.Select(0);
+            h.AnswerFile(bad);
+            h.Click("mnuMainImportDisk");
+            Assert.Equal(new[] { "Import disk: " + string.Format(D77Msg.BadFileFormat, bad) }, h.Messages);
+            Assert.Equal(5, h.Tree.Nodes[0].Nodes.Count);
             h.Select(0, 3);
             Assert.Equal(OS.MSDOS, h.Disk.D77.OSType);
             Assert.Contains("HELLO.TXT", h.Items);
@@ -153,6 +161,14 @@ namespace D77Tests
                 h.Click("mnuMainImportFile");
             }
             Assert.Empty(h.Messages);
+            if (os != "T77")
+            {
+                // the same file again: the program asks before it overwrites (answered Cancel)
+                h.Answer<frmFileImportDialog>(d => { }, "btnImportOk");
+                Drop(files[0]);
+                Assert.Single(h.Messages);
+                Assert.Contains(Path.GetFileName(files[0]).ToUpper(), h.Messages[0].ToUpper());
+            }
             Assert.Equal(types, string.Join(",", h.List.Items.Cast<ListViewItem>().Select(i => i.Text + "/" + i.SubItems[1].Text)));
         }
 
