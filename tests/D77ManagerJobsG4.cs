@@ -64,6 +64,21 @@ namespace D77Tests
             return img;
         }
 
+        // a CoCo FLEX disk (35 tracks x 18 sectors) with one file HELLO.TXT, as CoCoFlex reads it
+        static byte[] CoCoFlexImage()
+        {
+            byte[] img = new byte[35 * 18 * 256];
+            int sir = 2 * 256;
+            System.Text.Encoding.ASCII.GetBytes("COCOFLEX").CopyTo(img, sir + 0x10);
+            img[sir + 0x1C] = 7; img[sir + 0x26] = 35; img[sir + 0x27] = 18;
+            for (int sector = 5; sector < 10; sector++) img[(sector - 1) * 256 + 1] = (byte)(sector + 1);
+            int dir = 4 * 256 + 0x10;
+            System.Text.Encoding.ASCII.GetBytes("HELLO\0\0\0TXT").CopyTo(img, dir);
+            new byte[] { 0, 0, 1, 1, 1, 1, 0, 1, 0, 0, 12, 31, 20 }.CopyTo(img, dir + 0x0B);
+            System.Text.Encoding.ASCII.GetBytes("HELLO").CopyTo(img, 18 * 256 + 4);
+            return img;
+        }
+
         // job 27: disks from a .d77, a 640 KB solid MS-DOS image and a CoCo OS-9 disk come in after the open disk
         [Fact]
         public void ImportDiskFromD77SolidAndCoCoImages()
@@ -76,6 +91,8 @@ namespace D77Tests
             File.WriteAllBytes(bin, SolidDosImage());
             string dsk = h.InDir("coco.dsk");
             File.WriteAllBytes(dsk, CoCoOs9Image());
+            string flex = h.InDir("flex.dsk");
+            File.WriteAllBytes(flex, CoCoFlexImage());
 
             h.Select(0);
             h.AnswerFile(src);
@@ -93,6 +110,14 @@ namespace D77Tests
             h.Click("mnuMainImportDisk");
             Assert.Empty(h.Messages);
             Assert.Equal(5, h.Tree.Nodes[0].Nodes.Count);
+            h.Select(0);
+            h.AnswerFile(flex);
+            h.Click("mnuMainImportDisk");
+            Assert.Empty(h.Messages);
+            Assert.Equal(6, h.Tree.Nodes[0].Nodes.Count);
+            h.Select(0, 5);
+            Assert.Equal(OS.FLEX, h.Disk.D77.OSType);
+            Assert.Equal("HELLO", string.Join("", ((D77Flex)h.Disk.D77).ReadBinary("HELLO.TXT").Take(5).Select(b => (char)b)));
             // a solid image too small for any media is refused with the library's message naming the file
             string bad = h.InDir("bad.hdm");
             File.WriteAllBytes(bad, new byte[4096]);
@@ -100,7 +125,7 @@ namespace D77Tests
             h.AnswerFile(bad);
             h.Click("mnuMainImportDisk");
             Assert.Equal(new[] { "Import disk: " + string.Format(D77Msg.BadFileFormat, bad) }, h.Messages);
-            Assert.Equal(5, h.Tree.Nodes[0].Nodes.Count);
+            Assert.Equal(6, h.Tree.Nodes[0].Nodes.Count);
             h.Select(0, 3);
             Assert.Equal(OS.MSDOS, h.Disk.D77.OSType);
             Assert.Contains("HELLO.TXT", h.Items);
