@@ -962,7 +962,7 @@ namespace D77Export
                 {
                     string baseDir = outFile.EndsWith(folder) ? outFile.Substring(0, outFile.Length - 1) : outFile;
                     string fPath = InsideFolder(baseDir + folder, baseDir +
-                        (f.Path + f.FullFileName).Substring(fold.Length - 1).Replace('\\', folder[0]));
+                        FileUtility.DosPath((f.Path + f.FullFileName).Substring(fold.Length - 1)));
 
                     if ((f.Attribute & 0x10) != 0)
                     {

@@ -752,8 +752,8 @@ namespace D77Library
             //パスを指定された空ディレクトリを確保する
             GetEmptyDir(fileName);
             //ファイルの登録
-            string n = System.IO.Path.GetFileNameWithoutExtension(DosPath(fileName.ToUpper()));
-            string e = System.IO.Path.GetExtension(DosPath(fileName.ToUpper()));
+            string n = System.IO.Path.GetFileNameWithoutExtension(Common.FileUtility.DosPath(fileName.ToUpper()));
+            string e = System.IO.Path.GetExtension(Common.FileUtility.DosPath(fileName.ToUpper()));
             e = (e.Equals("")) ? "" : e.Substring(1);
             for (int i = 0; i < 32; i++)
                 this.disk.SetVal(i, (byte)((i < 12) ? 0x20 : 0x00));
@@ -798,8 +798,8 @@ namespace D77Library
             int size = volumeInfo.SectorsPerCluster * volumeInfo.BytesPerSector;
             byte[] v = new byte[size];
             this.AllocateFile(fileName, 0x80, size);
-            int parent = (DosDir(fileName).Equals(DirSeparator)) ?
-                0 : this._Dir(DosDir(fileName)).Clusters[0];
+            int parent = (Common.FileUtility.DosDir(fileName).Equals(DirSeparator)) ?
+                0 : this._Dir(Common.FileUtility.DosDir(fileName)).Clusters[0];
             this.OpenDir(fileName);
             disk.CallBack = this.NextSectorWrite;
             disk.Clear();
@@ -960,8 +960,8 @@ namespace D77Library
             disk.Sector = this.fileInfo.DirSector;
             disk.Position = this.fileInfo.DirPosition;
             this.DiskRead(ref disk);
-            string n = System.IO.Path.GetFileNameWithoutExtension(DosPath(newName.ToUpper()));
-            string e = System.IO.Path.GetExtension(DosPath(newName.ToUpper()));
+            string n = System.IO.Path.GetFileNameWithoutExtension(Common.FileUtility.DosPath(newName.ToUpper()));
+            string e = System.IO.Path.GetExtension(Common.FileUtility.DosPath(newName.ToUpper()));
             e = e.Equals("") ? "" : e.Substring(1);
             byte[] tmp;
             for (int i = 0; i < 11; i++)
@@ -983,8 +983,8 @@ namespace D77Library
         {
             List<FileInfo> list = new List<FileInfo>();
             string path;
-            string name = Path.GetFileNameWithoutExtension(DosPath(fileName));
-            string ext = Path.GetExtension(DosPath(fileName));
+            string name = Path.GetFileNameWithoutExtension(Common.FileUtility.DosPath(fileName));
+            string ext = Path.GetExtension(Common.FileUtility.DosPath(fileName));
             if (!fileName.Contains(DirSeparator)) //サブディレクトリの指定が無い場合、
             {
                 path = "^.*$";                    //全てのディレクトリのファイルを対象
@@ -994,7 +994,7 @@ namespace D77Library
             }
             else
             {
-                string tmp = DosDir(fileName);
+                string tmp = Common.FileUtility.DosDir(fileName);
                 path = tmp;
                 path = string.IsNullOrEmpty(tmp) ? "^.*$" : this.RegexCnv((path.EndsWith(DirSeparator)) ? path : path + DirSeparator);
                 name = this.RegexCnv(name);
@@ -1173,7 +1173,7 @@ namespace D77Library
         private void GetEmptyDir(string fileName)
         {
             //生成するファイルがあるディレクトリを取得
-            string dir = DosDir(fileName);
+            string dir = Common.FileUtility.DosDir(fileName);
             if (dir.Equals(DirSeparator))
             {
                 //ルートディレクトリ
@@ -1350,25 +1350,13 @@ namespace D77Library
                 throw new D77Exception(string.Format(D77Msg.BadFileDescriptor, fileName));
             if (fileName.Equals(DirSeparator))
                 throw new D77Exception(string.Format(D77Msg.BadFileDescriptor, fileName));
-            name = System.IO.Path.GetFileNameWithoutExtension(DosPath(fileName));
-            ext = System.IO.Path.GetExtension(DosPath(fileName));
+            name = System.IO.Path.GetFileNameWithoutExtension(Common.FileUtility.DosPath(fileName));
+            ext = System.IO.Path.GetExtension(Common.FileUtility.DosPath(fileName));
             ext = (ext.Equals("")) ? "" : ext.Substring(1);
             n = Common.Encode.Str2Bin(name, Common.Encode.Encoding.SJIS);
             e = Common.Encode.Str2Bin(ext, Common.Encode.Encoding.SJIS);
             if (n.Length > 8 || e.Length > 3)
                 throw new D77Exception(string.Format(D77Msg.BadFileDescriptor, fileName));;
-        }
-
-        //DOSのパス区切り「\」を、実行環境のパス区切りに変換する
-        private static string DosPath(string path)
-        {
-            return path.Replace('\\', Path.DirectorySeparatorChar);
-        }
-
-        //DOSのパス名から、ディレクトリ名を「\」区切りで取得する
-        private static string DosDir(string path)
-        {
-            return Path.GetDirectoryName(DosPath(path))?.Replace(Path.DirectorySeparatorChar, '\\');
         }
 
         private void InitInfo()

@@ -9,6 +9,22 @@ namespace Common
 {
     public static class FileUtility
     {
+        /// <summary>
+        /// DOSのパス名を、実行環境のパス区切りに変換します。
+        /// </summary>
+        public static string DosPath(string path)
+        {
+            return path.Replace('\\', Path.DirectorySeparatorChar);
+        }
+
+        /// <summary>
+        /// DOSのパス名から、ディレクトリ名を「\」区切りで取得します。
+        /// </summary>
+        public static string DosDir(string path)
+        {
+            return Path.GetDirectoryName(DosPath(path))?.Replace(Path.DirectorySeparatorChar, '\\');
+        }
+
         public static string GetFilePath(string fileName, string libraryPath)
         {
             string fn = fileName.Trim('"');

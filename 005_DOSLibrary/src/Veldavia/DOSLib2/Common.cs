@@ -816,7 +816,7 @@ namespace DOSLibrary
 
 			using (DiskIO d = new DiskIO())
 			{
-				int parent = DosDir(fileName).Equals(@"\") ? 0 : _Dir(DosDir(fileName)).Clusters[0];
+				int parent = Common.FileUtility.DosDir(fileName).Equals(@"\") ? 0 : _Dir(Common.FileUtility.DosDir(fileName)).Clusters[0];
 
 				OpenFile(d, fileName, "wd");
 
@@ -1188,8 +1188,8 @@ namespace DOSLibrary
 				mode == 1 && (d.GetVal(0x0b) & 0x10) == 0)
 				return false;
 
-			string fname = RegexCnv(Path.GetFileNameWithoutExtension(DosPath(fileName)));
-			string ext = Path.GetExtension(DosPath(fileName));
+			string fname = RegexCnv(Path.GetFileNameWithoutExtension(Common.FileUtility.DosPath(fileName)));
+			string ext = Path.GetExtension(Common.FileUtility.DosPath(fileName));
 			ext = ext.Equals("") ? "^$" : RegexCnv(ext.Substring(1));
 			string inFileName = GetFileName(d);
 			string inExt = Path.GetExtension(inFileName);
@@ -1259,8 +1259,8 @@ namespace DOSLibrary
 		{
 			fname = volume.ExtendDir ? fname : fname.ToUpper();
 
-			byte[] fn = Common.Encode.Str2Bin(Path.GetFileNameWithoutExtension(DosPath(fname)), Common.Encode.Encoding.SJIS);
-			byte[] ext = Common.Encode.Str2Bin(Path.GetExtension(DosPath(fname)), Common.Encode.Encoding.SJIS);
+			byte[] fn = Common.Encode.Str2Bin(Path.GetFileNameWithoutExtension(Common.FileUtility.DosPath(fname)), Common.Encode.Encoding.SJIS);
+			byte[] ext = Common.Encode.Str2Bin(Path.GetExtension(Common.FileUtility.DosPath(fname)), Common.Encode.Encoding.SJIS);
 
 			if (volume.ExtendDir)
 			{
@@ -1282,7 +1282,7 @@ namespace DOSLibrary
 
 		private void GetEmptyDir(DiskIO d, string fileName)
 		{
-			string path = DosDir(fileName);
+			string path = Common.FileUtility.DosDir(fileName);
 
 			if (path.Equals(@"\"))
 				openRootDir(d);
@@ -1420,8 +1420,8 @@ namespace DOSLibrary
 			if (fileName.Equals(@"\"))
 				throw new DOSException(string.Format(DOSMsg.BadFileDescriptor, fileName));
 
-			string fname = Path.GetFileNameWithoutExtension(DosPath(fileName));
-			string ext = Path.GetExtension(DosPath(fileName));
+			string fname = Path.GetFileNameWithoutExtension(Common.FileUtility.DosPath(fileName));
+			string ext = Path.GetExtension(Common.FileUtility.DosPath(fileName));
 			ext = ext.Equals("") ? "" : ext.Substring(1);
 			byte[] fn = Common.Encode.Str2Bin(fname, Common.Encode.Encoding.SJIS);
 			byte[] ex = Common.Encode.Str2Bin(ext, Common.Encode.Encoding.SJIS);
@@ -1429,34 +1429,6 @@ namespace DOSLibrary
 			if (!volume.ExtendDir && fn.Length > 8 ||
 				fn.Length > 18 || ex.Length > 3)
 				throw new DOSException(string.Format(DOSMsg.BadFileDescriptor, fileName));
-		}
-
-		/// <summary>
-		/// DOSのパス名を、実行環境のパス区切りに変換します。
-		/// </summary>
-		/// <param name="path">
-		/// 変換するパス名
-		/// </param>
-		/// <returns>
-		/// 変換後のパス名
-		/// </returns>
-		private static string DosPath(string path)
-		{
-			return path.Replace('\\', Path.DirectorySeparatorChar);
-		}
-
-		/// <summary>
-		/// DOSのパス名から、ディレクトリ名を「\」区切りで取得します。
-		/// </summary>
-		/// <param name="path">
-		/// 対象となるパス名
-		/// </param>
-		/// <returns>
-		/// ディレクトリ名
-		/// </returns>
-		private static string DosDir(string path)
-		{
-			return Path.GetDirectoryName(DosPath(path))?.Replace(Path.DirectorySeparatorChar, '\\');
 		}
 
 		/// <summary>

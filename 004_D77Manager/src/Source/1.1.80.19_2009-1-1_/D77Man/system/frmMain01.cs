@@ -114,7 +114,7 @@ namespace D77Manager
 					Disk.DosFileInfo[] fi = dd.DosDir(doscd + li.Text + @"\*.*", -1, true);
 					foreach (Disk.DosFileInfo fi2 in fi)
 					{
-						string path2 = path + fi2.Path.Substring(doscd.Length).Replace('\\', Path.DirectorySeparatorChar);
+						string path2 = path + FileUtility.DosPath(fi2.Path.Substring(doscd.Length));
 						if (!IsInsideFolder(path, path2 + fi2.FullFileName))
 						{
 							continue;
