@@ -427,7 +427,9 @@ namespace D77Library
             buf[data.Length + 5 + 4] = (byte)(entry & 0xff);
             WriteClusters(fileInfo, buf);
 
-            Loadm(fileName);
+            startAddr = start & 0xffff;
+            endAddr = startAddr + data.Length - 1;
+            entryAddr = entry & 0xffff;
         }
 
         //
