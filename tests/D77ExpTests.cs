@@ -80,6 +80,21 @@ namespace D77Tests
             }
         }
 
+        /// <summary>
+        /// 空のディスク (OS ごと)
+        /// </summary>
+        internal static D77Base New(string os)
+        {
+            switch (os)
+            {
+                case "OS9": return new D77Os9((byte)0);
+                case "CPM": return new D77Cpm((byte)0);
+                case "FLEX": return new D77Flex((byte)0);
+                case "FBASIC": return new D77Basic((byte)0);
+                default: return new D77Dos((byte)0x11);
+            }
+        }
+
         internal static void MakeUnformat(string d77)
         {
             byte[] buf = new byte[0x2b0];

@@ -13,18 +13,6 @@ namespace D77Tests
             return D77Console.Run("D77IMP.exe", dir, args);
         }
 
-        private static D77Base New(string os)
-        {
-            switch (os)
-            {
-                case "OS9": return new D77Os9((byte)0);
-                case "CPM": return new D77Cpm((byte)0);
-                case "FLEX": return new D77Flex((byte)0);
-                case "FBASIC": return new D77Basic((byte)0);
-                default: return new D77Dos((byte)0x11);
-            }
-        }
-
         private static string[] ReadText(string d77, string os, string name)
         {
             switch (os)
@@ -97,7 +85,7 @@ namespace D77Tests
         public void ImportsTextAndBinaryReplacingSameName(string os, string text, string bin)
         {
             string dir = HostFiles();
-            New(os).Write(Path.Combine(dir, "a.d77"));
+            D77Console.New(os).Write(Path.Combine(dir, "a.d77"));
 
             Imp(dir, "a.d77", text, "BIN.DAT");
             var r = Imp(dir, "a.d77", text, "HELLO.TXT");
@@ -141,7 +129,7 @@ namespace D77Tests
             File.WriteAllLines(Path.Combine(src, "HELLO.TXT"), D77Console.Text);
             File.WriteAllBytes(Path.Combine(src, "SUB", "BIN.DAT"), D77Console.Bin);
             string d77 = Path.Combine(dir, "a.d77");
-            New(os).Write(d77);
+            D77Console.New(os).Write(d77);
 
             var r = Imp(src, "../a.d77", "*", "/W", option);
             Assert.Contains("Completed normally.", r.output);
@@ -176,7 +164,7 @@ namespace D77Tests
         public void ImportedFileExportsBackTheSame(string os, string text, string bin)
         {
             string dir = HostFiles();
-            New(os).Write(Path.Combine(dir, "a.d77"));
+            D77Console.New(os).Write(Path.Combine(dir, "a.d77"));
 
             Imp(dir, "a.d77", text, "HELLO.TXT");
             D77Console.Run("D77EXP.exe", dir, "a.d77", text, "hello.out");

@@ -51,11 +51,6 @@ namespace D77Tests
             return dlg.ShowDialog();
         }
 
-        static T Find<T>(Control dlg, string name) where T : Control
-        {
-            return (T)dlg.Controls.Find(name, true)[0];
-        }
-
         static string[] Names(D77Base d77)
         {
             return d77.DiskInfo.Select(i => i.DiskName).ToArray();
@@ -72,7 +67,7 @@ namespace D77Tests
             dlg.imageNo = 1;
 
             DialogResult result = Drive(dlg, "btnImportOk",
-                f => Find<CheckedListBox>(f, "clbDisk").SetItemChecked(1, false));
+                f => D77ManagerHarness.Find<CheckedListBox>(f, "clbDisk").SetItemChecked(1, false));
 
             Assert.Equal(DialogResult.OK, result);
             Assert.Equal(new[] { "X", "A", "C", "Y" }, Names(outD77));
@@ -87,8 +82,8 @@ namespace D77Tests
             dlg.D77 = d77;
 
             Drive(dlg, "btnExportOk", f => {
-                Find<CheckedListBox>(f, "clbDisk").SetItemChecked(2, true);
-                Find<TextBox>(f, "txtFile").Text = outPath;
+                D77ManagerHarness.Find<CheckedListBox>(f, "clbDisk").SetItemChecked(2, true);
+                D77ManagerHarness.Find<TextBox>(f, "txtFile").Text = outPath;
             });
 
             D77Base written = new D77Base(outPath);
@@ -106,8 +101,8 @@ namespace D77Tests
             dlg.Disk = disk;
 
             DialogResult result = Drive(dlg, "btnPropertyOk", f => {
-                Find<TextBox>(f, "txtDiskName").Text = "NEW NAME";
-                Find<CheckBox>(f, "chkProtect").Checked = true;
+                D77ManagerHarness.Find<TextBox>(f, "txtDiskName").Text = "NEW NAME";
+                D77ManagerHarness.Find<CheckBox>(f, "chkProtect").Checked = true;
             });
 
             Assert.Equal(DialogResult.OK, result);

@@ -16,18 +16,6 @@ namespace D77Tests
 
         public void Dispose() { h.Dispose(); }
 
-        static D77Base New(string os)
-        {
-            switch (os)
-            {
-                case "OS9": return new D77Os9((byte)0);
-                case "CPM": return new D77Cpm((byte)0);
-                case "FLEX": return new D77Flex((byte)0);
-                case "FBASIC": return new D77Basic((byte)0);
-                default: return new D77Dos((byte)0x11);
-            }
-        }
-
         // a 640 KB (media 0xFB) FAT12 floppy image with one file HELLO.TXT
         static byte[] SolidDosImage()
         {
@@ -155,7 +143,7 @@ namespace D77Tests
 
         string OpenImage(string os)
         {
-            string path = os == "T77" ? h.MakeT77("a.t77", new T77Basic()) : os == "HDD" ? h.MakeHdd("a.h0") : h.MakeD77("a.d77", New(os));
+            string path = os == "T77" ? h.MakeT77("a.t77", new T77Basic()) : os == "HDD" ? h.MakeHdd("a.h0") : h.MakeD77("a.d77", D77Console.New(os));
             h.Open(path);
             if (os == "T77") h.Select(0); else h.Select(0, 0);
             return path;
@@ -308,7 +296,7 @@ namespace D77Tests
         [InlineData("MSDOS")]
         public void ImportIntoAFullDiskShowsTheMessage(string os)
         {
-            h.Open(h.MakeD77("f.d77", New(os)));
+            h.Open(h.MakeD77("f.d77", D77Console.New(os)));
             string big = h.InDir("BIG.bin");
             File.WriteAllBytes(big, Enumerable.Range(0, 1300000).Select(i => (byte)i).ToArray());
             h.Select(0, 0);
