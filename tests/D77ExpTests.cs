@@ -155,7 +155,7 @@ namespace D77Tests
             // 出力パス中の "/1" はイメージ番号ではない
             r = Exp(dir, "a.d77", names.text, "out/1/hello");
             Assert.Contains("Completed normally.", r.output);
-            Assert.Equal(D77Console.Text, File.ReadAllLines(Path.Combine(dir, "out", "1", "hello")).Take(2));
+            Assert.Equal(D77Console.Text, File.ReadAllLines(Path.Combine(dir, "out", "1", "hello")));
 
             r = Exp(dir, "a.d77", names.bin, "out/1/bin");
             Assert.Equal(0, r.rc);
@@ -191,27 +191,35 @@ namespace D77Tests
             os9.Write(Path.Combine(dir, "a.d77"));
 
             Exp(dir, "a.d77", "/PLAIN", "n.txt", "/N");
-            Assert.Equal(new[] { "1 'hello", "2 'world" }, File.ReadAllLines(Path.Combine(dir, "n.txt")).Take(2));
+            Assert.Equal(new[] { "1 'hello", "2 'world" }, File.ReadAllLines(Path.Combine(dir, "n.txt")));
 
             Exp(dir, "a.d77", "/NUMBERED", "rn.txt", "/-N");
-            Assert.Equal(D77Console.Text, File.ReadAllLines(Path.Combine(dir, "rn.txt")).Take(2));
+            Assert.Equal(D77Console.Text, File.ReadAllLines(Path.Combine(dir, "rn.txt")));
         }
 
         [Theory]
-        [InlineData("OS9", "/DIR/*", "SUB/HELLO.txt", "BIN.bin")]
-        [InlineData("DOS", "\\DIR\\*.*", "SUB/HELLO.TXT.txt", "BIN.DAT.bin")]
-        [InlineData("CPM", "*", "HELLO.TXT.txt", "BIN.DAT.bin")]
-        [InlineData("FLEX", "*.*", "HELLO.TXT.txt", "BIN.DAT.bin")]
-        public void ExportsByWildcardWithExtensions(string os, string pattern, string text, string bin)
+        [InlineData("OS9", "/DIR/*", "/DIR", "SUB/HELLO.txt", "BIN.bin")]
+        [InlineData("DOS", "\\DIR\\*.*", "\\DIR", "SUB/HELLO.TXT.txt", "BIN.DAT.bin")]
+        [InlineData("CPM", "*", null, "HELLO.TXT.txt", "BIN.DAT.bin")]
+        [InlineData("FLEX", "*.*", null, "HELLO.TXT.txt", "BIN.DAT.bin")]
+        public void ExportsByWildcardWithExtensions(string os, string pattern, string target, string text, string bin)
         {
             string dir = D77Console.NewDir();
+            string out1 = Path.Combine(dir, "out"), out2 = Path.Combine(dir, "out2");
             D77Console.Make(Path.Combine(dir, "a.d77"), os);
-            Directory.CreateDirectory(Path.Combine(dir, "out"));
+            Directory.CreateDirectory(out1);
+            Directory.CreateDirectory(out2);
 
             var r = Exp(dir, "a.d77", pattern, "out", "/W", "/E");
             Assert.Contains("Completed normally.", r.output);
-            Assert.Equal(D77Console.Text, File.ReadAllLines(Path.Combine(dir, "out", text)).Take(2));
-            Assert.Equal(D77Console.Bin, File.ReadAllBytes(Path.Combine(dir, "out", bin)).Take(6));
+            Assert.Equal(D77Console.Text, File.ReadAllLines(Path.Combine(out1, text)));
+            Assert.Equal(D77Console.Bin, File.ReadAllBytes(Path.Combine(out1, bin)).Take(6));
+
+            // インポートして再びエクスポートしても、どのファイルも変わらない
+            D77Console.Run("D77IMP.exe", out1, new[] { "../a.d77", target, "*", "/W", "/-E" }.Where(a => a != null).ToArray());
+            Exp(dir, "a.d77", pattern, "out2", "/W", "/E");
+            foreach (string f in Directory.GetFiles(out1, "*", SearchOption.AllDirectories))
+                Assert.Equal(File.ReadAllBytes(f), File.ReadAllBytes(Path.Combine(out2, f.Substring(out1.Length + 1))));
         }
 
         [Fact]

@@ -65,14 +65,16 @@ namespace D77Tests
             new D77Base((byte)0).Write(d77);
             D77Flex flex = new D77Flex((byte)0);
             flex.WriteText("HELLO.TXT", D77Console.Text);
+            flex.WriteBinary("BIN.DAT", D77Console.Bin);
             flex.Merge(d77);
 
             var r = Imp(dir, "two.d77", "/L");
             Assert.Matches(@" 0\.New Disk +2D +348,848 +OFF +Unknown", r.output);
             Assert.Matches(@" 1\.New Disk +2D +348,848 +OFF +FLEX", r.output);
 
-            r = Imp(dir, "two.d77", "/F", "/1");
+            r = Imp(dir, "two.d77", "*.TXT", "/F", "/1");
             Assert.Contains("HELLO.TXT", r.output);
+            Assert.DoesNotContain("BIN.DAT", r.output);
             Assert.Contains("1 file", r.output);
         }
 
@@ -94,7 +96,7 @@ namespace D77Tests
             Assert.Equal(0, r.rc);
 
             string d77 = Path.Combine(dir, "a.d77");
-            Assert.Equal(D77Console.Text, ReadText(d77, os, text).Take(2));
+            Assert.Equal(D77Console.Text, ReadText(d77, os, text));
             Assert.Equal(D77Console.Bin, ReadBinary(d77, os, bin).Take(6));
             Assert.DoesNotContain("Not open", Imp(dir, "a.d77", "/F").output);
         }
@@ -133,7 +135,7 @@ namespace D77Tests
 
             var r = Imp(src, "../a.d77", "*", "/W", option);
             Assert.Contains("Completed normally.", r.output);
-            Assert.Equal(D77Console.Text, ReadText(d77, os, text).Take(2));
+            Assert.Equal(D77Console.Text, ReadText(d77, os, text));
             if (bin != null)
             {
                 Assert.Equal(D77Console.Bin, ReadBinary(d77, os, bin).Take(6));
@@ -168,7 +170,7 @@ namespace D77Tests
 
             Imp(dir, "a.d77", text, "HELLO.TXT");
             D77Console.Run("D77EXP.exe", dir, "a.d77", text, "hello.out");
-            Assert.Equal(D77Console.Text, File.ReadAllLines(Path.Combine(dir, "hello.out")).Where(s => s != ""));
+            Assert.Equal(D77Console.Text, File.ReadAllLines(Path.Combine(dir, "hello.out")));
 
             if (bin != null)
             {

@@ -11,8 +11,6 @@ namespace D77Tests
         private readonly string dir = Path.Combine(Path.GetTempPath(), "D77LibraryTests." + Guid.NewGuid().ToString("N"));
         private static readonly byte[] Data = Enumerable.Range(0, 3000).Select(i => (byte)(i * 7 + 1)).ToArray();
         private static readonly string[] Text = { "HELLO", "", "WORLD" };
-        // OS-9, CP/M, FLEXのReadTextは最後の改行の後ろに空の行を返す
-        private static readonly string[] TextRead = { "HELLO", "", "WORLD", "" };
 
         public D77LibraryTests() { Directory.CreateDirectory(dir); }
 
@@ -36,7 +34,7 @@ namespace D77Tests
             Assert.Equal(OS.OS9, os9.OSType);
             Assert.Equal(new[] { "/", "/A.TXT", "/CMDS", "/CMDS/C.BIN" }, os9.Dir("/*", -1, true).Select(f => f.Path + f.FileName));
             Assert.Equal(Data, os9.ReadBinary("/CMDS/C.BIN"));
-            Assert.Equal(TextRead, os9.ReadText("/A.TXT"));
+            Assert.Equal(Text, os9.ReadText("/A.TXT"));
         }
 
         [Fact]
@@ -54,7 +52,7 @@ namespace D77Tests
             Assert.Equal(OS.CPM, cpm.OSType);
             Assert.Equal(new[] { "A.TXT", "C.COM" }, cpm.Dir().Select(f => f.FileName));
             Assert.Equal(Data, cpm.ReadBinary("C.COM").Take(Data.Length));
-            Assert.Equal(TextRead, cpm.ReadText("A.TXT"));
+            Assert.Equal(Text, cpm.ReadText("A.TXT"));
         }
 
         [Fact]
@@ -72,7 +70,7 @@ namespace D77Tests
             Assert.Equal(OS.FLEX, flex.OSType);
             Assert.Equal(new[] { "A.TXT", "C.BIN" }, flex.Cat().Select(f => f.FileName));
             Assert.Equal(Data, flex.ReadBinary("C.BIN").Take(Data.Length));
-            Assert.Equal(TextRead, flex.ReadText("A.TXT"));
+            Assert.Equal(Text, flex.ReadText("A.TXT"));
         }
 
         [Theory]

@@ -138,7 +138,7 @@ namespace D77Tests
             Assert.Equal(new[] { "DIR" }, h.Items);
             D77Os9 os9 = h.Disk.D77;
             Assert.Equal(D77Console.Bin, os9.ReadBinary("/DIR/BIN"));
-            Assert.Equal(D77Console.Text, os9.ReadText("/DIR/SUB/HELLO", false).Take(2));
+            Assert.Equal(D77Console.Text, os9.ReadText("/DIR/SUB/HELLO", false));
             Assert.Empty(h.Messages);
         }
 

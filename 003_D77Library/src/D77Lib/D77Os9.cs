@@ -702,7 +702,7 @@ namespace D77Library
             }
 
             // 1行ごとに区切る
-            return (buf.ToString().Split('\n'));
+            return buf.Length == 0 ? new string[0] : buf.ToString(0, buf.Length - 1).Split('\n');
         }
 
         /// --------------------------------------------------------------------

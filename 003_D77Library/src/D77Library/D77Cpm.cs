@@ -164,7 +164,7 @@ namespace D77Library
                 wBuf.Append('\n');
             }
 
-            return wBuf.ToString().Split(new char[]{'\n'});
+            return wBuf.Length == 0 ? new string[0] : wBuf.ToString(0, wBuf.Length - 1).Split(new char[]{'\n'});
         }
 
         // テキストファイルとして保存

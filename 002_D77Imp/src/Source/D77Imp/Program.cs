@@ -114,6 +114,7 @@ namespace D77Import {
                 }
                 // ファイルディレクトリ
                 if (IsF) {
+                    inFile = outFile;
                     Console.WriteLine(String.Format("list of '{0}'", disk.DiskName));
                     switch (disk.OSType) {
                         case OS.FBASIC:   BasicDir(); break;

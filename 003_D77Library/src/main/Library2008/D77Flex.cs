@@ -283,7 +283,7 @@ namespace D77Library
                 }
             }
             while (!disk.Eof);
-            return strb.ToString().Split('\n');
+            return strb.Length == 0 ? new string[0] : strb.ToString(0, strb.Length - 1).Split('\n');
         }
 
         public void ReadText(string fileName, string textFile)
