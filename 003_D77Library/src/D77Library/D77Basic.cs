@@ -737,43 +737,44 @@ namespace D77Library
         static readonly string[] statementV30 = {
             "END",      "FOR",      "NEXT",     "DATA",     "DIM",      "READ",     "LET",      "GO",       // 80
             "RUN",      "IF",       "RESTORE",  "RETURN",   "REM",      "'",        "STOP",     "ELSE",     // 88
-            "TRON",     "TROFF",    "DEFSTR",   "DEFINT",   "DEFSNG",   "DEFDBL",   "ON",       "WAIT",     // 90
-            "ERROR",    "RESUME",   "AUTO",     "DELETE",   "LOCATE",   "CLEAR",    "LOAD",     "SAVE",     // 98
-            "NEW",      "LIST",     "LLIST",    "PRINT",    "LPRINT",   "CONT",     "CLS",      "OPEN",     // A0
-            "CLOSE",    "FIELD",    "GET",      "PUT",      "KILL",     "NAME",     "LSET",     "RSET",     // A8
-            "SWAP",     "ERASE",    "RENUM",    "POKE",     "EXEC",     "LINE",     "PSET",     "PRESET",   // B0
-            "COLOR",    "SCREEN",   "CONSOLE",  "INPUT",    "DEF",      "WIDTH",    "SYMBOL",   "PAINT",    // B8
-            "CIRCLE",   "BEEP",     "PLAY",     "MOTOR",    "TERM",     "MON",      "FILES",    "LFILES",   // C0
-            "DEVICE",   "DSKINI",   "DSKO$",    "MERGE",    "RANDOMIZE","CHAIN",    "COMMON",   "KEY",      // C8
-            "PEN",      "TO",       "THEN",     "SUB",      "STEP",     "OFF",      "TAB(",     "SPC(",     // D0
-            "FN",       "USR",      "USING",    "NOT",      "ALL",      "AS",       "ERL",      "ERR",      // D8
-            "INKEY$",   "STRING$",  "INSTR",    "VARPTR",   ">",        "=",        "<",        "+",        // E0
-            "-",        "*",        "/",        "^",        "AND",      "OR",       "XOR",      "EQV",      // E8
-            "IMP",      "MOD",      "\\",                                                                 // F0
+            "TRON",     "TROFF",    "SWAP",     "DEFSTR",   "DEFINT",   "DEFSNG",   "DEFDBL",   "ON",       // 90
+            "HARDC",    "RENUM",    "EDIT",     "ERROR",    "RESUME",   "AUTO",     "DELETE",   "TERM",     // 98
+            "WIDTH",    "UNLIST",   "MON",      "LOCATE",   "CLS",      "CONSOLE",  "PSET",     "PRESET",   // A0
+            "MOTOR",    "SKIPF",    "SAVE",     "LOAD",     "MERGE",    "EXEC",     "OPEN",     "CLOSE",    // A8
+            "FILES",    "COM",      "KEY",      "PAINT",    "BEEP",     "COLOR",    "LINE",     "DEF",      // B0
+            "POKE",     "PRINT",    "CONT",     "LIST",     "CLEAR",    "RANDOMIZE","WHILE",    "WEND",     // B8
+            "NEW",      "GET",      "PUT",      "CIRCLE",   "CONNECT",  "SYMBOL",   "GCURSOR",  "BUBINI",   // C0
+            "BUBW",     "BUBR",     "KILL",     "INTERVAL", "TAB(",     "TO",       "SUB",      "FN",       // C8
+            "SPC(",     "USING",    "USR",      "ERL",      "ERR",      "OFF",      "THEN",     "NOT",      // D0
+            "STEP",     "+",        "-",        "*",        "/",        "^",        "AND",      "OR",       // D8
+            "XOR",      "EQV",      "IMP",      "MOD",      "\\",       ">",        "=",        "<",        // E0
+            "DSKINI",   "DSKO$",    "NAME",     "FIELD",    "LSET",     "RSET",     "CHAIN",    "ERASE",    // E8
+            "LLIST",    "LPRINT",   "SOUND",    "PLAY",                                                     // F0
         };
 
-        // F-BASIC V3.4 の追加 (0xF3-)
+        // F-BASIC V3.4 の追加 (0xF4-)
         static readonly string[] statementV34 = {
             "PALETTE",  "ROLL",     "HARDCOPY",
         };
 
-        // F-BASIC V3.0 中間コード 0xFF 0x80-
+        // F-BASIC V3.0 中間コード 0xFF 0x80- (0xFF 0x99 は無い)
         static readonly string[] functionV30 = {
-            "SGN",      "INT",      "ABS",      "FRE",      "SQR",      "LOG",      "EXP",      "COS",      // 80
-            "SIN",      "TAN",      "ATN",      "PEEK",     "LEN",      "STR$",     "VAL",      "ASC",      // 88
-            "CHR$",     "LEFT$",    "RIGHT$",   "MID$",     "POS",      "RND",      "EOF",      "LOC",      // 90
-            "LOF",      "CINT",     "CSNG",     "CDBL",     "FIX",      "HEX$",     "OCT$",     "SPACE$",   // 98
-            "CVI",      "CVS",      "CVD",      "MKI$",     "MKS$",     "MKD$",     "INPUT$",   "POINT",    // A0
-            "CSRLIN",   "LPOS",     "STICK",    "STRIG",    "DSKF",     "DSKI$",    "TIME$",    "DATE$",    // A8
+            "SGN",      "INT",      "ABS",      "FRE",      "POS",      "SQR",      "LOG",      "EXP",      // 80
+            "COS",      "SIN",      "TAN",      "ATN",      "PEEK",     "LEN",      "STR$",     "VAL",      // 88
+            "ASC",      "CHR$",     "CINT",     "CSNG",     "CDBL",     "FIX",      "SPACE$",   "HEX$",     // 90
+            "OCT$",     null,       "EOF",      "PEN",      "LEFT$",    "RIGHT$",   "MID$",     "INSTR",    // 98
+            "SCREEN",   "ANPORT",   "VARPTR",   "STRING$",  "RND",      "INKEY$",   "INPUT",    "CSRLIN",   // A0
+            "POINT",    "TIME",     "DATE",     "DSKF",     "CVI",      "CVS",      "CVD",      "MKI$",     // A8
+            "MKS$",     "MKD$",     "LOC",      "DSKI$",    "LPOS",                                         // B0
         };
 
-        // F-BASIC V3.4 の追加 (0xFF 0xB0-)
+        // F-BASIC V3.4 の追加 (0xFF 0xB5-)
         static readonly string[] functionV34 = {
             "ATTR$",    "KANJI$",
         };
 
         // 読み込みの初期化
-        //      中間コード: 先頭の 0xFF を飛ばす
+        //      中間コード: 先頭の 0xFF と 2 バイト (UNLIST) を飛ばす
         //      アスキー:   BASIC の先頭の空行 (CR, CR+LF) を飛ばす
         internal void OpenText(string fileName, byte[] buf, ref int point, byte fileType, byte binaryType)
         {
@@ -783,7 +784,7 @@ namespace D77Library
             if(fileType == (byte)FileType.BSC && binaryType == 0x00)
             {
                 if(buf[point] == 0xff)
-                    point++;
+                    point += 3;
             }
             else if(fileType == (byte)FileType.BSC && buf[point] == 0x0d)
             {
@@ -838,6 +839,7 @@ namespace D77Library
         // 中間コードの１行をテキストにする
         //      リンク(2) 行番号(2) 中間コード.. 00   (リンク 00 00 で終わり)
         //      文字列, REM, ' の後, DATA の後 (: まで) は中間コードにしない
+        //      FE 型(1) 値: 定数 (01:0-255 02:整数 F2:行番号 04:単精度 08:倍精度)
         private byte[] InputLineCode(byte[] buf, ref int point)
         {
             if(point + 4 > buf.Length || (buf[point] == 0x00 && buf[point + 1] == 0x00))
@@ -871,10 +873,17 @@ namespace D77Library
                 }
 
                 string word = null;
-                if(c != 0xff)
+                if(c == 0xfe && point < buf.Length)
+                    word = InputConstant(buf, ref point);
+                else if(c != 0xff)
                     word = statementCode[c - 0x80];
                 else if(point < buf.Length && buf[point] >= 0x80)
-                    word = functionCode[buf[point++] - 0x80];
+                {
+                    word = functionCode[buf[point] - 0x80];
+                    if(word == null)
+                        line.Add(c);    // 語の無いコードは 0xFF と次のバイトを残す
+                    c = buf[point++];
+                }
 
                 if(word == null)
                 {
@@ -888,6 +897,32 @@ namespace D77Library
             point++;    // 00
 
             return line.ToArray();
+        }
+
+        // 定数をテキストにする (型の分の値を読み進める、不明な型は null)
+        private string InputConstant(byte[] buf, ref int point)
+        {
+            byte type = buf[point];
+            int n = type == 0xf2 ? 2 : type;
+            if((n != 1 && n != 2 && n != 4 && n != 8) || point + n >= buf.Length)
+                return null;
+            point += n + 1;
+            int p = point - n;
+            if(type == 0x01)
+                return buf[p].ToString();
+            if(type == 0x02)
+                return ((short)(buf[p] * 256 + buf[p + 1])).ToString();
+            if(type == 0xf2)
+                return (buf[p] * 256 + buf[p + 1]).ToString();
+
+            // 浮動小数点: 指数(7ビット符号付き) 仮数(上位ビットは指数の bit7)
+            double m = buf[p + 1] | (buf[p] & 0x80);
+            for(int i = 2; i < n; i++)
+                m = m * 256 + buf[p + i];
+            int e = (buf[p] & 0x7f) - ((buf[p] & 0x40) != 0 ? 0x80 : 0);
+            double v = m / Math.Pow(2, (n - 1) * 8) * Math.Pow(2, e);
+            string str = v.ToString(n == 4 ? "G7" : "G16", System.Globalization.CultureInfo.InvariantCulture);
+            return v == Math.Floor(v) ? str + (n == 4 ? "!" : "#") : str;
         }
 
         // ファイル情報クラス
