@@ -163,6 +163,18 @@ namespace D77Tests
             return f.GetType().GetFields(Any).Select(x => x.GetValue(f)).First(v => v is FileDialog);
         }
 
+        // keys typed into the focused control of a form ("\r" is Enter): key down through the dialog keys, then the character
+        public static void Type(Form f, string keys)
+        {
+            foreach (char ch in keys)
+                foreach (int msg in new[] { 0x100, 0x102 })    // WM_KEYDOWN, WM_CHAR
+                {
+                    Control c = f.ActiveControl;
+                    Message m = Message.Create(c.Handle, msg, (IntPtr)(msg == 0x100 ? char.ToUpper(ch) : ch), IntPtr.Zero);
+                    if (!c.PreProcessMessage(ref m)) typeof(Control).GetMethod("WndProc", Any).Invoke(c, new object[] { m });
+                }
+        }
+
         public static T Find<T>(Control c, string name) where T : Control { return (T)c.Controls.Find(name, true)[0]; }
 
         void Tick(object sender, EventArgs e)

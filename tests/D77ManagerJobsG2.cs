@@ -56,8 +56,11 @@ namespace D77Tests
             h.Click("mnuMainEditRename");
             Ren("");
             h.Click("mnuMainEditRename");
-            Ren("NEW");
+            // twice with the keyboard: the reused dialog takes the typing again
+            h.Answer(f => D77ManagerHarness.Type(f, "FIRST\r"));
             h.Click("ctxMainFileRename");
+            h.Answer(f => D77ManagerHarness.Type(f, "NEW\r"));
+            h.Click("mnuMainEditRename");
             Assert.Equal(new[] { "NEW", "PROG" }, h.Items);
             Assert.Equal(2, h.Messages.Count);
             Assert.Contains(string.Format(D77Msg.FileAlreadyExists, "PROG"), h.Messages[0]);

@@ -286,7 +286,7 @@ namespace D77Tests
             h.Answer<frmVersionDialog>(d => version = D77ManagerHarness.Find<Label>(d, "lblVersion").Text, "btnVersionOk");
             h.Click("mnuMainOtherVersion");
             Assert.Empty(h.Messages);
-            Assert.StartsWith("Version ", version);
+            Assert.Matches(@"^Version \d+(\.\d+)*$", version);   // no "+<source revision>"
         }
 
         // job 28, its error path: a file bigger than the disk gives the library's own message, not a crash

@@ -17,5 +17,13 @@ namespace D77Manager
         {
             InitializeComponent();
         }
+
+        // the dialog is reused: the name box takes the typing each time it is shown
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            this.ActiveControl = this.txtRename;
+            this.txtRename.SelectAll();
+        }
     }
 }
