@@ -182,13 +182,15 @@ namespace D77Tests
             Assert.Equal(v30, tape.Load(0));
         }
 
-        // テープ: テキストを保存して読み戻す (T77Basic.Load は D77Basic を通る)
+        // テープ: テキストを保存して読み戻す (T77Basic.Load は D77Basic を通る)、漢字も
         [Fact]
         public void TapeTextRoundTrip()
         {
             T77Basic tape = new T77Basic();
             tape.Save("TEXT", new[] { "10 PRINT 1", "20 END" });
             Assert.Equal(new[] { "10 PRINT 1", "20 END" }, tape.Load(0));
+            tape.Save("KANJI", new[] { "10 REM テスト ｱ" });
+            Assert.Equal(new[] { "10 REM テスト ｱ" }, tape.Load(1));
         }
 
         // F-BASIC でないディスクは DeviceIOError

@@ -35,6 +35,15 @@ namespace D77Tests
             Assert.Equal(new[] { "/", "/A.TXT", "/CMDS", "/CMDS/C.BIN" }, os9.Dir("/*", -1, true).Select(f => f.Path + f.FileName));
             Assert.Equal(Data, os9.ReadBinary("/CMDS/C.BIN"));
             Assert.Equal(Text, os9.ReadText("/A.TXT"));
+
+            // 無い親ディレクトリ、数字で始まる名前: 割り当てたセクタは残らない
+            byte[] map = os9.Diskin(1, 0, 2);
+            Assert.Throws<D77Exception>(() => os9.WriteBinary("/NONE/D.BIN", Data));
+            Assert.Throws<D77Exception>(() => os9.WriteBinary("/CMDS/1.BIN", Data));
+            Assert.Equal(map, os9.Diskin(1, 0, 2));
+            // CR LF がちょうど最終セクタの終わりにあるテキスト
+            os9.WriteBinary("/CRLF.TXT", Enumerable.Repeat((byte)'X', 254).Concat(new byte[] { 0x0d, 0x0a }).ToArray());
+            Assert.Equal(new[] { new string('X', 254) }, os9.ReadText("/CRLF.TXT"));
         }
 
         [Fact]
@@ -53,6 +62,16 @@ namespace D77Tests
             Assert.Equal(new[] { "A.TXT", "C.COM" }, cpm.Dir().Select(f => f.FileName));
             Assert.Equal(Data, cpm.ReadBinary("C.COM").Take(Data.Length));
             Assert.Equal(Text, cpm.ReadText("A.TXT"));
+
+            // 空ファイル、名前+拡張子が同じ文字列になる2つのファイル、EOF無しで奇数クラスタの終わりまでのテキスト
+            cpm.WriteBinary("E.COM", new byte[0]);
+            cpm.WriteBinary("AB.C", Data);
+            cpm.WriteBinary("F.TXT", Enumerable.Repeat((byte)'A', 2048).ToArray());
+            cpm.WriteText("A.BC", Text);
+            Assert.Equal(new[] { "A.TXT", "C.COM", "E.COM", "AB.C", "F.TXT", "A.BC" }, cpm.Dir().Select(f => f.FileName));
+            Assert.Empty(cpm.ReadBinary("E.COM"));
+            Assert.Equal(Text, cpm.ReadText("A.BC"));
+            Assert.Equal(new[] { new string('A', 2048) }, cpm.ReadText("F.TXT"));
         }
 
         [Fact]
@@ -71,6 +90,15 @@ namespace D77Tests
             Assert.Equal(new[] { "A.TXT", "C.BIN" }, flex.Cat().Select(f => f.FileName));
             Assert.Equal(Data, flex.ReadBinary("C.BIN").Take(Data.Length));
             Assert.Equal(Text, flex.ReadText("A.TXT"));
+
+            // テキストファイルへ: 空行も残る
+            flex.ReadText("A.TXT", PathOf("a.txt"));
+            Assert.Equal("HELLO\r\n\r\nWORLD\r\n", File.ReadAllText(PathOf("a.txt")));
+            // ディスクを使い切ってから削除すると、そのファイルが空きになる
+            flex.WriteBinary("FULL.BIN", new byte[flex.VolumeInfo.EmptySectors * 252]);
+            flex.Delete("C.BIN");
+            flex.WriteBinary("D.BIN", Data);
+            Assert.Equal(Data, flex.ReadBinary("D.BIN").Take(Data.Length));
         }
 
         [Theory]
@@ -95,6 +123,19 @@ namespace D77Tests
             Assert.Equal(Text, dos.ReadText(@"\A.TXT"));
             dos.RmDir(@"\SUB");
             Assert.Equal(new[] { "A.TXT" }, dos.Dir(@"\*.*").Select(f => f.FullFileName));
+
+            // 空ファイル: 一杯のサブディレクトリに作るとディレクトリのクラスタが増える
+            dos.WriteBinary(@"\E.BIN", new byte[0]);
+            Assert.Empty(dos.ReadBinary(@"\E.BIN"));
+            dos.MkDir(@"\SUB");
+            for (int i = 0; i < 30; i++)
+                dos.WriteBinary(@"\SUB\F" + i, Data.Take(1).ToArray());
+            dos.WriteBinary(@"\SUB\E.BIN", new byte[0]);
+            Assert.Equal(31, dos.Dir(@"\SUB\*.*").Length);
+            // 無いディレクトリへの書き込みはクラスタを使わない
+            byte[] fat = dos.Diskin(0, 0, 2);
+            Assert.Throws<D77Exception>(() => dos.WriteBinary(@"\NONE\B.BIN", Data));
+            Assert.Equal(fat, dos.Diskin(0, 0, 2));
         }
 
         [Fact]
@@ -192,6 +233,20 @@ namespace D77Tests
             tape.Kill(1);
             Assert.Equal(new[] { "NEW", "PROG3" }, tape.Files().Select(f => f.FileName));
             Assert.Equal(new[] { "PROG1", "DATA2", "PROG3" }, copy.Files().Select(f => f.FileName));
+
+            // 2400ボーで、パルスの組が Low から始まるテープ
+            T77Basic fast = new T77Basic { Clock = 1 };
+            fast.SaveBinary("DATA2", Data, 1, 0x00, 0x00);
+            fast.Write(PathOf("fast.t77"));
+            byte[] image = File.ReadAllBytes(PathOf("fast.t77"));
+            for (int i = 16; i + 3 < image.Length; i += 4)
+                if (image[i] == 0x80)
+                {
+                    image[i] = 0x00;
+                    image[i + 2] = 0x80;
+                }
+            File.WriteAllBytes(PathOf("fast.t77"), image);
+            Assert.Equal(Data, new T77Basic(PathOf("fast.t77")).LoadBinary(0));
         }
     }
 }

@@ -82,7 +82,7 @@ namespace D77Library
             /// --------------------------------------------------------------------
             public override int GetHashCode()
             {
-                return FileSize;
+                return FileName.GetHashCode();
             }
         }
         // --------------------------------------------------------------------
@@ -838,8 +838,8 @@ namespace D77Library
                     c = disk.Current;                        // 次のバイトも読む
                     if (c == 0x0a)
                     {
-                        count--;
-                        disk.Next();
+                        if (--count > 0)
+                            disk.Next();
                     }
                     break;
                 }
@@ -1168,6 +1168,13 @@ namespace D77Library
                 throw new D77Exception(
                         string.Format(D77Msg.FileAlreadyExists, fileName));
 
+            // 親ディレクトリとファイル名はセクタを割り当てる前にチェックする
+            string path = fileName.Substring(0, fileName.LastIndexOf('/'));
+            fileInfo = _Dir(path);
+            if (fileInfo == null || (fileInfo.Attribute & 0x80) == 0)
+                throw new D77Exception(string.Format(D77Msg.PathNotFound, path + "/"));
+            byte[] b = CheckFileName(fileName);                          // 先に終端文字付きの文字列を用意
+
 
             // アロケート所要セクタ数計算
             int nsectors = (int)(Math.Ceiling(fileSize / 256.0));
@@ -1256,10 +1263,6 @@ namespace D77Library
             /// ///////////////////////////////////
             // ディレクトリエントリ(親ディレクトリ) //
             /// ///////////////////////////////////
-            string path = fileName.Substring(0, fileName.LastIndexOf('/'));
-            fileInfo = _Dir(path);
-            if (fileInfo == null || (fileInfo.Attribute & 0x80) == 0)
-                throw new D77Exception(string.Format(D77Msg.PathNotFound, path + "/"));
 
             // 空き領域検索
             int ret = SearchDirectory(fileInfo, ref disk);
@@ -1268,7 +1271,6 @@ namespace D77Library
             for (int i = 0; i < 32; i++) disk.SetVal(i, 0);
 
             // ファイルフィールド登録
-            byte[] b = CheckFileName(fileName);                          // 先に終端文字付きの文字列を用意
             Buffer.BlockCopy(b, 0, disk.Buffer, disk.Position, b.Length);
             disk.SetVal(29, (byte)(headSector / 65536));
             disk.SetVal(30, (byte)(headSector / 256));
@@ -2111,7 +2113,7 @@ namespace D77Library
                     if (getSectors >= sectors)
                     {
                         start = getSector;
-                        getSectors = sectors;
+                        maxSectors = sectors;
                         break;
                     }
                     // 探す空き量の方がバックアップしてたサーチ量より大きい場合は
@@ -2125,10 +2127,10 @@ namespace D77Library
             }
 
             // アロケートマップ更新
-            for (int sector = 0; sector < getSectors; sector++)
+            for (int sector = 0; sector < maxSectors; sector++)
                 SetAllocationMap(ref mapBuf, start + sector);
 
-            return getSectors;
+            return maxSectors;
         }
 
 

@@ -950,7 +950,7 @@ namespace D77Library
 
             public override int GetHashCode()
             {
-                return ClusterList.Length;
+                return FileName.GetHashCode();
             }
         }
     }

@@ -368,7 +368,8 @@ namespace D77Library
             }
 
             AllocateFile(fileName, binary.Length);
-            OpenFile(fileName);
+            if(OpenFile(fileName) != 0)     // 空ファイルは書き込むセクタが無い
+                return;
 
             // 第２引数のバッファを書き込む
             // 書き込み区間がファイルサイズだけなら割り当てたファイルが壊れる
@@ -436,15 +437,15 @@ namespace D77Library
 
             FileInfo[] fileInfo = new FileInfo[0];
 
-            dirInfo[] dirInfo = GetDirInfo().OrderBy(n => n.fileName + n.extention).ThenBy(n => n.segment).ToArray();
+            dirInfo[] dirInfo = GetDirInfo().OrderBy(n => n.fileName + "." + n.extention).ThenBy(n => n.segment).ToArray();
 
             string flagOfFile = "";
             int cnt = 0;
             for(int r = 0; r < dirInfo.Length; r++)
             {
-                if(!flagOfFile.Equals(dirInfo[r].fileName + dirInfo[r].extention))
+                if(!flagOfFile.Equals(dirInfo[r].fileName + "." + dirInfo[r].extention))
                 {
-                    flagOfFile = dirInfo[r].fileName + dirInfo[r].extention;
+                    flagOfFile = dirInfo[r].fileName + "." + dirInfo[r].extention;
                     cnt = 0;
                     Array.Resize<FileInfo>(ref fileInfo, fileInfo.Length + 1);
                     fileInfo[fileInfo.Length - 1] = new FileInfo();
@@ -465,7 +466,7 @@ namespace D77Library
 
                 cnt++;
 
-                if(r == dirInfo.Length-1 || !flagOfFile.Equals(dirInfo[r + 1].fileName + dirInfo[r + 1].extention))
+                if(r == dirInfo.Length-1 || !flagOfFile.Equals(dirInfo[r + 1].fileName + "." + dirInfo[r + 1].extention))
                 {
                     fileInfo[fileInfo.Length - 1].Extents = cnt;
                     fileInfo[fileInfo.Length - 1].Records = (dirInfo[r].segment * 128) + dirInfo[r].records;
@@ -834,6 +835,8 @@ namespace D77Library
             {
                 if(d.Sector == 9 || d.Sector == 17)
                 {
+                    if(clstIdx >= fileInfo.ClusterList.Length-1)
+                        return;     // 最終クラスタの次は読まない
                     d.Cluster = fileInfo.ClusterList[++clstIdx];
                     setTSS(ref d);
                 }
@@ -928,7 +931,7 @@ namespace D77Library
 
             public override int GetHashCode()
             {
-                return Bytes;
+                return FileName.GetHashCode();
             }
         }
 

@@ -98,7 +98,7 @@ namespace D77Library
 
             public override int GetHashCode()
             {
-                return FileSize;
+                return FileName.GetHashCode();
             }
         }
         public DosInfo VolumeInfo
@@ -581,6 +581,8 @@ namespace D77Library
                 throw new D77Exception(string.Format(D77Msg.FileNotFound, fileName));
             if ((this.fileInfo.Attribute & 0x10) != 0)
                 throw new D77Exception(string.Format(D77Msg.BadFileMode, fileName));
+            if (this.fileInfo.Clusters.Length == 0)    // 空ファイル
+                return;
             disk.Cluster = this.fileInfo.Clusters[0];
             this.SetTSS(ref disk);
             disk.Sectors = volumeInfo.SectorsPerCluster;
@@ -684,6 +686,8 @@ namespace D77Library
             CheckDisk();
             CheckPath(fileName);
             this.AllocateFile(fileName, 0x20, binary.Length);
+            if (binary.Length == 0)     // 空ファイルは書き込むクラスタが無い
+                return;
             this.OpenFile(fileName);
             disk.CallBack = NextSectorWrite;
             disk.Clear();
@@ -723,6 +727,9 @@ namespace D77Library
             if (this.fileInfo != null)
                 throw new D77Exception(string.Format(D77Msg.FileAlreadyExists, fileName));
 
+            //パスを指定された空ディレクトリを確保する (クラスタを割り当てる前に)
+            GetEmptyDir(fileName);
+
             //新規
             int clusterLength = 0,
                 number = (int)Math.Ceiling((double)fileSize / (double)(volumeInfo.BytesPerSector * volumeInfo.SectorsPerCluster));
@@ -749,8 +756,6 @@ namespace D77Library
                 this.WriteFat();
             }
 
-            //パスを指定された空ディレクトリを確保する
-            GetEmptyDir(fileName);
             //ファイルの登録
             string n = System.IO.Path.GetFileNameWithoutExtension(Common.FileUtility.DosPath(fileName.ToUpper()));
             string e = System.IO.Path.GetExtension(Common.FileUtility.DosPath(fileName.ToUpper()));
@@ -1221,6 +1226,7 @@ namespace D77Library
             //FAT登録
             FAT[fileInfo.Clusters[fileInfo.Clusters.Length - 1]] = (ushort)cluster;
             FAT[cluster] = 0xfff;
+            this.WriteFat();
             disk.Cluster = cluster;
             SetTSS(ref disk);
             for (int i = 0; i < volumeInfo.BytesPerSector; i++)

@@ -549,8 +549,8 @@ namespace D77Library
             if ((fileBuf[pos] & 0x80) != 0)
                 return fileBuf[pos + 1];
 
-            if ((fileBuf[pos + 1] & 0x80) != 0)
-                return fileBuf[pos + 2];
+            if ((fileBuf[pos + 2] & 0x80) != 0)
+                return fileBuf[pos + 3];
 
             return 0;
         }

@@ -37,10 +37,10 @@ namespace D77Library
                     return (FileName + FileNo.ToString()).Equals(s.FileName + s.FileNo.ToString());
                 }
             }
-            // 宣言するだけ。イイカゲンだ…
+            // Equals と同じ値から
             public override int GetHashCode()
             {
-                return Start;
+                return (FileName + FileNo.ToString()).GetHashCode();
             }
         }
 
@@ -278,7 +278,7 @@ namespace D77Library
 
             while (l > 0)
             {
-                size += 2 + 1;
+                size += 2 + 1 + 1;
                 d = l > 255 ? 255 : l;
                 l -= d;
                 size += d;
@@ -384,7 +384,7 @@ namespace D77Library
 
             foreach (string linetext in text)
             {
-                byte[] line = Encoding.GetEncoding("Windows-1252").GetBytes(linetext);
+                byte[] line = Encoding.GetEncoding("shift_jis").GetBytes(linetext);
 
                 for (int i = 0; i < line.Length; i++)
                 {

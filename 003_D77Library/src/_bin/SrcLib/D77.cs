@@ -467,6 +467,10 @@ namespace D77Library
                 currentImage = diskInfo.Length - 2;
                 imgPos = GetImagePosition(currentImage);
             }
+            // 現在のイメージより前を削除する場合も同じイメージを指すよう1減らす
+            else if (imageNo < currentImage) {
+                currentImage--;
+            }
 
             GetImagePosition(imageNo);
 
@@ -582,6 +586,7 @@ namespace D77Library
             else {
                 int sctPoint = sctTable2[track, side, sector - 1];
                 int length = fileBuf[sctPoint - 1] * 256 + fileBuf[sctPoint - 2];
+                if (length == 0) length = 256;  // 0指定は256bytes
                 byte[] buf = new byte[length];
                 Buffer.BlockCopy(fileBuf, sctPoint, buf, 0, length);
                 return buf;

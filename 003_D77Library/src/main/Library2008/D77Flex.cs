@@ -302,7 +302,7 @@ namespace D77Library
                 {
                     i = j;
                     byte[] b2 = InputLineBuffer(fileName);
-                    if (b2.Length > 0)
+                    if (!disk.Eof || b2.Length > 0)
                     {
                         BufferResize(ref b, (j = i + b2.Length + 2));
                         Buffer.BlockCopy(b2, 0x00, b, i, b2.Length);
@@ -594,10 +594,19 @@ namespace D77Library
             {
                 dskside = 0x01;
             }
-            byte[] buf = Diskin(disktrk, dskside, dsksector);
-            buf[0x00] = (byte)fileInfo.StartTrack;
-            buf[0x01] = (byte)fileInfo.StartSector;
-            Diskout(disktrk, dskside, dsksector, buf);
+            if (vol[0x1D] == 0x00 && vol[0x1E] == 0x00)
+            {
+                // no free chain left: the deleted file becomes the free chain
+                vol[0x1D] = (byte)fileInfo.StartTrack;
+                vol[0x1E] = (byte)fileInfo.StartSector;
+            }
+            else
+            {
+                byte[] buf = Diskin(disktrk, dskside, dsksector);
+                buf[0x00] = (byte)fileInfo.StartTrack;
+                buf[0x01] = (byte)fileInfo.StartSector;
+                Diskout(disktrk, dskside, dsksector, buf);
+            }
 
             vol[0x1F] = (byte)fileInfo.EndTrack;
             vol[0x20] = (byte)fileInfo.EndSector;
@@ -922,7 +931,7 @@ namespace D77Library
 
             public override int GetHashCode()
             {
-                return Bytes;
+                return FileName.GetHashCode();
             }
         }
     }
