@@ -98,6 +98,12 @@ namespace D77Tests
             Assert.Empty(hd.Dir(@"\*.*"));
             hd.WriteBinary(@"\D.BIN", Data);
             Assert.Equal(Data, hd.ReadBinary(@"\D.BIN"));
+
+            // 空ファイルはディレクトリを壊さない
+            for (int i = 0; i < 40; i++)
+                hd.WriteBinary(@"\E" + i + ".BIN", new byte[0]);
+            Assert.Equal(41, hd.Dir(@"\*.*").Length);
+            Assert.Empty(hd.ReadBinary(@"\E39.BIN"));
         }
 
         [Fact]
@@ -164,9 +170,11 @@ namespace D77Tests
         [InlineData("D88")]
         [InlineData("NFD")]
         [InlineData("XDF")]
+        [InlineData("BIN1S")]
         public void FloppyJobs(string type)
         {
-            byte[] vol = FdVolume();
+            // BIN1S: 片面 (1ヘッド) の160KBディスク
+            byte[] vol = type == "BIN1S" ? Volume(512, 1, 64, 320, 1, 8, 1, 0xfe) : FdVolume();
             byte[] img = type == "D88" ? D88(vol) : type == "NFD" ? Nfd(vol) : vol;
             if (type == "FDI")
             {
@@ -174,7 +182,7 @@ namespace D77Tests
                 vol.CopyTo(img, 0x1000);
             }
             string path = Save("fd." + type, img);
-            Func<DOSBase> open = () => type == "BIN" ? new FDBIN(path) : type == "FDI" ? new FDFDI(path) :
+            Func<DOSBase> open = () => type.StartsWith("BIN") ? new FDBIN(path) : type == "FDI" ? new FDFDI(path) :
                 type == "D88" ? new FDD88(path) : type == "NFD" ? (DOSBase)new FDNFD(path) : new FDXDF(path);
 
             DOSBase fd = open();
@@ -186,6 +194,7 @@ namespace D77Tests
             Assert.Equal(new[] { "A.TXT", "SUB", "B.BIN" }, fd.Dir(@"\*.*", -1, true).Select(f => f.FullFileName));
             Assert.Equal(Data, fd.ReadBinary(@"\SUB\B.BIN"));
             Assert.Equal(new[] { "HELLO" }, fd.ReadText(@"\A.TXT"));
+            Assert.Equal(Data, ((DOSBase)((FDBase)fd).Clone()).ReadBinary(@"\SUB\B.BIN"));
         }
 
         [Theory]
@@ -242,6 +251,22 @@ namespace D77Tests
             hd = open();
             Assert.Equal(new[] { "SUB", "B.BIN" }, hd.Dir(@"\*.*", -1, true).Select(f => f.FullFileName));
             Assert.Equal(Data, hd.ReadBinary(@"\SUB\B.BIN"));
+            Assert.Equal(Data, ((HDBase)hd.Clone()).ReadBinary(@"\SUB\B.BIN"));
+        }
+
+        [Fact]
+        public void EncodeKeepsTheText()
+        {
+            byte[] bom = new byte[] { 0xef, 0xbb, 0xbf }.Concat(Encode.Str2Bin("日本語", Encode.Encoding.UTF8)).ToArray();
+            Encode.Encoding e = Encode.DetectEncoding(bom);
+            Assert.Equal(Encode.Encoding.UTF8BOM, e);
+            Assert.Equal(bom, Encode.Str2Bin(Encode.Bin2Str(bom, e), e));
+
+            // Shift-JISとしては途中までしか読めないUTF-8
+            Assert.Equal(Encode.Encoding.UTF8, Encode.DetectEncoding(Encode.Str2Bin("あAあAム", Encode.Encoding.UTF8)));
+
+            foreach (string s in new[] { "a\\\nb", "a\\\\\tb", "a\\nb" })
+                Assert.Equal(s, Encode.UnEscape(Encode.Escape(s)));
         }
     }
 }

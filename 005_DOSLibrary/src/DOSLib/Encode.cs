@@ -41,7 +41,7 @@ namespace Common
         /// <returns></returns>
         public static byte[] Str2Bin(string s, Encoding encode)
         {
-            System.Text.Encoding enc = System.Text.Encoding.GetEncoding((int)encode);
+            System.Text.Encoding enc = System.Text.Encoding.GetEncoding((int)(encode == Encoding.UTF8BOM ? Encoding.UTF8 : encode));
             return enc.GetBytes(s);
         }
 
@@ -55,7 +55,7 @@ namespace Common
         /// <returns>変換された複数の文字列</returns>
         public static string Bin2Str(byte[] bin, int start, int length, Encoding encode)
         {
-            System.Text.Encoding enc = System.Text.Encoding.GetEncoding((int)encode);
+            System.Text.Encoding enc = System.Text.Encoding.GetEncoding((int)(encode == Encoding.UTF8BOM ? Encoding.UTF8 : encode));
             // 範囲が超えていないか
             if (start < 0 || start + length > bin.Length)
             {
@@ -85,7 +85,7 @@ namespace Common
         /// <returns>戻り値の長さ</returns>
         public static int GetByteCount(string s, Encoding encode)
         {
-            System.Text.Encoding enc = System.Text.Encoding.GetEncoding((int)encode);
+            System.Text.Encoding enc = System.Text.Encoding.GetEncoding((int)(encode == Encoding.UTF8BOM ? Encoding.UTF8 : encode));
             return enc.GetByteCount(s);
         }
 
@@ -125,6 +125,10 @@ namespace Common
             bool f1 = IsUTF8(bin, ref utf8, ref bomflag);
             bool f2 = IsSJIS(bin, ref sjis);
             bool f3 = IsEUC(bin, ref euc);
+            // 判定に失敗した文字コードの数は比べない
+            utf8 = f1 ? utf8 : 0;
+            sjis = f2 ? sjis : 0;
+            euc = f3 ? euc : 0;
             if (f1 || f2 || f3)
             {
                 if (euc > sjis && euc > utf8)
@@ -377,8 +381,13 @@ namespace Common
                 {
                     if (s.Substring(i).StartsWith(kv.Value, System.StringComparison.Ordinal))
                     {
-                        //「\\」であるかどうか ... のチェック
-                        if (i == 0 || !s[i - 1].Equals('\\'))
+                        //「\\」の一部でないかどうか (直前に続く「\」が偶数個か) のチェック
+                        int n = 0;
+                        while (n < i && s[i - 1 - n].Equals('\\'))
+                        {
+                            n++;
+                        }
+                        if (n % 2 == 0)
                         {
                             sb.Append(kv.Key);
                             i++;

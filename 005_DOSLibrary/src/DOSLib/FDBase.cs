@@ -65,6 +65,9 @@ namespace DOSLibrary
             diskRead = new SetDiskIO(DiskRead);
             openWrite = new SetDiskIO(OpenWrite);
             diskWrite = new SetDiskIO(DiskWrite);
+            interName = other.interName;
+            volume = other.volume;
+            map = other.map;
         }
 
         /// <summary>
@@ -344,8 +347,8 @@ namespace DOSLibrary
             int wk = (d.Cluster - 2) * volume.SectorsPerCluster;
             int cTrk = volume.BootSectors + (volume.Fats * volume.SectorsPerFat) + volume.RootDirSectors;
             int trackSectors = volume.SectorsPerTrack;
-            d.Track = (wk + cTrk) / (trackSectors * 2);
-            d.Side = (wk + cTrk) % (trackSectors * 2) < trackSectors ? 0 : 1;
+            d.Track = (wk + cTrk) / (trackSectors * volume.Headers);
+            d.Side = (wk + cTrk) % (trackSectors * volume.Headers) / trackSectors;
             d.Sector = (wk + cTrk) % (trackSectors) + 1;
             d.Offset = map[d.Track, d.Side, d.Sector];
         }

@@ -37,11 +37,11 @@ namespace Common
                     return fn;
                 }
 
-                string cdir = Directory.GetCurrentDirectory().ToUpper();
-                string sdir = Path.GetDirectoryName(fn).ToUpper();
-                string pdir = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location).ToUpper();
+                string cdir = Directory.GetCurrentDirectory();
+                string sdir = Path.GetDirectoryName(fn);
+                string pdir = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
 
-                List<string> sp = libraryPath.ToUpper()
+                List<string> sp = libraryPath
                     .Replace("%CURRENT_DIR%", cdir)
                     .Replace("%SOURCE_DIR%", sdir)
                     .Replace("%PROGRAM_DIR%", pdir)
@@ -150,7 +150,7 @@ namespace Common
                 {
                     try
                     {
-                        if (read[0] != 'S' || read.Length < 10)
+                        if (read.Length < 10 || read[0] != 'S')
                             throw new FormatException("Bad File Format");
                         string rtype = read.Substring(0, 2);
                         rec = int.Parse(read.Substring(2, 2),
@@ -341,7 +341,7 @@ namespace Common
                 {
                     try
                     {
-                        if (read[0] != ':' || read.Length < 11)
+                        if (read.Length < 11 || read[0] != ':')
                             throw new FormatException("Bad File Format");
                         string rtype = read.Substring(7, 2);
                         if (rtype.Equals("01"))

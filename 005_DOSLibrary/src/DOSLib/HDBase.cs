@@ -87,6 +87,10 @@ namespace DOSLibrary
             diskRead = new SetDiskIO(DiskRead);
             openWrite = new SetDiskIO(OpenWrite);
             diskWrite = new SetDiskIO(DiskWrite);
+            interName = other.interName;
+            m = other.m;
+            current = other.current;
+            volume = other.volume;
         }
 
         /// <summary>

@@ -87,7 +87,7 @@ namespace DOSLibrary
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return FileSize;
+			return (Path + "\\" + FileName + "." + Extension).GetHashCode();
 		}
 	}
 }

@@ -669,6 +669,8 @@ namespace DOSLibrary
 		{
 			CheckPath(fileName);
 			AllocateFile(fileName, 0x20, binary.Length);
+			if (binary.Length == 0)
+				return;
 
 			using (DiskIO d = new DiskIO())
 			{
@@ -794,9 +796,9 @@ namespace DOSLibrary
 			{
 				for (i = 0; i < allocate.Length; i++)
 					FAT[allocate[i]] = (ushort)(i == allocate.Length - 1 ? 0xffff : allocate[i + 1]);
-
-				WriteFat();
 			}
+
+			WriteFat();
 		}
 
 		/// <summary>
