@@ -275,6 +275,19 @@ namespace D77Tests
             Assert.Equal(new[] { 0x3000, 0x3003, 0x3002 }, new int[] { h.Disk.D77.StartAddr, h.Disk.D77.EndAddr, h.Disk.D77.EntryAddr });
             Assert.Equal("3000", h.Item("PROG").SubItems[5].Text);
             Assert.Empty(h.Messages);
+
+            // a cleared start or a non-hex entry: OK cannot be pressed, so no parse error comes up and nothing changes
+            foreach (string[] box in new[] { new[] { "txtStart", "" }, new[] { "txtEntry", "G" } })
+            {
+                h.Answer(f => {
+                    D77ManagerHarness.Find<TextBox>(f, box[0]).Text = box[1];
+                    Button ok = D77ManagerHarness.Find<Button>(f, "btnAddressOk");
+                    D77ManagerHarness.Press(ok.Enabled ? ok : D77ManagerHarness.Find<Button>(f, "btnAddressCancel"));
+                });
+                h.Click("mnuMainEditChangeAddress");
+            }
+            Assert.Empty(h.Messages);
+            Assert.Equal("3000", h.Item("PROG").SubItems[5].Text);
         }
     }
 }

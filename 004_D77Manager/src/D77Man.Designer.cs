@@ -452,6 +452,15 @@ namespace D77Manager {
         }
         
         /// <summary>
+        ///   file に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        public static string File {
+            get {
+                return ResourceManager.GetString("File", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   {0} is already open and has been changed. Discard the changes and open it again? に類似しているローカライズされた文字列を検索します。
         /// </summary>
         public static string FileAlreadyOpen {

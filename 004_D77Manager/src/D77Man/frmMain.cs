@@ -70,56 +70,62 @@ namespace D77Manager
                             Settings.Default.TextEditorParameter;
                         bool kanjiMode = Settings.Default.TextKanji;
                         #endregion
-                        #region テキストを一時ファイルに保存して、外部テキストエディタを起動する
-                        FileUtility.WriteText(tempfile,
-                            kanjiMode ? linesSjis : lines,
-                            kanjiMode ? Common.Encode.Encoding.SJIS :
-                            Common.Encode.Encoding.ASCII);
-                        DateTime editTime = File.GetLastWriteTime(tempfile);
-                        HDFM savedDisk = (HDFM)hddFormat.Clone();
-                        Process.Start(textSoft, editArg).WaitForExit();
-                        #endregion 
-                        #region 編集されていたらディスクに書き込む
-                        if (!File.GetLastWriteTime(tempfile).Equals(editTime))
+                        try
                         {
-                            if (Settings.Default.OverwriteEditor ||
-                                            MessageBox.Show(string.Format(
-                                    D77Man.ConfirmOverwrite, file),
-                                D77Man.DisplayText,
-                                MessageBoxButtons.YesNo,
-                                MessageBoxIcon.Warning,
-                                MessageBoxDefaultButton.Button1) ==
-                                DialogResult.Yes)
+                            #region テキストを一時ファイルに保存して、外部テキストエディタを起動する
+                            FileUtility.WriteText(tempfile,
+                                kanjiMode ? linesSjis : lines,
+                                kanjiMode ? Common.Encode.Encoding.SJIS :
+                                Common.Encode.Encoding.ASCII);
+                            DateTime editTime = File.GetLastWriteTime(tempfile);
+                            HDFM savedDisk = (HDFM)hddFormat.Clone();
+                            Process.Start(textSoft, editArg).WaitForExit();
+                            #endregion 
+                            #region 編集されていたらディスクに書き込む
+                            if (!File.GetLastWriteTime(tempfile).Equals(editTime))
                             {
-                                try
+                                if (Settings.Default.OverwriteEditor ||
+                                                MessageBox.Show(string.Format(
+                                        D77Man.ConfirmOverwrite, file),
+                                    D77Man.DisplayText,
+                                    MessageBoxButtons.YesNo,
+                                    MessageBoxIcon.Warning,
+                                    MessageBoxDefaultButton.Button1) ==
+                                    DialogResult.Yes)
                                 {
-                                    hddFormat.Del(doscd + file);
-                                    hddFormat.WriteText(doscd + file,
-                                        tempfile);
-                                    AddHddFileToList();
-                                    SelectListItem(lvItem.Text,
-                                        Selected.ListHddFile);
-                                    lstvMain.EnsureVisible(
-                                        lstvMain.SelectedItems[0].Index);
-                                    status = Selected.TreePartition;
-                                    SetStatusInformation();
-                                    status = Selected.ListHddFile;
-                                    SetStatusInformation();
-                                    disk.Update = true;
-                                    SetTitle();
-                                }
-                                catch (Exception ex)
-                                {
-                                    MessageBox.Show(ex.Message, D77Man.DisplayText,
-                                        MessageBoxButtons.OK,
-                                        MessageBoxIcon.Error,
-                                        MessageBoxDefaultButton.Button1);
-                                    disk.DOS = savedDisk;
+                                    try
+                                    {
+                                        hddFormat.Del(doscd + file);
+                                        hddFormat.WriteText(doscd + file,
+                                            tempfile);
+                                        AddHddFileToList();
+                                        SelectListItem(lvItem.Text,
+                                            Selected.ListHddFile);
+                                        lstvMain.EnsureVisible(
+                                            lstvMain.SelectedItems[0].Index);
+                                        status = Selected.TreePartition;
+                                        SetStatusInformation();
+                                        status = Selected.ListHddFile;
+                                        SetStatusInformation();
+                                        disk.Update = true;
+                                        SetTitle();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        MessageBox.Show(ex.Message, D77Man.DisplayText,
+                                            MessageBoxButtons.OK,
+                                            MessageBoxIcon.Error,
+                                            MessageBoxDefaultButton.Button1);
+                                        disk.DOS = savedDisk;
+                                    }
                                 }
                             }
+                            #endregion
                         }
-                        File.Delete(tempfile);
-                        #endregion
+                        finally
+                        {
+                            File.Delete(tempfile);
+                        }
                     }
                 }
                 #endregion
@@ -323,78 +329,84 @@ namespace D77Manager
                                            tempfile) + " " +
                             Settings.Default.BinaryEditorParameter;
                         #endregion
-                        #region バイナリを一時ファイルに保存して、外部バイナリエディタを起動する
-                        File.WriteAllBytes(tempfile, data);
-                        DateTime editTime = File.GetLastWriteTime(tempfile);
-                        D77Basic savedDisk = (D77Basic)disk.D77.Clone();
-                        Process.Start(binSoft, editArg).WaitForExit();
-                        #endregion 
-                        #region 編集されていたらディスクに書き込む
-                        if (!File.GetLastWriteTime(tempfile).Equals(editTime))
+                        try
                         {
-                            if (Settings.Default.OverwriteEditor ||
-                                            MessageBox.Show(string.Format(
-                                    D77Man.ConfirmOverwrite, file),
-                                D77Man.DisplayText,
-                                MessageBoxButtons.YesNo,
-                                MessageBoxIcon.Warning,
-                                MessageBoxDefaultButton.Button1) ==
-                                DialogResult.Yes)
+                            #region バイナリを一時ファイルに保存して、外部バイナリエディタを起動する
+                            File.WriteAllBytes(tempfile, data);
+                            DateTime editTime = File.GetLastWriteTime(tempfile);
+                            D77Basic savedDisk = (D77Basic)disk.D77.Clone();
+                            Process.Start(binSoft, editArg).WaitForExit();
+                            #endregion 
+                            #region 編集されていたらディスクに書き込む
+                            if (!File.GetLastWriteTime(tempfile).Equals(editTime))
                             {
-                                try
+                                if (Settings.Default.OverwriteEditor ||
+                                                MessageBox.Show(string.Format(
+                                        D77Man.ConfirmOverwrite, file),
+                                    D77Man.DisplayText,
+                                    MessageBoxButtons.YesNo,
+                                    MessageBoxIcon.Warning,
+                                    MessageBoxDefaultButton.Button1) ==
+                                    DialogResult.Yes)
                                 {
-                                    switch (disk.D77.OSType)
+                                    try
                                     {
-                                        case OS.FBASIC:
-                                            disk.D77.Kill(file);
-                                            data = File.ReadAllBytes(tempfile);
-                                            disk.D77.SaveBinary(file, data,
-                                                lstvMain.SelectedItems[0].SubItems[2].Text);
-                                            break;
-                                        case OS.OS9:
-                                            D77Os9 os9 = (D77Os9)disk.D77;
-                                            os9.Del(file);
-                                            os9.WriteBinary(file, tempfile);
-                                            break;
-                                        case OS.CPM:
-                                            D77Cpm cpm = (D77Cpm)disk.D77;
-                                            cpm.Era(file);
-                                            cpm.WriteBinary(file, tempfile);
-                                            break;
-                                        case OS.FLEX:
-                                            D77Flex flex = (D77Flex)disk.D77;
-                                            flex.Delete(file);
-                                            flex.WriteBinary(file, tempfile);
-                                            break;
-                                        case OS.MSDOS:
-                                            D77Dos dos = (D77Dos)disk.D77;
-                                            dos.Del(file);
-                                            dos.WriteBinary(file, tempfile);
-                                            break;
+                                        switch (disk.D77.OSType)
+                                        {
+                                            case OS.FBASIC:
+                                                disk.D77.Kill(file);
+                                                data = File.ReadAllBytes(tempfile);
+                                                disk.D77.SaveBinary(file, data,
+                                                    lstvMain.SelectedItems[0].SubItems[2].Text);
+                                                break;
+                                            case OS.OS9:
+                                                D77Os9 os9 = (D77Os9)disk.D77;
+                                                os9.Del(file);
+                                                os9.WriteBinary(file, tempfile);
+                                                break;
+                                            case OS.CPM:
+                                                D77Cpm cpm = (D77Cpm)disk.D77;
+                                                cpm.Era(file);
+                                                cpm.WriteBinary(file, tempfile);
+                                                break;
+                                            case OS.FLEX:
+                                                D77Flex flex = (D77Flex)disk.D77;
+                                                flex.Delete(file);
+                                                flex.WriteBinary(file, tempfile);
+                                                break;
+                                            case OS.MSDOS:
+                                                D77Dos dos = (D77Dos)disk.D77;
+                                                dos.Del(file);
+                                                dos.WriteBinary(file, tempfile);
+                                                break;
+                                        }
+                                        AddFileToList();
+                                        SelectListItem(lvItem.Text, Selected.ListFile);
+                                        lstvMain.EnsureVisible(
+                                            lstvMain.SelectedItems[0].Index);
+                                        status = Selected.TreeDisk;
+                                        SetStatusInformation();
+                                        status = Selected.ListFile;
+                                        SetStatusInformation();
+                                        disk.Update = true;
+                                        SetTitle();
                                     }
-                                    AddFileToList();
-                                    SelectListItem(lvItem.Text, Selected.ListFile);
-                                    lstvMain.EnsureVisible(
-                                        lstvMain.SelectedItems[0].Index);
-                                    status = Selected.TreeDisk;
-                                    SetStatusInformation();
-                                    status = Selected.ListFile;
-                                    SetStatusInformation();
-                                    disk.Update = true;
-                                    SetTitle();
-                                }
-                                catch (Exception ex)
-                                {
-                                    MessageBox.Show(ex.Message, D77Man.BinaryDump,
-                                        MessageBoxButtons.OK,
-                                        MessageBoxIcon.Error,
-                                        MessageBoxDefaultButton.Button1);
-                                    disk.D77 = savedDisk;
+                                    catch (Exception ex)
+                                    {
+                                        MessageBox.Show(ex.Message, D77Man.BinaryDump,
+                                            MessageBoxButtons.OK,
+                                            MessageBoxIcon.Error,
+                                            MessageBoxDefaultButton.Button1);
+                                        disk.D77 = savedDisk;
+                                    }
                                 }
                             }
+                            #endregion
                         }
-                        File.Delete(tempfile);
-                        #endregion
+                        finally
+                        {
+                            File.Delete(tempfile);
+                        }
                     }
                 }
                 #endregion
@@ -496,52 +508,58 @@ namespace D77Manager
                                            tempfile) + " " +
                             Settings.Default.BinaryEditorParameter;
                         #endregion
-                        #region バイナリを一時ファイルに保存して、外部バイナリエディタを起動する
-                        File.WriteAllBytes(tempfile, data);
-                        DateTime editTime = File.GetLastWriteTime(tempfile);
-                        HDFM savedDisk = (HDFM)disk.DOS.Clone();
-                        Process.Start(binSoft, editArg).WaitForExit();
-                        #endregion 
-                        #region 編集されていたらディスクに書き込む
-                        if (!File.GetLastWriteTime(tempfile).Equals(editTime))
+                        try
                         {
-                            if (Settings.Default.OverwriteEditor ||
-                                            MessageBox.Show(string.Format(
-                                    D77Man.ConfirmOverwrite, file),
-                                D77Man.BinaryDump,
-                                MessageBoxButtons.YesNo,
-                                MessageBoxIcon.Warning,
-                                MessageBoxDefaultButton.Button1) ==
-                                DialogResult.Yes)
+                            #region バイナリを一時ファイルに保存して、外部バイナリエディタを起動する
+                            File.WriteAllBytes(tempfile, data);
+                            DateTime editTime = File.GetLastWriteTime(tempfile);
+                            HDFM savedDisk = (HDFM)disk.DOS.Clone();
+                            Process.Start(binSoft, editArg).WaitForExit();
+                            #endregion 
+                            #region 編集されていたらディスクに書き込む
+                            if (!File.GetLastWriteTime(tempfile).Equals(editTime))
                             {
-                                try
+                                if (Settings.Default.OverwriteEditor ||
+                                                MessageBox.Show(string.Format(
+                                        D77Man.ConfirmOverwrite, file),
+                                    D77Man.BinaryDump,
+                                    MessageBoxButtons.YesNo,
+                                    MessageBoxIcon.Warning,
+                                    MessageBoxDefaultButton.Button1) ==
+                                    DialogResult.Yes)
                                 {
-                                    HDFM dos = disk.DOS;
-                                    dos.Del(doscd + file);
-                                    dos.WriteBinary(doscd + file, tempfile);
-                                    AddHddFileToList();
-                                    SelectListItem(lvItem.Text, Selected.ListHddFile);
-                                    lstvMain.EnsureVisible(
-                                        lstvMain.SelectedItems[0].Index);
-                                    status = Selected.TreePartition;
-                                    SetStatusInformation();
-                                    status = Selected.ListHddFile;
-                                    SetStatusInformation();
-                                    disk.Update = true;
-                                    SetTitle();
-                                }
-                                catch (Exception ex)
-                                {
-                                    MessageBox.Show(ex.Message, D77Man.BinaryDump,
-                                        MessageBoxButtons.OK,
-                                        MessageBoxIcon.Error,
-                                        MessageBoxDefaultButton.Button1);
-                                    disk.DOS = savedDisk;
+                                    try
+                                    {
+                                        HDFM dos = disk.DOS;
+                                        dos.Del(doscd + file);
+                                        dos.WriteBinary(doscd + file, tempfile);
+                                        AddHddFileToList();
+                                        SelectListItem(lvItem.Text, Selected.ListHddFile);
+                                        lstvMain.EnsureVisible(
+                                            lstvMain.SelectedItems[0].Index);
+                                        status = Selected.TreePartition;
+                                        SetStatusInformation();
+                                        status = Selected.ListHddFile;
+                                        SetStatusInformation();
+                                        disk.Update = true;
+                                        SetTitle();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        MessageBox.Show(ex.Message, D77Man.BinaryDump,
+                                            MessageBoxButtons.OK,
+                                            MessageBoxIcon.Error,
+                                            MessageBoxDefaultButton.Button1);
+                                        disk.DOS = savedDisk;
+                                    }
                                 }
                             }
+                            #endregion
                         }
-                        File.Delete(tempfile);
-                        #endregion
+                        finally
+                        {
+                            File.Delete(tempfile);
+                        }
                     }
                 }
                 #endregion

@@ -947,10 +947,10 @@ namespace D77Manager
 			else if (mode == Dump.Hdd)
 			{
 
-				cst = sector - (dos.VolumeInfo.BootSectors + dos.VolumeInfo.SectorsPerFat * dos.VolumeInfo.Fats + dos.VolumeInfo.RootDirSectors);
-				if (cst > 0)
+				cst = sector - 1 - (dos.VolumeInfo.BootSectors + dos.VolumeInfo.SectorsPerFat * dos.VolumeInfo.Fats + dos.VolumeInfo.RootDirSectors);
+				if (cst >= 0)
 				{
-					cst = (cst / 2) + 2;
+					cst = (cst / dos.VolumeInfo.SectorsPerCluster) + 2;
 				}
 
 			}

@@ -376,6 +376,7 @@ namespace D77Manager
             if (dialog.ShowDialog() == DialogResult.OK) {
                 this.txtSysFile.Text = dialog.FileName;
             }
+            dialog.Dispose();
         }
 
         #endregion // FBASIC v3規格の疑似ディスク

@@ -43,11 +43,14 @@ namespace D77Manager
         {
             try
             {
-                Properties.Settings.Default["StartLineNumber"] = int.Parse(txtStartLine.Text);
-                Properties.Settings.Default["Increment"] = int.Parse(txtIncLine.Text);
+                int start = int.Parse(txtStartLine.Text), increment = int.Parse(txtIncLine.Text);
+                Properties.Settings.Default["StartLineNumber"] = start;
+                Properties.Settings.Default["Increment"] = increment;
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
+                return;
             }
             Properties.Settings.Default["EnableV34Code"] = cbxEnableV34code.Checked;
             Properties.Settings.Default["DumpBinaryOnRam"] = cbxBinaryMode.Checked;

@@ -44,7 +44,7 @@ namespace D77Manager {
    }
 
    public override int GetHashCode() {
-    return this.Bytes;
+    return this.FileName.GetHashCode();
    }
   }
 

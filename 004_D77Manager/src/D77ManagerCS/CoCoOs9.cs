@@ -148,15 +148,18 @@ namespace D77Manager {
 
    foreach( FileInfo info in this.Dir() ) {
     if( Regex.IsMatch( info.Path, u_path, RegexOptions.IgnoreCase ) && Regex.IsMatch( info.FileName, f_name, RegexOptions.IgnoreCase ) ) {
-     if( mode == 0 && ( info.Attribute & 0x80 ) == 0 || mode == 1 && ( info.Attribute & 0x80 ) != 0 || (mode != 0 && mode != 1) ) {
+     if( ( mode == 0 && ( info.Attribute & 0x80 ) == 0 || mode == 1 && ( info.Attribute & 0x80 ) != 0 || (mode != 0 && mode != 1) )
+      && !Array.Exists( dirInfo, d => d.Path == info.Path && d.FileName == info.FileName ) ) {
       Array.Resize( ref dirInfo, dirInfo.Length + 1 );
       dirInfo[dirInfo.Length-1] = info;
      }
      if( (info.Attribute & 0x80) != 0 & getSubDir ) {
       FileInfo[] subDirInfo = this.Dir(info.Path+info.FileName+"/*",mode,true);
-      for( int n=0; n<subDirInfo.Length; ) {
+      for( int n=0; n<subDirInfo.Length; n++ ) {
+       if( Array.Exists( dirInfo, d => d.Path == subDirInfo[n].Path && d.FileName == subDirInfo[n].FileName ) )
+        continue;
        Array.Resize( ref dirInfo, dirInfo.Length + 1 );
-       dirInfo[dirInfo.Length-1] = subDirInfo[n++];
+       dirInfo[dirInfo.Length-1] = subDirInfo[n];
       }
      }
     }

@@ -73,6 +73,7 @@ namespace D77Manager
             resources.ApplyResources(this.txtEntry, "txtEntry");
             this.txtEntry.MaxLength = 4;
             this.txtEntry.Name = "txtEntry";
+            this.txtEntry.TextChanged += new System.EventHandler(this.txtStart_TextChanged);
             // 
             // btnAddressOk
             // 

@@ -35,14 +35,15 @@ namespace D77Manager
             InitializeComponent();
         }
 
-        // 開始アドレスの変更に合わせて終了アドレスを表示する
+        // 開始アドレスの変更に合わせて終了アドレスを表示し、開始・実行アドレスが16進数の時だけ OK を押せるようにする
         private void txtStart_TextChanged(object sender, EventArgs e)
         {
-            int start;
+            int start, entry;
             if (int.TryParse(this.txtStart.Text, NumberStyles.HexNumber, null, out start))
                 this.txtEnd.Text = ((start + this.bytes - 1) & 0xffff).ToString("X4");
             else
                 this.txtEnd.Text = "";
+            this.btnAddressOk.Enabled = this.txtEnd.Text != "" && int.TryParse(this.txtEntry.Text, NumberStyles.HexNumber, null, out entry);
         }
     }
 }

@@ -93,6 +93,7 @@ namespace D77Manager
                 this.txtPath.Text = dlg.SelectedPath;
                 Settings.Default["FileInOutPath"] = dlg.SelectedPath;
             }
+            dlg.Dispose();
         }
     }
 }

@@ -248,6 +248,7 @@ namespace D77Manager {
                     }
                 }
             }
+            dialog.Dispose();
         }
 
         /// <summary>

@@ -102,7 +102,7 @@ namespace D77Manager
                     fileImportDlg.DelExtension ? Path.GetFileNameWithoutExtension(fname) : Path.GetFileName(fname));
                 if (fileImportDlg.DelOrder && Regex.IsMatch(tmpfile, @"^\d\d_"))
                 {
-                    tmpfile = tmpfile.Substring(3);
+                    outfile = tmpfile = tmpfile.Substring(3);
                 }
                 ext = Path.GetExtension(fname).ToLower();
 

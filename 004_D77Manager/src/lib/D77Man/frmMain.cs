@@ -619,7 +619,7 @@ namespace D77Manager
                 System.IO.Path.GetFileName(disk.FilePath), 
                 disk.T77.Clock != 0 ? " [FM-8 2MHz]" : "",
                 fileCount,
-                fileCount < 2 ? D77Man.Files2 : D77Man.Files2
+                fileCount < 2 ? D77Man.File : D77Man.Files2
                 );
         }
 

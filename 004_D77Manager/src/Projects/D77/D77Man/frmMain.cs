@@ -651,6 +651,10 @@ namespace D77Manager
         int SectorsPerDisk = (buf[20] << 8) + buf[19];
         int media = buf[21];
         int SectorsPerTrack = (buf[25] << 8) + buf[24];
+        if (buf.Length < BytesPerSector * SectorsPerDisk)
+        {
+          throw new D77Exception(string.Format(D77Msg.BadFileFormat, fileName));
+        }
         switch (media)
         {
           case 0xF0:

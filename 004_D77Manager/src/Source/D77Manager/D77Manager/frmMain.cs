@@ -625,63 +625,67 @@ namespace D77Manager {
                         string path = Path.GetTempFileName();
                         string param = string.Format("\"{0}\"", path) + " " + D77Manager.Properties.Settings.Default.TextEditorParameter;
                         bool isKanji = D77Manager.Properties.Settings.Default.TextKanji;
-                        Common.FileUtility.WriteText(path, isKanji ? data_a : data_j, isKanji ? Encoding.SJIS : Encoding.ASCII);
-                        DateTime updated = File.GetLastWriteTime(path);
+                        try {
+                            Common.FileUtility.WriteText(path, isKanji ? data_a : data_j, isKanji ? Encoding.SJIS : Encoding.ASCII);
+                            DateTime updated = File.GetLastWriteTime(path);
                         
-                        D77Basic backup = (D77Basic)disk.D77.Clone();
+                            D77Basic backup = (D77Basic)disk.D77.Clone();
 
-                        Process process = Process.Start(editor, param);
-                        process.WaitForExit();
+                            using (Process process = Process.Start(editor, param)) {
+                                process.WaitForExit();
+                            }
 
-                        if (!File.GetLastWriteTime(path).Equals(updated)) {
-                            if (D77Manager.Properties.Settings.Default.OverwriteEditor || MessageBox.Show(string.Format(D77Man.ConfirmOverwrite, fileName), D77Man.DisplayText, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1) == DialogResult.Yes) {
-                                try {
-                                    switch (disk.D77.OSType) {
-                                    case OS.FBASIC:
-                                        disk.D77.Kill(fileName);
-                                        disk.D77.Save(fileName, path, (!item.ImageIndex.Equals(15)));
-                                        break;
-                                    case OS.OS9:
-                                        D77Os9 os9Disk = (D77Os9)disk.D77;
-                                        os9Disk.Del(os9cd + fileName);
-                                        os9Disk.WriteText(os9cd + fileName, path);
-                                        break;
-                                    case OS.CPM:
-                                        D77Cpm cpmDisk = (D77Cpm)disk.D77;
-                                        cpmDisk.Era(fileName);
-                                        cpmDisk.WriteText(fileName, path);
-                                        break;
-                                    case OS.FLEX:
-                                        D77Flex flxDisk = (D77Flex)disk.D77;
-                                        flxDisk.Delete(fileName);
-                                        flxDisk.WriteText(fileName, path);
-                                        break;
-                                    case OS.MSDOS:
-                                        D77Dos dosDisk = (D77Dos)disk.D77;
-                                        dosDisk.Del(doscd + fileName);
-                                        dosDisk.WriteText(doscd + fileName, path);
-                                        break;
+                            if (!File.GetLastWriteTime(path).Equals(updated)) {
+                                if (D77Manager.Properties.Settings.Default.OverwriteEditor || MessageBox.Show(string.Format(D77Man.ConfirmOverwrite, fileName), D77Man.DisplayText, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1) == DialogResult.Yes) {
+                                    try {
+                                        switch (disk.D77.OSType) {
+                                        case OS.FBASIC:
+                                            disk.D77.Kill(fileName);
+                                            disk.D77.Save(fileName, path, (!item.ImageIndex.Equals(15)));
+                                            break;
+                                        case OS.OS9:
+                                            D77Os9 os9Disk = (D77Os9)disk.D77;
+                                            os9Disk.Del(os9cd + fileName);
+                                            os9Disk.WriteText(os9cd + fileName, path);
+                                            break;
+                                        case OS.CPM:
+                                            D77Cpm cpmDisk = (D77Cpm)disk.D77;
+                                            cpmDisk.Era(fileName);
+                                            cpmDisk.WriteText(fileName, path);
+                                            break;
+                                        case OS.FLEX:
+                                            D77Flex flxDisk = (D77Flex)disk.D77;
+                                            flxDisk.Delete(fileName);
+                                            flxDisk.WriteText(fileName, path);
+                                            break;
+                                        case OS.MSDOS:
+                                            D77Dos dosDisk = (D77Dos)disk.D77;
+                                            dosDisk.Del(doscd + fileName);
+                                            dosDisk.WriteText(doscd + fileName, path);
+                                            break;
+                                        }
+
+                                        AddFileToList();
+
+                                        SelectListItem(item.Text, Selected.ListFile);
+                                        lstvMain.EnsureVisible(lstvMain.SelectedItems[0].Index);
+
+                                        status = Selected.TreeDisk;
+                                        SetStatusInformation();
+                                        status = Selected.ListFile;
+                                        SetStatusInformation();
+
+                                        disk.Update = true;
+                                        SetTitle();
+                                    } catch (Exception ex) {
+                                        MessageBox.Show(ex.Message, D77Man.DisplayText, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
+                                        disk.D77 = backup;
                                     }
-
-                                    AddFileToList();
-
-                                    SelectListItem(item.Text, Selected.ListFile);
-                                    lstvMain.EnsureVisible(lstvMain.SelectedItems[0].Index);
-
-                                    status = Selected.TreeDisk;
-                                    SetStatusInformation();
-                                    status = Selected.ListFile;
-                                    SetStatusInformation();
-
-                                    disk.Update = true;
-                                    SetTitle();
-                                } catch (Exception ex) {
-                                    MessageBox.Show(ex.Message, D77Man.DisplayText, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
-                                    disk.D77 = backup;
                                 }
                             }
+                        } finally {
+                            File.Delete(path);
                         }
-                        File.Delete(path);
                     }
                 } else {
                     MessageBox.Show(string.Format(D77Msg.BadFileMode, fileName), D77Man.DisplayText, MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);

@@ -854,15 +854,17 @@ namespace D77Manager
 
         private void SelectListItems(List<ListViewItem> items, Selected sts)
         {
+            int last = 0;
             for (int i = 0; i < lstvMain.Items.Count; i++)
             {
                 if (items.Count(value => (int)value.Tag == (int)lstvMain.Items[i].Tag) > 0)
                 {
                     lstvMain.Items[i].Selected = true;
                     lstvMain.Items[i].Focused = true;
+                    last = i;
                 }
             }
-            lstvMain.EnsureVisible((int)items.Last().Tag);
+            lstvMain.EnsureVisible(last);
             ChangeMenuOnOff(sts);
         }
 

@@ -276,6 +276,7 @@ namespace D77Manager
 		{
 			frmVersionDialog vd = new frmVersionDialog();
 			vd.ShowDialog(this);
+			vd.Dispose();
 		}
 		#endregion
 
