@@ -79,20 +79,20 @@ namespace D77Export
 
                 GetParameters(args, true);
 
-                D77Dos obj = new D77Dos(d77File, image);
+                D77Dos disk = new D77Dos(d77File, image);
 
                 if (IsL)
                 {
-                    Console.WriteLine(string.Format("'{0}' has {1} disk image{2}.", Path.GetFileName(d77File), obj.DiskInfo.Length, obj.DiskInfo.Length == 1 ? "" : "s"));
+                    Console.WriteLine(string.Format("'{0}' has {1} disk image{2}.", Path.GetFileName(d77File), disk.DiskInfo.Length, disk.DiskInfo.Length == 1 ? "" : "s"));
                     Console.WriteLine(" # DiskName          Media         Size   Prot   Format");
 
-                    for (int i = 0; i < obj.DiskInfo.Length; i++)
+                    for (int i = 0; i < disk.DiskInfo.Length; i++)
                     {
                         string format = "";
                         string media = "";
-                        byte fType = obj.DiskInfo[i].FormatType;
+                        byte fType = disk.DiskInfo[i].FormatType;
 
-                        switch (obj.DiskInfo[i].OSType)
+                        switch (disk.DiskInfo[i].OSType)
                         {
                             case OS.FBASIC:
                                 format = "FBASIC";
@@ -129,13 +129,13 @@ namespace D77Export
 
                         if (fType == 0x00 || fType == 0x10 || fType == 0x20 || fType == 0x30)
                         {
-                            if (obj.DiskInfo[i].DiskType == 0x10)
+                            if (disk.DiskInfo[i].DiskType == 0x10)
                             {
                                 format = format + " (2D Format)";
                             }
                         }
 
-                        switch (obj.DiskInfo[i].DiskType)
+                        switch (disk.DiskInfo[i].DiskType)
                         {
                             case 0x00:
                                 media = "2D";
@@ -164,10 +164,10 @@ namespace D77Export
                         }
 
                         Console.WriteLine($" {i}." +
-                            $"{obj.DiskInfo[i].DiskName.PadRight(18 - (LenB(obj.DiskInfo[i].DiskName) - obj.DiskInfo[i].DiskName.Length))}" +
+                            $"{disk.DiskInfo[i].DiskName.PadRight(18 - (LenB(disk.DiskInfo[i].DiskName) - disk.DiskInfo[i].DiskName.Length))}" +
                             $"{media.PadRight(9)}" +                            
-                            $"{obj.DiskInfo[i].DiskSize.ToString("###,###").PadLeft(9)}" +
-                            $"   {(obj.DiskInfo[i].Protect ? "ON " : "OFF")}" +
+                            $"{disk.DiskInfo[i].DiskSize.ToString("###,###").PadLeft(9)}" +
+                            $"   {(disk.DiskInfo[i].Protect ? "ON " : "OFF")}" +
                             $"    {format}");
                     }
 
@@ -176,9 +176,9 @@ namespace D77Export
 
                 if (IsF)
                 {
-                    Console.WriteLine($"list of '{obj.DiskName}'");
+                    Console.WriteLine($"list of '{disk.DiskName}'");
 
-                    switch (obj.OSType)
+                    switch (disk.OSType)
                     {
                         case OS.FBASIC:
                             BasicDir();
@@ -209,7 +209,7 @@ namespace D77Export
                 }
                 else
                 {
-                    switch (obj.OSType)
+                    switch (disk.OSType)
                     {
                         case OS.FBASIC:
                             Basic();
@@ -309,7 +309,7 @@ namespace D77Export
                     default:
                         if (Regex.IsMatch(param, @"^/\d+$"))
                         {
-                            image = Convert.ToInt32(param.Substring(1).ToString());
+                            image = Convert.ToInt32(param.Substring(1));
                         }
                         else if(IsSetFile)
                         {
@@ -383,7 +383,7 @@ namespace D77Export
 
         static void Os9Dir()
         {
-            D77Os9 obj = new D77Os9(d77File, image);
+            D77Os9 os9 = new D77Os9(d77File, image);
 
             StringBuilder b = new StringBuilder();
 
@@ -396,7 +396,7 @@ namespace D77Export
                 inFile = "*";
             }
 
-            D77Os9.FileInfo[] list = obj.Dir(inFile, -1, true);
+            D77Os9.FileInfo[] list = os9.Dir(inFile, -1, true);
 
             for (int i = 0; i < list.Length; i++)
             {
@@ -427,7 +427,7 @@ namespace D77Export
 
         static void CpmDir()
         {
-            D77Cpm obj = new D77Cpm(d77File, image);
+            D77Cpm cpm = new D77Cpm(d77File, image);
 
             StringBuilder b = new StringBuilder();
 
@@ -440,7 +440,7 @@ namespace D77Export
                 inFile = "*";
             }
 
-            D77Cpm.FileInfo[] list = obj.Dir(inFile);
+            D77Cpm.FileInfo[] list = cpm.Dir(inFile);
 
             for (int i = 0; i < list.Length; i++)
             {
@@ -463,7 +463,7 @@ namespace D77Export
 
         static void FlexDir()
         {
-            D77Flex obj = new D77Flex(d77File, image);
+            D77Flex flex = new D77Flex(d77File, image);
 
             StringBuilder b = new StringBuilder();
 
@@ -476,7 +476,7 @@ namespace D77Export
                 inFile = "*.*";
             }
 
-            D77Flex.FileInfo[] list = obj.Cat(inFile);
+            D77Flex.FileInfo[] list = flex.Cat(inFile);
 
             for (int i = 0; i < list.Length; i++)
             {
@@ -502,7 +502,7 @@ namespace D77Export
 
         static void DosDir()
         {
-            D77Dos obj = new D77Dos(d77File, image);
+            D77Dos dos = new D77Dos(d77File, image);
 
             StringBuilder b = new StringBuilder();
 
@@ -515,7 +515,7 @@ namespace D77Export
                 inFile = "*.*";
             }
 
-            D77Dos.FileInfo[] list = obj.Dir(inFile, -1, true);
+            D77Dos.FileInfo[] list = dos.Dir(inFile, -1, true);
 
             for (int i = 0; i < list.Length; i++)
             {
@@ -541,11 +541,11 @@ namespace D77Export
 
         static void Basic()
         {
-            D77Basic obj = new D77Basic(d77File, image);
+            D77Basic basic = new D77Basic(d77File, image);
 
-            obj.EnableV34Code = EnableV34;
+            basic.EnableV34Code = EnableV34;
 
-            D77Basic.FileInfo[] list = obj.Files(inFile);
+            D77Basic.FileInfo[] list = basic.Files(inFile);
 
             string fileAttr;
 
@@ -560,7 +560,7 @@ namespace D77Export
 
                 if (IsB)
                 {
-                    obj.LoadBinary(inFile, outFile);
+                    basic.LoadBinary(inFile, outFile);
                 }
                 else
                 {
@@ -571,20 +571,20 @@ namespace D77Export
                         case "1AS":
                             if (IsN || IsRN)
                             {
-                                FileUtility.WriteText(outFile, ModifyLineNumber(obj.Load(inFile, false)), Common.Encode.Encoding.SJIS);
+                                FileUtility.WriteText(outFile, ModifyLineNumber(basic.Load(inFile, false)), Common.Encode.Encoding.SJIS);
                             }
                             else
                             {
-                                obj.Load(inFile, outFile);
+                                basic.Load(inFile, outFile);
                             }
                             break;
 
                         case "2BS":
-                            obj.Loadm(inFile, outFile);
+                            basic.Loadm(inFile, outFile);
                             break;
 
                         default:
-                            obj.LoadBinary(inFile, outFile);
+                            basic.LoadBinary(inFile, outFile);
                             break;
                     }
                 }
@@ -603,7 +603,7 @@ namespace D77Export
 
                     if (IsB)
                     {
-                        obj.LoadBinary(fName, fPath += AddExtension("bin"));
+                        basic.LoadBinary(fName, fPath += AddExtension("bin"));
                     }
                     else
                     {
@@ -625,21 +625,21 @@ namespace D77Export
                                 if (IsN || IsRN)
                                 {
                                     FileUtility.WriteText(fPath += AddExtension(ext),
-                                        ModifyLineNumber(obj.Load(fName, false)), Common.Encode.Encoding.SJIS);
+                                        ModifyLineNumber(basic.Load(fName, false)), Common.Encode.Encoding.SJIS);
                                 }
                                 else
                                 {
-                                    obj.Load(fName, fPath += AddExtension(ext));
+                                    basic.Load(fName, fPath += AddExtension(ext));
                                 }
 
                                 break;
 
                             case "2BS":
-                                obj.Loadm(fName, fPath += AddExtension("mot"));
+                                basic.Loadm(fName, fPath += AddExtension("mot"));
                                 break;
 
                             default:
-                                obj.LoadBinary(fName, fPath += AddExtension("bin"));
+                                basic.LoadBinary(fName, fPath += AddExtension("bin"));
                                 break;
                         }
                     }
@@ -651,26 +651,26 @@ namespace D77Export
 
         static void Os9()
         {
-            D77Os9 obj = new D77Os9(d77File, image);
+            D77Os9 os9 = new D77Os9(d77File, image);
 
             if (!IsW)
             {
                 if (!IsB)
                 {
-                    if (IsBinary(obj.ReadBinary(inFile)))
+                    if (IsBinary(os9.ReadBinary(inFile)))
                     {
                         if(!IsS)
                         {
-                            obj.ReadBinary(inFile, outFile);
+                            os9.ReadBinary(inFile, outFile);
                         }
                         else
                         {
-                            obj.ReadBinary(inFile, outFile, 0);
+                            os9.ReadBinary(inFile, outFile, 0);
                         }
                     }
                     else
                     {
-                        FileUtility.WriteText(outFile, ModifyLineNumber(obj.ReadText(inFile, false)), 
+                        FileUtility.WriteText(outFile, ModifyLineNumber(os9.ReadText(inFile, false)), 
                             Common.Encode.Encoding.SJIS);
                     }
                 }
@@ -678,15 +678,15 @@ namespace D77Export
                 {
                     if (!IsS)
                     {
-                        obj.ReadBinary(inFile, outFile);
+                        os9.ReadBinary(inFile, outFile);
                     }
                     else
                     {
-                        obj.ReadBinary(inFile, outFile, 0);
+                        os9.ReadBinary(inFile, outFile, 0);
                     }
                 }
 
-                D77Os9.FileInfo[] list = obj.Dir(inFile, -2, false);
+                D77Os9.FileInfo[] list = os9.Dir(inFile, -2, false);
 
                 File.SetCreationTime(outFile, DateTime.Parse(list[0].UpdateDate));
                 File.SetLastAccessTime(outFile, DateTime.Parse(list[0].UpdateDate));
@@ -694,21 +694,21 @@ namespace D77Export
             }
             else
             {
-                string fold = "", folder;
-                folder = Path.DirectorySeparatorChar.ToString();
-                D77Os9.FileInfo[] list = obj.Dir(inFile, -1, false);
+                string imageFolder = "", separator;
+                separator = Path.DirectorySeparatorChar.ToString();
+                D77Os9.FileInfo[] list = os9.Dir(inFile, -1, false);
 
                 for(int i = 0; i < list.Length; i++)
                 {
-                    fold = list[i].Path;
+                    imageFolder = list[i].Path;
                     break;
                 }
 
-                foreach (D77Os9.FileInfo f in obj.Dir(inFile, -2, true))
+                foreach (D77Os9.FileInfo f in os9.Dir(inFile, -2, true))
                 {
-                    string baseDir = outFile.EndsWith(folder) ? outFile.Substring(0, outFile.Length - 1) : outFile;
-                    string fPath = InsideFolder(baseDir + folder, baseDir + 
-                        (f.Path + f.FileName).Substring(fold.Length - 1).Replace('/', folder[0]));
+                    string baseDir = outFile.EndsWith(separator) ? outFile.Substring(0, outFile.Length - 1) : outFile;
+                    string fPath = InsideFolder(baseDir + separator, baseDir + 
+                        (f.Path + f.FileName).Substring(imageFolder.Length - 1).Replace('/', separator[0]));
 
                     if((f.Attribute & 0x80) != 0)
                     {
@@ -718,21 +718,21 @@ namespace D77Export
 
                     if (!IsB)
                     {
-                        if (IsBinary(obj.ReadBinary(f.Path + f.FileName)))
+                        if (IsBinary(os9.ReadBinary(f.Path + f.FileName)))
                         {
                             if (!IsS)
                             {
-                                obj.ReadBinary(f.Path + f.FileName, fPath += AddExtension("bin"));
+                                os9.ReadBinary(f.Path + f.FileName, fPath += AddExtension("bin"));
                             }
                             else
                             {
-                                obj.ReadBinary(f.Path + f.FileName, fPath += AddExtension("mot"), 0);
+                                os9.ReadBinary(f.Path + f.FileName, fPath += AddExtension("mot"), 0);
                             }
                         }
                         else
                         {
                             FileUtility.WriteText(fPath += AddExtension("txt"),
-                                ModifyLineNumber(obj.ReadText(f.Path + f.FileName, false)),
+                                ModifyLineNumber(os9.ReadText(f.Path + f.FileName, false)),
                                 Common.Encode.Encoding.SJIS);
                         }
                     }
@@ -740,11 +740,11 @@ namespace D77Export
                     {
                         if(!IsS)
                         {
-                            obj.ReadBinary(f.Path + f.FileName, fPath += AddExtension("bin"));
+                            os9.ReadBinary(f.Path + f.FileName, fPath += AddExtension("bin"));
                         }
                         else
                         {
-                            obj.ReadBinary(f.Path + f.FileName, fPath += AddExtension("mot"), 0);
+                            os9.ReadBinary(f.Path + f.FileName, fPath += AddExtension("mot"), 0);
                         }
                     }
 
@@ -759,26 +759,26 @@ namespace D77Export
 
         static void Cpm()
         {
-            D77Cpm obj = new D77Cpm(d77File, image);
+            D77Cpm cpm = new D77Cpm(d77File, image);
 
             if (!IsW)
             {
                 if (!IsB)
                 {
-                    if (IsBinaryCpm(obj.ReadBinary(inFile)))
+                    if (IsBinaryCpm(cpm.ReadBinary(inFile)))
                     {
                         if(!IsH)
                         {
-                            obj.ReadBinary(inFile, outFile);
+                            cpm.ReadBinary(inFile, outFile);
                         }
                         else
                         {
-                            obj.ReadBinary(inFile, outFile, 1);
+                            cpm.ReadBinary(inFile, outFile, 1);
                         }
                     }
                     else
                     {
-                        FileUtility.WriteText(outFile, ModifyLineNumber(obj.ReadText(inFile, false)), 
+                        FileUtility.WriteText(outFile, ModifyLineNumber(cpm.ReadText(inFile, false)), 
                             Common.Encode.Encoding.SJIS);
                     }
                 }
@@ -786,11 +786,11 @@ namespace D77Export
                 {
                     if (!IsH)
                     {
-                        obj.ReadBinary(inFile, outFile);
+                        cpm.ReadBinary(inFile, outFile);
                     }
                     else
                     {
-                        obj.ReadBinary(inFile, outFile, 1);
+                        cpm.ReadBinary(inFile, outFile, 1);
                     }
                 }
             }
@@ -803,7 +803,7 @@ namespace D77Export
                     outFile = outFile + sepChr.ToString();
                 }
 
-                D77Cpm.FileInfo[] list = obj.Dir(inFile);
+                D77Cpm.FileInfo[] list = cpm.Dir(inFile);
 
                 foreach(D77Cpm.FileInfo f in list)
                 {
@@ -811,20 +811,20 @@ namespace D77Export
 
                     if (!IsB)
                     {
-                        if (IsBinaryCpm(obj.ReadBinary(f.FileName)))
+                        if (IsBinaryCpm(cpm.ReadBinary(f.FileName)))
                         {
                             if (!IsH)
                             {
-                                obj.ReadBinary(f.FileName, fPath += AddExtension("bin"));
+                                cpm.ReadBinary(f.FileName, fPath += AddExtension("bin"));
                             }
                             else
                             {
-                                obj.ReadBinary(f.FileName, fPath += AddExtension("hex"), 1);
+                                cpm.ReadBinary(f.FileName, fPath += AddExtension("hex"), 1);
                             }
                         }
                         else
                         {
-                            FileUtility.WriteText(fPath += AddExtension("txt"), ModifyLineNumber(obj.ReadText(f.FileName, false)),
+                            FileUtility.WriteText(fPath += AddExtension("txt"), ModifyLineNumber(cpm.ReadText(f.FileName, false)),
                                 Common.Encode.Encoding.SJIS);
                         }
                     }
@@ -832,11 +832,11 @@ namespace D77Export
                     {
                         if (!IsH)
                         {
-                            obj.ReadBinary(f.FileName, fPath += AddExtension("bin"));
+                            cpm.ReadBinary(f.FileName, fPath += AddExtension("bin"));
                         }
                         else
                         {
-                            obj.ReadBinary(f.FileName, fPath += AddExtension("hex"), 1);
+                            cpm.ReadBinary(f.FileName, fPath += AddExtension("hex"), 1);
                         }
                     }
 
@@ -847,28 +847,28 @@ namespace D77Export
 
         static void Flex()
         {
-            D77Flex obj = new D77Flex(d77File, image);
+            D77Flex flex = new D77Flex(d77File, image);
 
             if (!IsW)
             {
                 if (!IsB)
                 {
-                    if (IsBinaryFlex(obj.ReadBinary(inFile)))
+                    if (IsBinaryFlex(flex.ReadBinary(inFile)))
                     {
-                        obj.ReadBinary(inFile, outFile);
+                        flex.ReadBinary(inFile, outFile);
                     }
                     else
                     {
-                        FileUtility.WriteText(outFile, ModifyLineNumber(obj.ReadText(inFile, false)),
+                        FileUtility.WriteText(outFile, ModifyLineNumber(flex.ReadText(inFile, false)),
                             Common.Encode.Encoding.SJIS);
                     }
                 }
                 else
                 {
-                    obj.ReadBinary(inFile, outFile);
+                    flex.ReadBinary(inFile, outFile);
                 }
 
-                D77Flex.FileInfo[] list = obj.Cat(inFile);
+                D77Flex.FileInfo[] list = flex.Cat(inFile);
 
                 File.SetCreationTime(outFile, DateTime.Parse(list[0].CreateDate));
                 File.SetLastAccessTime(outFile, DateTime.Parse(list[0].CreateDate));
@@ -883,7 +883,7 @@ namespace D77Export
                     outFile = outFile + sepChr.ToString();
                 }
 
-                D77Flex.FileInfo[] list = obj.Cat(inFile);
+                D77Flex.FileInfo[] list = flex.Cat(inFile);
 
                 foreach (D77Flex.FileInfo f in list)
                 {
@@ -891,19 +891,19 @@ namespace D77Export
 
                     if (!IsB)
                     {
-                        if (IsBinaryFlex(obj.ReadBinary(f.FileName)))
+                        if (IsBinaryFlex(flex.ReadBinary(f.FileName)))
                         {
-                            obj.ReadBinary(f.FileName, fPath += AddExtension("bin"));
+                            flex.ReadBinary(f.FileName, fPath += AddExtension("bin"));
                         }
                         else
                         {
-                            FileUtility.WriteText(fPath += AddExtension("txt"), ModifyLineNumber(obj.ReadText(f.FileName, false)),
+                            FileUtility.WriteText(fPath += AddExtension("txt"), ModifyLineNumber(flex.ReadText(f.FileName, false)),
                                 Common.Encode.Encoding.SJIS);
                         }
                     }
                     else
                     {
-                        obj.ReadBinary(f.FileName, fPath += AddExtension("bin"));
+                        flex.ReadBinary(f.FileName, fPath += AddExtension("bin"));
                     }
 
                     File.SetCreationTime(fPath, DateTime.Parse(f.CreateDate));
@@ -918,27 +918,27 @@ namespace D77Export
 
         static void Dos()
         {
-            D77Dos obj = new D77Dos(d77File, image);
+            D77Dos dos = new D77Dos(d77File, image);
 
             if (!IsW)
             {
                 if (!IsB)
                 {
-                    if (IsBinary(obj.ReadBinary(inFile)))
+                    if (IsBinary(dos.ReadBinary(inFile)))
                     {
-                        obj.ReadBinary(inFile, outFile);
+                        dos.ReadBinary(inFile, outFile);
                     }
                     else
                     {
-                        FileUtility.WriteText(outFile, ModifyLineNumber(obj.ReadText(inFile, true)));
+                        FileUtility.WriteText(outFile, ModifyLineNumber(dos.ReadText(inFile, true)));
                     }
                 }
                 else
                 {
-                    obj.ReadBinary(inFile, outFile);
+                    dos.ReadBinary(inFile, outFile);
                 }
 
-                D77Dos.FileInfo[] list = obj.Dir(inFile, -2, false);
+                D77Dos.FileInfo[] list = dos.Dir(inFile, -2, false);
 
                 File.SetCreationTime(outFile, DateTime.Parse(list[0].UpdateDate));
                 File.SetLastAccessTime(outFile, DateTime.Parse(list[0].UpdateDate));
@@ -946,23 +946,23 @@ namespace D77Export
             }
             else
             {
-                string fold = "";
+                string imageFolder = "";
 
-                D77Dos.FileInfo[] list = obj.Dir(inFile, -1, false);
+                D77Dos.FileInfo[] list = dos.Dir(inFile, -1, false);
 
                 for (int i = 0; i < list.Length; i++)
                 {
-                    fold = list[i].Path;
+                    imageFolder = list[i].Path;
                     break;
                 }
 
-                string folder = Path.DirectorySeparatorChar.ToString();
+                string separator = Path.DirectorySeparatorChar.ToString();
 
-                foreach (D77Dos.FileInfo f in obj.Dir(inFile, -2, true))
+                foreach (D77Dos.FileInfo f in dos.Dir(inFile, -2, true))
                 {
-                    string baseDir = outFile.EndsWith(folder) ? outFile.Substring(0, outFile.Length - 1) : outFile;
-                    string fPath = InsideFolder(baseDir + folder, baseDir +
-                        FileUtility.DosPath((f.Path + f.FullFileName).Substring(fold.Length - 1)));
+                    string baseDir = outFile.EndsWith(separator) ? outFile.Substring(0, outFile.Length - 1) : outFile;
+                    string fPath = InsideFolder(baseDir + separator, baseDir +
+                        FileUtility.DosPath((f.Path + f.FullFileName).Substring(imageFolder.Length - 1)));
 
                     if ((f.Attribute & 0x10) != 0)
                     {
@@ -972,18 +972,18 @@ namespace D77Export
 
                     if (!IsB)
                     {
-                        if (IsBinary(obj.ReadBinary(f.Path + f.FullFileName)))
+                        if (IsBinary(dos.ReadBinary(f.Path + f.FullFileName)))
                         {
-                            obj.ReadBinary(f.Path + f.FullFileName, fPath += AddExtension("bin"));
+                            dos.ReadBinary(f.Path + f.FullFileName, fPath += AddExtension("bin"));
                         }
                         else
                         {
-                            FileUtility.WriteText(fPath += AddExtension("txt"), ModifyLineNumber(obj.ReadText(f.Path + f.FullFileName, true)));
+                            FileUtility.WriteText(fPath += AddExtension("txt"), ModifyLineNumber(dos.ReadText(f.Path + f.FullFileName, true)));
                         }
                     }
                     else
                     {
-                        obj.ReadBinary(f.Path + f.FullFileName, fPath += AddExtension("bin"));
+                        dos.ReadBinary(f.Path + f.FullFileName, fPath += AddExtension("bin"));
                     }
 
                     File.SetCreationTime(fPath, DateTime.Parse(f.UpdateDate));
@@ -1032,9 +1032,9 @@ namespace D77Export
             return IsE ? "." + ext : "";
         }
 
-        static bool IsBinary(byte[] obj)
+        static bool IsBinary(byte[] data)
         {
-            if (obj.Contains((byte)0x00))
+            if (data.Contains((byte)0x00))
             {
                 return true;
             }
@@ -1042,19 +1042,19 @@ namespace D77Export
             return false;
         }
 
-        static bool IsBinaryCpm(byte[] obj)
+        static bool IsBinaryCpm(byte[] data)
         {
             int j;
 
-            for(j = 0; j < obj.Length; j++)
+            for(j = 0; j < data.Length; j++)
             {
-                if (obj[j] != 0x00)
+                if (data[j] != 0x00)
                     break;
             }
 
-            while(j < obj.Length)
+            while(j < data.Length)
             {
-                if (obj[j++] == 0x00)
+                if (data[j++] == 0x00)
                 {
                     return true;
                 }
@@ -1062,13 +1062,13 @@ namespace D77Export
             return false;
         }
 
-        public static bool IsBinaryFlex(byte[] obj)
+        public static bool IsBinaryFlex(byte[] data)
         {
             int j = 0;
 
-            while(j < obj.Length)
+            while(j < data.Length)
             {
-                switch(obj[j])
+                switch(data[j])
                 {
                     case 0x09:
                         j += 2;
