@@ -76,29 +76,29 @@ namespace D77Import {
                     Console.WriteLine(" # DiskName          Media         Size   Prot   Format");
                     for (Int32 i = 0; i < disk.DiskInfo.Length; i ++) {
                         String FormatName, MediaType;
-                        Byte smark = disk.DiskInfo[i].FormatType;
+                        Byte formatType = disk.DiskInfo[i].FormatType;
                         switch (disk.DiskInfo[i].OSType) {
                             case OS.FBASIC:   FormatName = "FBASIC";   break;
                             case OS.OS9:      FormatName = "OS-9";     break;
                             case OS.CPM:      FormatName = "CP/M";     break;
-                            case OS.FLEX:     FormatName = smark == (Byte)0x31 ? "FLEX (1D Format)" : "FLEX";   break;
+                            case OS.FLEX:     FormatName = formatType == 0x31 ? "FLEX (1D Format)" : "FLEX";   break;
                             case OS.MSDOS:    FormatName = "MS-DOS";   break;
                             case OS.UNKNOWN:  FormatName = "Unknown";  break;
                             case OS.UNFORMAT: FormatName = "Unformat"; break;
                             default:          throw new Exception(D77Imp.UnknownFormat);
                         }
-                        if (smark == (Byte)0x00 || smark == (Byte)0x10 || smark == (Byte)0x20 ||
-                            smark == (Byte)0x30)
-                            if (disk.DiskInfo[i].DiskType == (Byte)0x10)
+                        if (formatType == 0x00 || formatType == 0x10 || formatType == 0x20 ||
+                            formatType == 0x30)
+                            if (disk.DiskInfo[i].DiskType == 0x10)
                                 FormatName += " (2D Format)";
                         switch (disk.DiskInfo[i].DiskType) {
-                            case (Byte)0x00: MediaType = "2D";     break;
-                            case (Byte)0x10: MediaType = "2DD";    break;
-                            case (Byte)0x11: MediaType = "640KB";  break;
-                            case (Byte)0x12: MediaType = "720KB";  break;
-                            case (Byte)0x20: MediaType = "2HD";    break;
-                            case (Byte)0x21: MediaType = "1.2MB";  break;
-                            case (Byte)0x22: MediaType = "1.44MB"; break;
+                            case 0x00:       MediaType = "2D";     break;
+                            case 0x10:       MediaType = "2DD";    break;
+                            case 0x11:       MediaType = "640KB";  break;
+                            case 0x12:       MediaType = "720KB";  break;
+                            case 0x20:       MediaType = "2HD";    break;
+                            case 0x21:       MediaType = "1.2MB";  break;
+                            case 0x22:       MediaType = "1.44MB"; break;
                             default:         MediaType = "???";    break;
                         }
                         Console.WriteLine(String.Format(" {0}.{1}{2}{3}   {4}    {5}",
@@ -171,7 +171,7 @@ namespace D77Import {
 					case "/A":  IsA = true;  break;
                     case "/C":  IsC = true;  break;
 					default:
-                        if (Regex.IsMatch(cmd, @"^/\d+$")) image = Convert.ToInt32(cmd.Substring(1).ToString());
+                        if (Regex.IsMatch(cmd, @"^/\d+$")) image = Convert.ToInt32(cmd.Substring(1));
                         else if (IsSetFile) {
                             if (d77File.Equals(""))     d77File = cmd;
                             else if (outFile.Equals("")) outFile = cmd;
@@ -197,8 +197,8 @@ namespace D77Import {
             D77Basic.FileInfo [] dir = basic.Files(inFile);
             foreach (var fl in dir) {
                 String start, end, entry;
-                if (fl.FileType == (Byte)0x02 && fl.BinaryType == (Byte)0x00 && 
-                    fl.SeqType == (Byte)0x00) {
+                if (fl.FileType == 0x02 && fl.BinaryType == 0x00 && 
+                    fl.SeqType == 0x00) {
                     basic.Loadm(fl.FileName);
                     start = "  " + basic.StartAddr.ToString("X4");
                     end   = "  " + basic.EndAddr.ToString("X4");
@@ -440,16 +440,15 @@ namespace D77Import {
                         (ext.Equals("") || ext.Equals(".mot") || ext.Equals(".s19")))
                         os9.WriteBinary(outfile, infile, 0);                  // Motorola S
                     else {
-                        String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.ASCII);
-                        os9.WriteText(outfile, t);
+                        os9.WriteText(outfile, FileUtility.ReadText(infile, Common.Encode.Encoding.ASCII));
                     }
                 }
             }
-            DateTime c = File.GetCreationTime(infile);
-            DateTime u = File.GetLastWriteTime(infile);
+            DateTime created = File.GetCreationTime(infile);
+            DateTime lastWrite = File.GetLastWriteTime(infile);
             D77Os9.FileInfo [] fl = os9.Dir(outfile, 0, false);
-            fl[0].CreateDate = c.ToString();
-            fl[0].UpdateDate = u.ToString();
+            fl[0].CreateDate = created.ToString();
+            fl[0].UpdateDate = lastWrite.ToString();
             os9.Attr(outfile, fl[0]);
             return ret;
         }
@@ -506,9 +505,7 @@ namespace D77Import {
                     if (IsH && IsIntelHex(infile) && (ext.Equals("") || ext.Equals(".hex")))
                         cpm.WriteBinary(outfile, infile, 1);                  // Intel Hex format
                     else {
-                        String ext2 = Path.GetExtension(infile).ToLower();
-                        String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.ASCII);
-                        cpm.WriteText(outfile, t);
+                        cpm.WriteText(outfile, FileUtility.ReadText(infile, Common.Encode.Encoding.ASCII));
                     }
                 }
             }
@@ -547,14 +544,12 @@ namespace D77Import {
                 if (IsBinary(infile)) {                                       // バイナリ
                     flex.WriteBinary(outfile, infile);
                 } else {                                                      // テキスト
-                    String ext2 = Path.GetExtension(infile).ToLower();
-                        String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.ASCII);
-                        flex.WriteText(outfile, t);
+                    flex.WriteText(outfile, FileUtility.ReadText(infile, Common.Encode.Encoding.ASCII));
                 }
             }
-            DateTime c = File.GetLastWriteTime(infile);
+            DateTime lastWrite = File.GetLastWriteTime(infile);
             D77Flex.FileInfo [] fl = flex.Cat(outfile);
-            fl[0].CreateDate = c.ToString();
+            fl[0].CreateDate = lastWrite.ToString();
             flex.Prot(outfile, fl[0]);
             return ret;
         }
@@ -597,13 +592,12 @@ namespace D77Import {
                 if (IsBinary(infile)) {                                     // バイナリ
                     dos.WriteBinary(outfile, infile);
                 } else {                                                    // テキスト
-                    String[] t = FileUtility.ReadText(infile, Common.Encode.Encoding.SJIS);
-                    dos.WriteText(outfile, t);
+                    dos.WriteText(outfile, FileUtility.ReadText(infile, Common.Encode.Encoding.SJIS));
                 }
             }
-            DateTime c = File.GetLastWriteTime(infile);
+            DateTime lastWrite = File.GetLastWriteTime(infile);
             D77Dos.FileInfo [] fl = dos.Dir(outfile, 0, false);
-            fl[0].UpdateDate = c.ToString();
+            fl[0].UpdateDate = lastWrite.ToString();
             dos.Attr(outfile, fl[0]);
             return ret;
         }
@@ -635,18 +629,18 @@ namespace D77Import {
             } catch { }
             if (text.Length == 0 || (!IsN && ! IsRN)) return text;
 
-            Boolean IsNe = Regex.IsMatch(text[0], @"^[0-9]+\s+'");
-            Boolean IsNN = true;
+            Boolean hasLineNumber = Regex.IsMatch(text[0], @"^[0-9]+\s+'");
+            Boolean allNumbered = true;
             foreach (String s in text) {
                 if (s.Equals("")) continue;
                 if (!Regex.IsMatch(s, @"^[0-9]+\s+'")) {
-                    IsNN = false;
+                    allNumbered = false;
                     break;
                 }
             }
             for (Int32 i = 0; i < text.Length; i ++) {
-                if (IsNe) {
-                    if (IsRN && IsNN) text[i] = text[i].Substring(text[i].IndexOf("'") + 1);
+                if (hasLineNumber) {
+                    if (IsRN && allNumbered) text[i] = text[i].Substring(text[i].IndexOf("'") + 1);
                     continue;
                 }
                 if (IsN) {
