@@ -128,10 +128,10 @@ namespace D77Library
 
         public static implicit operator D77Cpm(D77Flex flex)
         {
-            D77Cpm os9 = new D77Cpm();
-            os9.FileBuf = flex.FileBuf;
-            os9.CurrentImage = flex.CurrentImage;
-            return os9;
+            D77Cpm cpm = new D77Cpm();
+            cpm.FileBuf = flex.FileBuf;
+            cpm.CurrentImage = flex.CurrentImage;
+            return cpm;
         }
 
         public static implicit operator D77Dos(D77Flex flex)
@@ -147,9 +147,7 @@ namespace D77Library
         /// </summary>
         public override void Format()
         {
-            string name = "NEWDISK";
-            int no = 1;
-            Format(name, no);
+            Format("NEWDISK", 1);
         }
 
         public void Format(string volumeName, int volumeNo)
@@ -438,14 +436,14 @@ namespace D77Library
             int i = 0;
             byte[] buffer = new byte[GetTextSize(text) + text.Length];
 
-            foreach (string S in text)
+            foreach (string line in text)
             {
-                if (S.Equals("\x1a")) break;
+                if (line.Equals("\x1a")) break;
 
-                byte[] ToWriteBuffer = Encode.Str2Bin(S, Encode.Encoding.ASCII);
-                BufferResize(ref buffer, i + ToWriteBuffer.Length + 1);
-                Buffer.BlockCopy(ToWriteBuffer, 0x00, buffer, i, ToWriteBuffer.Length);
-                i += ToWriteBuffer.Length + 1;
+                byte[] bytes = Encode.Str2Bin(line, Encode.Encoding.ASCII);
+                BufferResize(ref buffer, i + bytes.Length + 1);
+                Buffer.BlockCopy(bytes, 0x00, buffer, i, bytes.Length);
+                i += bytes.Length + 1;
                 buffer[i - 1] = 0x0d;
             }
 
@@ -610,9 +608,9 @@ namespace D77Library
 
             vol[0x1F] = (byte)fileInfo.EndTrack;
             vol[0x20] = (byte)fileInfo.EndSector;
-            int i = vol[0x21] * 0x100 + vol[0x22] + fileInfo.Sectors;
-            vol[0x21] = (byte)(i / 0x100);
-            vol[0x22] = (byte)(i % 0x100);
+            int freeSectors = vol[0x21] * 0x100 + vol[0x22] + fileInfo.Sectors;
+            vol[0x21] = (byte)(freeSectors / 0x100);
+            vol[0x22] = (byte)(freeSectors % 0x100);
             Diskout(0x00, 0x00, 0x03, vol);
         }
 
@@ -653,7 +651,7 @@ namespace D77Library
         /// </summary>
         private void AllocateFile(string fileName, int fileSize)
         {
-            byte[] fat;
+            byte[] vol;
             int relativeSectorNo = 0;
             DiskIO emptyDirDisk = new DiskIO();
 
@@ -667,13 +665,13 @@ namespace D77Library
 
             SearchEmptyDir(ref emptyDirDisk);
 
-            fat = Diskin(0x00, 0x00, 0x03);
-            int savedTrack = fat[29];
-            int savedSector = fat[30];
+            vol = Diskin(0x00, 0x00, 0x03);
+            int savedTrack = vol[29];
+            int savedSector = vol[30];
             int savedEndTrack = savedTrack;
             int savedEndSector = savedSector;
-            int T__ = 0;
-            int S__ = 0;
+            int nextTrack = 0;
+            int nextSector = 0;
 
             if (savedTrack == 0 && savedSector == 0)
             {
@@ -693,8 +691,8 @@ namespace D77Library
                 {
                     throw new D77Exception(D77Msg.DiskFull);
                 }
-                T__ = disk.Buffer[0];
-                S__ = disk.Buffer[1];
+                nextTrack = disk.Buffer[0];
+                nextSector = disk.Buffer[1];
                 disk.Buffer[0x02] = (byte)((++relativeSectorNo) / 0x100);
                 disk.Buffer[0x03] = (byte)(relativeSectorNo % 0x100);
                 for (int j = 0x04; j < 0x100; j++)
@@ -714,18 +712,18 @@ namespace D77Library
                     savedEndSector = disk.Buffer[1];
                     DiskWrite(disk);
                 }
-                disk.Track = T__;
-                disk.Side = (S__ > SectorsPerSide) ? 1 : 0;
-                disk.Sector = S__;
+                disk.Track = nextTrack;
+                disk.Side = (nextSector > SectorsPerSide) ? 1 : 0;
+                disk.Sector = nextSector;
                 DiskRead(ref disk);
             }
 
-            fat[29] = (byte)T__;
-            fat[30] = (byte)S__;
-            int freeSectors = (fat[0x21] * 0x100) + fat[0x22] - sectors;
-            fat[0x21] = (byte)(freeSectors / 0x100);
-            fat[0x22] = (byte)(freeSectors & 0xff);
-            Diskout(0x00, 0x00, 0x03, fat);
+            vol[29] = (byte)nextTrack;
+            vol[30] = (byte)nextSector;
+            int freeSectors = (vol[0x21] * 0x100) + vol[0x22] - sectors;
+            vol[0x21] = (byte)(freeSectors / 0x100);
+            vol[0x22] = (byte)(freeSectors & 0xff);
+            Diskout(0x00, 0x00, 0x03, vol);
 
             for (int i = 0; i < 24; i++)
             {
@@ -826,8 +824,8 @@ namespace D77Library
         private string GetFileDate(DiskIO d, int offset)
         {
             DateTime dt;
-            string yy_ = ((d.GetVal(offset + 2) >= 76) ? "19" : "20") + d.GetVal(offset + 2).ToString("D2");
-            if (!DateTime.TryParse(string.Format("{0}/{1}/{2}", yy_, d.GetVal(offset).ToString("D2"), d.GetVal(offset + 1).ToString("D2")), out dt))
+            string year = ((d.GetVal(offset + 2) >= 76) ? "19" : "20") + d.GetVal(offset + 2).ToString("D2");
+            if (!DateTime.TryParse(string.Format("{0}/{1}/{2}", year, d.GetVal(offset).ToString("D2"), d.GetVal(offset + 1).ToString("D2")), out dt))
             {
                 dt = DateTime.Parse("1982/04/01 00:00:00");
             }
