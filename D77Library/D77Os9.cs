@@ -156,13 +156,13 @@ namespace D77Library
                 info.BootFileSize = buf[24] * 256 + buf[25];
                 info.FormatDate = GetFileDate(disk, 26);
                 int pos = 31;
-                string buf2 = "";
+                string name = "";
                 do
                 {
-                    buf2 += ((char)(buf[pos] & 0x7F)).ToString();
+                    name += ((char)(buf[pos] & 0x7F)).ToString();
                 }
                 while ((buf[pos++] & 0x80) == 0);
-                info.VolumeName = buf2;
+                info.VolumeName = name;
                 return info;
             }
         }
@@ -799,11 +799,11 @@ namespace D77Library
         /// --------------------------------------------------------------------
         private string InputLineText(bool kanji)
         {
-            Encoding EncodingCode =
+            Encoding enc =
                     Encoding.GetEncoding((kanji) ? "Shift_JIS" : "Windows-1252");
 
             byte[] data = InputLineBuffer();
-            return EncodingCode.GetString(data).TrimEnd();
+            return enc.GetString(data).TrimEnd();
         }
 
        /// --------------------------------------------------------------------
@@ -1038,7 +1038,7 @@ namespace D77Library
             // ファイル書き込み
             for (int i = 0; i < binary.Length; i++)
             {
-                disk.SetVal((byte)binary[i]);
+                disk.SetVal(binary[i]);
 
                 if (i < binary.Length - 1) disk.Next();
             }
@@ -1181,7 +1181,7 @@ namespace D77Library
 
             // 各変数初期化
             int allocated       = 0;	  // 実際にアロケートされたセクタ数
-            int temp            = 0;	  // セグメント数
+            int segments        = 0;	  // セグメント数
             int headSector      = 0;	  // ヘッダセクタ番号
             int allocationStart = 0;      // アロケート開始セクタ番号
 
@@ -1229,7 +1229,7 @@ namespace D77Library
             disk.SetVal(15, byte.Parse(now.ToString("dd")));
 
             // セクタ割当て部分
-            temp = 0;
+            segments = 0;
             while (nsectors > 0)
             {
                 allocated = AllocateSectors(ref mapBuf, ref allocationStart, nsectors);
@@ -1237,19 +1237,19 @@ namespace D77Library
                     throw new D77Exception(D77Msg.DiskFull);
 
                 // ファイルフィードに登録
-                disk.SetVal(16 + temp * 5, (byte)(allocationStart / 65536));
-                disk.SetVal(17 + temp * 5, (byte)(allocationStart / 256));
-                disk.SetVal(18 + temp * 5, (byte)allocationStart);
-                disk.SetVal(19 + temp * 5, (byte)(allocated / 256));
-                disk.SetVal(20 + temp * 5, (byte)allocated);
+                disk.SetVal(16 + segments * 5, (byte)(allocationStart / 65536));
+                disk.SetVal(17 + segments * 5, (byte)(allocationStart / 256));
+                disk.SetVal(18 + segments * 5, (byte)allocationStart);
+                disk.SetVal(19 + segments * 5, (byte)(allocated / 256));
+                disk.SetVal(20 + segments * 5, (byte)allocated);
 
                 nsectors -= allocated;
 
                 // ファイルフィードに入りきらない場合は、ここで終了
-                if (++temp >= 48)
+                if (++segments >= 48)
                     throw new D77Exception(string.Format(D77Msg.FileExtentOverFlow, fileName));
             }
-            disk.SetVal(8, (byte)temp);		// セグメント数をセット
+            disk.SetVal(8, (byte)segments);		// セグメント数をセット
 
             DiskWrite(disk);			// ファイルフィードを更新
 
@@ -1265,7 +1265,7 @@ namespace D77Library
             /// ///////////////////////////////////
 
             // 空き領域検索
-            int ret = SearchDirectory(fileInfo, ref disk);
+            int dirSize = SearchDirectory(fileInfo, ref disk);
 
             // クリア前処理
             for (int i = 0; i < 32; i++) disk.SetVal(i, 0);
@@ -1279,16 +1279,16 @@ namespace D77Library
             DiskWrite(disk);
 
             // 確保宣言をしたためファイル情報サイズを調整する
-            if (fileInfo.FileSize != ret)
+            if (fileInfo.FileSize != dirSize)
             {
                 disk.Cluster = fileInfo.FdSector;
                 setTSS(ref disk);
                 disk.Position = 0;
                 DiskRead(ref disk);
-                disk.SetVal(9, (byte)(ret / 16777216));
-                disk.SetVal(10, (byte)(ret / 65536));
-                disk.SetVal(11, (byte)(ret / 256));
-                disk.SetVal(12, (byte)ret);
+                disk.SetVal(9, (byte)(dirSize / 16777216));
+                disk.SetVal(10, (byte)(dirSize / 65536));
+                disk.SetVal(11, (byte)(dirSize / 256));
+                disk.SetVal(12, (byte)dirSize);
                 DiskWrite(disk);
             }
         }
@@ -1500,50 +1500,50 @@ namespace D77Library
         {
             FileInfo[] info = new FileInfo[0];
 
-            string fileDir, fileName2;
-            if (!((IEnumerable<Char>)fileName).Contains('/'))
+            string dirPattern, namePattern;
+            if (!fileName.Contains('/'))
             {
                 // / が含まれていない場合は全ディレクトリを対象とする
-                fileDir = "^.*$";
-                fileName2 = RegexCnv(fileName);
+                dirPattern = "^.*$";
+                namePattern = RegexCnv(fileName);
             }
             else
             {
                 // / が含まれている場合
                 // 親検索用にワイルドカードの正規表現変換して情報を格納
-                fileDir = RegexCnv(fileName.Substring(0, fileName.LastIndexOf('/') + 1));
-                fileName2 = RegexCnv(fileName.Substring(fileName.LastIndexOf('/') + 1));
+                dirPattern = RegexCnv(fileName.Substring(0, fileName.LastIndexOf('/') + 1));
+                namePattern = RegexCnv(fileName.Substring(fileName.LastIndexOf('/') + 1));
             }
 
             // ディレクトリ情報検索
-            foreach (FileInfo info1 in Dir())
+            foreach (FileInfo file in Dir())
             {
                 // 親ファイル名と、相対ファイルを正規表現文字列を利用して絞り込む
-                if (Regex.IsMatch(info1.Path, fileDir, RegexOptions.IgnoreCase) &&
-                     Regex.IsMatch(info1.FileName, fileName2, RegexOptions.IgnoreCase))
+                if (Regex.IsMatch(file.Path, dirPattern, RegexOptions.IgnoreCase) &&
+                     Regex.IsMatch(file.FileName, namePattern, RegexOptions.IgnoreCase))
                 {
                     // ファイルタイプ指定
                     // （mode：-1 両方／属性が一致しないファイルは除く）
-                    if ((mode == 0 && (info1.Attribute & 0x80) == 0) ||
-                        (mode == 1 && (info1.Attribute & 0x80) != 0) ||
+                    if ((mode == 0 && (file.Attribute & 0x80) == 0) ||
+                        (mode == 1 && (file.Attribute & 0x80) != 0) ||
                         (mode != 0 && mode != 1))
                     {
-                        if (!((IEnumerable<FileInfo>)info).Contains(info1))
+                        if (!info.Contains(file))
                         {
                             Array.Resize(ref info, info.Length + 1);
-                            info[info.Length - 1] = info1;
+                            info[info.Length - 1] = file;
                         }
                     }
                     // サブ ディレクトリ表示のために下位検索再帰呼び出し
-                    if (((info1.Attribute & 0x80) != 0) && getSubDir)
+                    if (((file.Attribute & 0x80) != 0) && getSubDir)
                     {
-                        foreach (FileInfo info2 in Dir(info1.Path + info1.FileName + "/*", mode, true) )
+                        foreach (FileInfo subFile in Dir(file.Path + file.FileName + "/*", mode, true) )
                         {
                             // 重複データを避ける
-                            if (!((IEnumerable<FileInfo>)info).Contains(info2))
+                            if (!info.Contains(subFile))
                             {
                                 Array.Resize(ref info, info.Length + 1);
-                                info[info.Length - 1] = info2;
+                                info[info.Length - 1] = subFile;
                             }
                         }
                     }
@@ -1711,7 +1711,7 @@ namespace D77Library
         private FileInfo[] GetDir(int start, int sectors, int size, string path, bool isFirstSegment)
         {
             FileInfo[] info = new FileInfo[0];
-            int pos = 0, entry = 0, sector = 0, sectors1 = 0, sectorCount = 0;
+            int pos = 0, entry = 0, segments = 0, startSector = 0, sectorCount = 0;
             DiskIO buf = new DiskIO();
             DiskIO buf2 = new DiskIO();
             buf.Cluster = start;
@@ -1743,20 +1743,20 @@ namespace D77Library
                     info[pos - 1].CreateDate = GetFileDate(buf2, 13);
                     info[pos - 1].UpdateDate = GetFileDate(buf2, 3);
                     info[pos - 1].AllocateFileSize = 0;
-                    sector = 0;
+                    segments = 0;
                     buf2.Position = 16;
-                    sectors1 = buf2.GetVal(0) * 65536 + buf2.GetVal(1) * 256
+                    startSector = buf2.GetVal(0) * 65536 + buf2.GetVal(1) * 256
                              + buf2.GetVal(2);
                     sectorCount = buf2.GetVal(3) * 256 + buf2.GetVal(4);
                     do
                     {
-                        Array.Resize(ref info[pos - 1].StartSector, sector = sector + 1);
-                        Array.Resize(ref info[pos - 1].Sectors, sector);
-                        info[pos - 1].StartSector[sector - 1] = sectors1;
-                        info[pos - 1].Sectors[sector - 1] = sectorCount;
+                        Array.Resize(ref info[pos - 1].StartSector, segments = segments + 1);
+                        Array.Resize(ref info[pos - 1].Sectors, segments);
+                        info[pos - 1].StartSector[segments - 1] = startSector;
+                        info[pos - 1].Sectors[segments - 1] = sectorCount;
                         info[pos - 1].AllocateFileSize += sectorCount * 256;
                         buf2.Foward(5);
-                        sectors1 = buf2.GetVal(0) * 65536 + buf2.GetVal(1) * 256
+                        startSector = buf2.GetVal(0) * 65536 + buf2.GetVal(1) * 256
                                  + buf2.GetVal(2);
                         sectorCount = buf2.GetVal(3) * 256 + buf2.GetVal(4);
                     }
@@ -1850,7 +1850,7 @@ namespace D77Library
         /// --------------------------------------------------------------------
         private string GetFileDate(DiskIO d, int offset)
         {
-            DateTime now;
+            DateTime date;
 
             // 日時フィールドから日付部分を取得
             string buf;
@@ -1880,10 +1880,10 @@ namespace D77Library
             }
 
             // 書式を確認して文字列に返す
-            if (!DateTime.TryParse(buf, out now))
-                now = DateTime.Parse("1982/04/01 00:00:00");
+            if (!DateTime.TryParse(buf, out date))
+                date = DateTime.Parse("1982/04/01 00:00:00");
 
-            return now.ToString();
+            return date.ToString();
         }
 
 
