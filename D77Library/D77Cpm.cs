@@ -334,10 +334,10 @@ namespace D77Library
                     break;
 
                 byte[] buf1 = Common.Encode.Str2Bin(str, Common.Encode.Encoding.ASCII);
-                int po = p;
-                int al = buf1.Length + 2;
-                BufferResize(ref buf, po + al);
-                Buffer.BlockCopy(buf1, 0, buf, po, al - 2);
+                int index = p;
+                int length = buf1.Length + 2;
+                BufferResize(ref buf, index + length);
+                Buffer.BlockCopy(buf1, 0, buf, index, length - 2);
                 p += buf1.Length + 2;
                 buf[p-2] = 0x0d;
                 buf[p-1] = 0x0a;
@@ -439,13 +439,13 @@ namespace D77Library
 
             dirInfo[] dirInfo = GetDirInfo().OrderBy(n => n.fileName + "." + n.extention).ThenBy(n => n.segment).ToArray();
 
-            string flagOfFile = "";
+            string currentFile = "";
             int cnt = 0;
             for(int r = 0; r < dirInfo.Length; r++)
             {
-                if(!flagOfFile.Equals(dirInfo[r].fileName + "." + dirInfo[r].extention))
+                if(!currentFile.Equals(dirInfo[r].fileName + "." + dirInfo[r].extention))
                 {
-                    flagOfFile = dirInfo[r].fileName + "." + dirInfo[r].extention;
+                    currentFile = dirInfo[r].fileName + "." + dirInfo[r].extention;
                     cnt = 0;
                     Array.Resize<FileInfo>(ref fileInfo, fileInfo.Length + 1);
                     fileInfo[fileInfo.Length - 1] = new FileInfo();
@@ -466,7 +466,7 @@ namespace D77Library
 
                 cnt++;
 
-                if(r == dirInfo.Length-1 || !flagOfFile.Equals(dirInfo[r + 1].fileName + "." + dirInfo[r + 1].extention))
+                if(r == dirInfo.Length-1 || !currentFile.Equals(dirInfo[r + 1].fileName + "." + dirInfo[r + 1].extention))
                 {
                     fileInfo[fileInfo.Length - 1].Extents = cnt;
                     fileInfo[fileInfo.Length - 1].Records = (dirInfo[r].segment * 128) + dirInfo[r].records;

@@ -48,14 +48,13 @@ namespace D77Library
         {
             get
             {
-                DiskSpec spec = new DiskSpec(DiskType);
-                return spec.SectorsPerSide;
+                return new DiskSpec(DiskType).SectorsPerSide;
             }
         }
         #endregion
 
 
-        #region TypeFortification
+        #region Types
         public class DosInfo
         {
             public int BytesPerSector;
@@ -163,7 +162,7 @@ namespace D77Library
         }
         #endregion
 
-        #region Variants
+        #region Fields
         DiskIO disk;
         FileInfo fileInfo;
         DosInfo volumeInfo = new DosInfo();
@@ -1089,8 +1088,7 @@ namespace D77Library
                             this.DiskRead(ref s);
                             s.CallBack = this.NextSectorRead;
                             s.Position = 0;
-                            FileInfo[] fInfoArray = _Dir(ref s, path + fInfo.FileName + "\\");
-                            list.AddRange(fInfoArray);
+                            list.AddRange(_Dir(ref s, path + fInfo.FileName + "\\"));
                         }
                     }
                 }
