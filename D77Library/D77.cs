@@ -715,8 +715,7 @@ namespace D77Library
                     }
                 }
                 if (isFlex) {
-                    byte format2 = buf[0x27];
-                    switch (format2) {
+                    switch (buf[0x27]) {
                         case 0x20:
                             return 0x30;
                         case 0x10:
@@ -926,15 +925,15 @@ namespace D77Library
         // 現在のイメージ数を返す
         private int GetImageNumber() {
             int imageNumber = 1;
-            int temp = 0;
-            int imgSize = GetImageSize(temp);
+            int pos = 0;
+            int imgSize = GetImageSize(pos);
             if (imgSize <= 0)
                 throw new D77Exception(D77Msg.DeviceIOError);
             while (fileBuf.Length > imgSize) {
                 imageNumber++;
-                temp = imgSize;
-                int size = GetImageSize(temp);
-                if (size <= 0 || size > fileBuf.Length - temp)
+                pos = imgSize;
+                int size = GetImageSize(pos);
+                if (size <= 0 || size > fileBuf.Length - pos)
                     throw new D77Exception(D77Msg.DeviceIOError);
                 imgSize += size;
             }
