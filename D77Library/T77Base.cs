@@ -111,9 +111,7 @@ namespace D77Library
 
         public virtual void Write(string filePath)
         {
-            byte[] buf = SetTapeData();
-
-            File.WriteAllBytes(filePath, buf);
+            File.WriteAllBytes(filePath, SetTapeData());
         }
 
         public virtual void Clear()
@@ -215,8 +213,8 @@ namespace D77Library
             if (pos < 0)
                 return 0;
 
-            if (pos > (int)dataBuf.Length)
-                return (int)dataBuf.Length;
+            if (pos > dataBuf.Length)
+                return dataBuf.Length;
 
             return pos;
         }
@@ -234,7 +232,7 @@ namespace D77Library
         // 早送り
         public void FastFoward()
         {
-            current = (int)dataBuf.Length;
+            current = dataBuf.Length;
             eot = true;
         }
 
@@ -427,7 +425,7 @@ namespace D77Library
         {
             // 最終位置の判定
 
-            if (pos > (int)fileBuf.Length - 2)
+            if (pos > fileBuf.Length - 2)
                 return DataType.OutOfData;
 
             // マーカー
@@ -437,7 +435,7 @@ namespace D77Library
 
             // パルスの判定
 
-            if (pos <= (int)fileBuf.Length - 4)
+            if (pos <= fileBuf.Length - 4)
             {
                 if ((fileBuf[pos] & 0x80) == 0 && (fileBuf[pos + 2] & 0x80) == 0)
                     return DataType.Skip;
@@ -465,7 +463,7 @@ namespace D77Library
         {
             // ヘッダ
             byte[] buf = Encoding.GetEncoding("shift_jis").GetBytes(header);
-            Array.Resize(ref buf, (int)(dataBuf.Length * 44) + 16 - GetNumberOfMark() * 40);
+            Array.Resize(ref buf, dataBuf.Length * 44 + 16 - GetNumberOfMark() * 40);
 
             byte s = (byte)(limit == (int)Limit.Speed2400 ? 15 : 26);
             byte l = (byte)(limit == (int)Limit.Speed2400 ? 29 : 48);

@@ -190,7 +190,7 @@ namespace D77Library
             byte n, m;
 
             T77Data[] a = DataBuf;
-            int old = (int)a.Length;
+            int old = a.Length;
             int size = GetBinarySize(buf, fileType);
 
             if (Current + size > a.Length)
@@ -458,7 +458,7 @@ namespace D77Library
 
             // ファイルモードチェック
             if (fileInfo.FileType != (byte)FileType.BIN ||
-                fileInfo.BinaryType != 0x00 ||
+                fileInfo.BinaryType != (byte)BinaryType.NOR ||
                 fileInfo.FileMode != (byte)FileMode.NOR)
                 throw new D77Exception(string.Format(D77Msg.BadFileMode, fileInfo.FileName));
 
@@ -512,11 +512,11 @@ namespace D77Library
 
         public void Savem(string fileName, string motFile)
         {
-            int start = 0, end = 0;
+            int start = 0, entry = 0;
             string title = "";
-            byte[] buf = FileUtility.ReadMotorolaS(motFile, ref start, ref end, ref title);
+            byte[] buf = FileUtility.ReadMotorolaS(motFile, ref start, ref entry, ref title);
 
-            Savem(fileName, buf, start, end);
+            Savem(fileName, buf, start, entry);
         }
 
         public void Savem(string fileName, string motFile, int start)
@@ -632,12 +632,12 @@ namespace D77Library
 
             while (!EOT)
             {
-                object o;
+                FileInfo info;
 
-                if ((o = GetFileInfo(Current)) != null)
+                if ((info = GetFileInfo(Current)) != null)
                 {
                     Array.Resize(ref buf, buf.Length + 1);
-                    buf[buf.Length - 1] = (FileInfo)o;
+                    buf[buf.Length - 1] = info;
                     buf[buf.Length - 1].FileNo = buf.Length - 1;
                 }
             }
