@@ -355,7 +355,7 @@ namespace D77Library
         {
             byte[] buf = LoadBinary(fileName);
 
-            if(fileInfo.FileType != (byte)FileType.BIN || fileInfo.BinaryType != 0x00 || buf.Length < 10)
+            if(fileInfo.FileType != (byte)FileType.BIN || fileInfo.BinaryType != (byte)BinaryType.NOR || buf.Length < 10)
                 throw new D77Exception(string.Format(D77Msg.BadFileMode, fileName));
 
             int l = buf[1] * 256 + buf[2];

@@ -1266,11 +1266,11 @@ namespace D77Library
 
         private string GetFileDate(DiskIO d)
         {
-            int t = d.GetVal(23) * 0x100 + d.GetVal(22);
+            int dosTime = d.GetVal(23) * 0x100 + d.GetVal(22);
             DateTime date;
-            int d2 = d.GetVal(25) * 0x100 + d.GetVal(24);
-            int fileHour = t >> 11, fileMin = (t & 2016) >> 5, fileSec = (t & 0x1f) * 2,
-                fileYear = (d2 >> 9) + 1980, fileMonth = (d2 & 480) >> 5, fileDate = (d2 & 0x1f);
+            int dosDate = d.GetVal(25) * 0x100 + d.GetVal(24);
+            int fileHour = dosTime >> 11, fileMin = (dosTime & 2016) >> 5, fileSec = (dosTime & 0x1f) * 2,
+                fileYear = (dosDate >> 9) + 1980, fileMonth = (dosDate & 480) >> 5, fileDate = (dosDate & 0x1f);
             if (!DateTime.TryParse(string.Format("{0}/{1}/{2} {3}:{4}:{5}",
                 fileYear.ToString("D4"), fileMonth.ToString("D2"), fileDate.ToString("D2"),
                 fileHour.ToString("D2"), fileMin.ToString("D2"), fileSec.ToString("D2")),

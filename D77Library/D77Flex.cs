@@ -299,11 +299,11 @@ namespace D77Library
                 do
                 {
                     i = j;
-                    byte[] b2 = InputLineBuffer(fileName);
-                    if (!disk.Eof || b2.Length > 0)
+                    byte[] line = InputLineBuffer(fileName);
+                    if (!disk.Eof || line.Length > 0)
                     {
-                        BufferResize(ref b, (j = i + b2.Length + 2));
-                        Buffer.BlockCopy(b2, 0x00, b, i, b2.Length);
+                        BufferResize(ref b, (j = i + line.Length + 2));
+                        Buffer.BlockCopy(line, 0x00, b, i, line.Length);
                         b[j - 2] = 0x0d;
                         b[j - 1] = 0x0a;
                     }

@@ -1576,7 +1576,7 @@ namespace D77Library
 
             // 最上位ディレクトリディスクリプタエリアを仮設定
             FileInfo[] info = new FileInfo[1];
-            FileInfo[] info2 = GetFdSector(volumeInfo.RootFdSector, "/");
+            FileInfo[] subFiles = GetFdSector(volumeInfo.RootFdSector, "/");
 
             // 最上位ディレクトリ初期化
             info[0] = new FileInfo();
@@ -1611,8 +1611,8 @@ namespace D77Library
                 sectors = disk.GetVal(3) * 256 + disk.GetVal(4);
             }
             pos = info.Length;
-            Array.Resize(ref info, pos + info2.Length);
-            Array.Copy(info2, 0, info, pos, info2.Length);
+            Array.Resize(ref info, pos + subFiles.Length);
+            Array.Copy(subFiles, 0, info, pos, subFiles.Length);
             return info;
         }
 
@@ -1679,10 +1679,10 @@ namespace D77Library
             sectors = fd.GetVal(3) * 256 + fd.GetVal(4);
             do
             {
-                FileInfo[] info1 = GetDir(sector, sectors, size, path, isFirstSegment);
+                FileInfo[] files = GetDir(sector, sectors, size, path, isFirstSegment);
                 int pos = info.Length;
-                Array.Resize(ref info, pos + info1.Length);
-                Array.Copy(info1, 0, info, pos, info1.Length);
+                Array.Resize(ref info, pos + files.Length);
+                Array.Copy(files, 0, info, pos, files.Length);
                 size -= sectors * 256;
                 fd.Foward(5);
                 sector = fd.GetVal(0) * 65536 + fd.GetVal(1) * 256
@@ -1764,10 +1764,10 @@ namespace D77Library
 
                     if ((info[pos - 1].Attribute & 0x80) != 0)
                     {
-                        FileInfo[] info2 = GetFdSector(info[pos - 1].FdSector,
+                        FileInfo[] subFiles = GetFdSector(info[pos - 1].FdSector,
                                               path + info[pos - 1].FileName + "/");
-                        Array.Resize(ref info, pos + info2.Length);
-                        Array.Copy(info2, 0, info, pos, info2.Length);
+                        Array.Resize(ref info, pos + subFiles.Length);
+                        Array.Copy(subFiles, 0, info, pos, subFiles.Length);
                         pos = info.Length;
                     }
                 }
@@ -1790,16 +1790,16 @@ namespace D77Library
         private byte[] CheckFileName(string fileName)
         {
             // ファイル名の使用文字種をチェックする
-            string fN = fileName.Substring(fileName.LastIndexOf('/') + 1);
-            if ( !char.IsLetter(fN[0]) )
+            string name = fileName.Substring(fileName.LastIndexOf('/') + 1);
+            if ( !char.IsLetter(name[0]) )
                 throw new D77Exception(string.Format(
                           D77Msg.BadFileDescriptor, fileName));
-            if (Regex.IsMatch(fN, "[^A-Za-z0-9._]"))
+            if (Regex.IsMatch(name, "[^A-Za-z0-9._]"))
                 throw new D77Exception(
                              string.Format(D77Msg.BadFileDescriptor, fileName));
 
             // 文字セットにShift_JISを用いるのでエンコードする
-            byte[] b = Encoding.GetEncoding("shift_jis").GetBytes(fN);
+            byte[] b = Encoding.GetEncoding("shift_jis").GetBytes(name);
 
             // 29バイトを超えたらエラー
             if (b.Length > 29)
