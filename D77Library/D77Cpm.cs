@@ -333,12 +333,12 @@ namespace D77Library
                 if(str.Equals("\x1a"))    // SUB
                     break;
 
-                byte[] buf1 = Common.Encode.Str2Bin(str, Common.Encode.Encoding.ASCII);
+                byte[] bytes = Common.Encode.Str2Bin(str, Common.Encode.Encoding.ASCII);
                 int index = p;
-                int length = buf1.Length + 2;
+                int length = bytes.Length + 2;
                 BufferResize(ref buf, index + length);
-                Buffer.BlockCopy(buf1, 0, buf, index, length - 2);
-                p += buf1.Length + 2;
+                Buffer.BlockCopy(bytes, 0, buf, index, length - 2);
+                p += bytes.Length + 2;
                 buf[p-2] = 0x0d;
                 buf[p-1] = 0x0a;
             }
@@ -653,31 +653,31 @@ namespace D77Library
             if(Regex.IsMatch(fname + extension, @"[_<>.,;:=?*\[\]]"))
                 throw new D77Exception(string.Format(D77Msg.BadFileDescriptor, fileName));
             
-            byte[] buf1 = Encoding.GetEncoding("shift_jis").GetBytes(fname); 
-            if(buf1.Length > 8)
+            byte[] nameBytes = Encoding.GetEncoding("shift_jis").GetBytes(fname); 
+            if(nameBytes.Length > 8)
                 throw new D77Exception(string.Format(D77Msg.BadFileDescriptor, fileName));
 
-            for(int r = 0; r < buf1.Length; r++)
+            for(int r = 0; r < nameBytes.Length; r++)
             {
-                if(buf1[r] > 0x7f)
+                if(nameBytes[r] > 0x7f)
                     throw new D77Exception(string.Format(D77Msg.BadFileDescriptor, fileName));
 
-                binary[r] = buf1[r];
+                binary[r] = nameBytes[r];
             }
 
             if(!extension.Equals(""))
             {
-                byte[] buf2 = Encoding.GetEncoding("shift_jis").GetBytes(extension); 
+                byte[] extBytes = Encoding.GetEncoding("shift_jis").GetBytes(extension); 
 
-                if(buf2.Length > 3)
+                if(extBytes.Length > 3)
                     throw new D77Exception(string.Format(D77Msg.BadFileDescriptor, fileName));
                 
-                for(int r = 0; r < buf2.Length; r++)
+                for(int r = 0; r < extBytes.Length; r++)
                 {
-                    if(buf2[r] > 0x7f)
+                    if(extBytes[r] > 0x7f)
                         throw new D77Exception(string.Format(D77Msg.BadFileDescriptor, fileName));
 
-                    binary[r + 8] = buf2[r];
+                    binary[r + 8] = extBytes[r];
                 }
             }
 

@@ -421,9 +421,9 @@ namespace D77Library
 			buf[0x1D] = (byte)dDateTime.Hour;
 			buf[0x1E] = (byte)(dDateTime.Minute);
 			//Volume Name
-			byte[] buf2 = Encoding.GetEncoding("shift_jis").GetBytes(diskName.Equals("")?"OS-9":diskName);
-			buf2[(buf2.Length) < 32 ? buf2.Length - 1 : 31] += (byte)0x80;
-			Buffer.BlockCopy(buf2, 0, buf, 0x1F, buf2.Length<=32?buf2.Length:32);
+			byte[] name = Encoding.GetEncoding("shift_jis").GetBytes(diskName.Equals("")?"OS-9":diskName);
+			name[(name.Length) < 32 ? name.Length - 1 : 31] += (byte)0x80;
+			Buffer.BlockCopy(name, 0, buf, 0x1F, name.Length<=32?name.Length:32);
 
 			//セクタ更新
     		Diskout(1, 0, 1, buf);
