@@ -48,14 +48,13 @@ namespace D77Library
         {
             get
             {
-                DiskSpec spec = new DiskSpec(DiskType);
-                return spec.SectorsPerSide;
+                return new DiskSpec(DiskType).SectorsPerSide;
             }
         }
         #endregion
 
 
-        #region TypeFortification
+        #region Types
         public class DosInfo
         {
             public int BytesPerSector;
@@ -163,7 +162,7 @@ namespace D77Library
         }
         #endregion
 
-        #region Variants
+        #region Fields
         DiskIO disk;
         FileInfo fileInfo;
         DosInfo volumeInfo = new DosInfo();
@@ -1089,8 +1088,7 @@ namespace D77Library
                             this.DiskRead(ref s);
                             s.CallBack = this.NextSectorRead;
                             s.Position = 0;
-                            FileInfo[] fInfoArray = _Dir(ref s, path + fInfo.FileName + "\\");
-                            list.AddRange(fInfoArray);
+                            list.AddRange(_Dir(ref s, path + fInfo.FileName + "\\"));
                         }
                     }
                 }
@@ -1268,11 +1266,11 @@ namespace D77Library
 
         private string GetFileDate(DiskIO d)
         {
-            int t = d.GetVal(23) * 0x100 + d.GetVal(22);
+            int dosTime = d.GetVal(23) * 0x100 + d.GetVal(22);
             DateTime date;
-            int d2 = d.GetVal(25) * 0x100 + d.GetVal(24);
-            int fileHour = t >> 11, fileMin = (t & 2016) >> 5, fileSec = (t & 0x1f) * 2,
-                fileYear = (d2 >> 9) + 1980, fileMonth = (d2 & 480) >> 5, fileDate = (d2 & 0x1f);
+            int dosDate = d.GetVal(25) * 0x100 + d.GetVal(24);
+            int fileHour = dosTime >> 11, fileMin = (dosTime & 2016) >> 5, fileSec = (dosTime & 0x1f) * 2,
+                fileYear = (dosDate >> 9) + 1980, fileMonth = (dosDate & 480) >> 5, fileDate = (dosDate & 0x1f);
             if (!DateTime.TryParse(string.Format("{0}/{1}/{2} {3}:{4}:{5}",
                 fileYear.ToString("D4"), fileMonth.ToString("D2"), fileDate.ToString("D2"),
                 fileHour.ToString("D2"), fileMin.ToString("D2"), fileSec.ToString("D2")),
