@@ -36,7 +36,7 @@ namespace D77Manager
                 #endregion
                 #region テキストを読み込む
                 HDFM hddFormat = disk.DOS;
-                if (lvItem.ImageIndex == (int)iconType.HHD_TextFile)
+                if (lvItem.ImageIndex == (int)iconType.TextFile)
                 {
                     linesSjis = hddFormat.ReadText(doscd + file, true);
                     lines
@@ -279,7 +279,7 @@ namespace D77Manager
                         opened = true;
                         break;
                     case OS.OS9:
-                        if (lvItem.ImageIndex != (int)iconType.DOS_TextFile)
+                        if (lvItem.ImageIndex != (int)iconType.Folder)
                         {
                             data = ((D77Os9)disk.D77).ReadBinary(os9cd + file);
                             file = os9cd + file;
@@ -296,7 +296,7 @@ namespace D77Manager
                         break;
                     case OS.MSDOS:
                         if (lvItem.ImageIndex
-                            != (int)iconType.DOS_TextFile)
+                            != (int)iconType.Folder)
                         {
                             data = (byte[])((D77Dos)disk.D77).ReadBinary(doscd + file);
                             file = doscd + file;
@@ -478,7 +478,7 @@ namespace D77Manager
                 #endregion
                 #region バイナリを読み込む
                 if (lvItem.ImageIndex
-                    != (int)iconType.DOS_TextFile)
+                    != (int)iconType.Folder)
                 {
                     data = disk.DOS.ReadBinary(doscd + file);
                     opened = true;
@@ -707,7 +707,7 @@ namespace D77Manager
             List<ListViewItem> items
                     = new List<ListViewItem>();
             foreach (ListViewItem item in lstvMain.SelectedItems)
-                if (item.ImageIndex != (int)iconType.SearchFolder)
+                if (item.ImageIndex != (int)iconType.ParentFolder)
                     items.Add(item);
             return items;
         }

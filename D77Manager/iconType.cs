@@ -5,9 +5,9 @@ namespace D77Manager
     /// </summary>
     public enum iconType
     {
-        DOS_TextFile = 6,   // フォルダー
-        SearchFolder = 7,   // 親フォルダー (..)
-        HHD_TextFile = 10,  // テキスト
+        Folder = 6,         // フォルダー
+        ParentFolder = 7,   // 親フォルダー (..)
+        TextFile = 10,      // テキスト
         BasicBin = 13,
         BasicAsc = 14,
         Ascii = 15,
