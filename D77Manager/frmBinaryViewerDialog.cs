@@ -774,7 +774,7 @@ namespace D77Manager
 							int cnt = j + i * 0x0010 + k;
 							buf.Append(obj[cnt].ToString("X2") + " ");
 							sumari += obj[cnt];
-							hsum[k] += (byte)(obj[cnt]);
+							hsum[k] += obj[cnt];
 							sumall += obj[cnt];
 						}
 						else

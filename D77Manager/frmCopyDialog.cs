@@ -291,7 +291,7 @@ namespace D77Manager
 								node = treeFileCopy.SelectedNode;
 								while( level-- > 1 )
 								{
-									path = (string)node.Text + PathChar + path;
+									path = node.Text + PathChar + path;
 									node = node.Parent;
 								}
 							}
@@ -316,7 +316,7 @@ namespace D77Manager
 								node = treeFileCopy.SelectedNode;
 								while( level-- > 1 )
 								{
-									path = (string)node.Text + PathChar + path;
+									path = node.Text + PathChar + path;
 									node = node.Parent;
 								}
 							}

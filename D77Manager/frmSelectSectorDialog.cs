@@ -29,7 +29,7 @@ namespace D77Manager
             {
                 this.cmbTrack.Enabled = true;
                 this.cmbSide.Enabled = true;
-                switch ((this.Disk.D77 as D77Base).FormatType)
+                switch (this.Disk.D77.FormatType)
                 {
                     case 0x00:
                     case 0x01:
@@ -53,7 +53,7 @@ namespace D77Manager
                     case 0x12:
                         this.cmbSelectTSS.Items.Add("VOLUME HEADER (1/0/1)");
                         this.cmbSelectTSS.Items.Add("ALLOCATION MAP (1/0/2)");
-                        this.cmbSelectTSS.Items.Add("ROOT FD SECTOR (1/0/" + ((this.Disk.D77 as D77Base).FormatType == 0x10 ? 3 : 4) + ")");
+                        this.cmbSelectTSS.Items.Add("ROOT FD SECTOR (1/0/" + (this.Disk.D77.FormatType == 0x10 ? 3 : 4) + ")");
                         this.lblCluster.Text = "Cluster";
                         this.txtCluster.Enabled = false;
                         break;
@@ -108,7 +108,7 @@ namespace D77Manager
             {
                 this.cmbTrack.Enabled = false;
                 this.cmbSide.Enabled = false;
-                DosInfo di = (Disk.DOS as DOSBase).VolumeInfo;
+                DosInfo di = Disk.DOS.VolumeInfo;
                 int fat1 = di.SectorsPerFat + 2;
                 int fat2 = fat1 + di.SectorsPerFat;
                 this.cmbSelectTSS.Items.Add("MBR (0/0/1)");
@@ -130,7 +130,7 @@ namespace D77Manager
                 this.maxside = 2;
                 this.maxsct = 16;
 
-                switch ((Disk.D77 as D77Base).FormatType)
+                switch (Disk.D77.FormatType)
                 {
                     case 0x30: this.maxsct = 32; break;
                     case 0x31: this.maxside = 1; break;
@@ -157,7 +157,7 @@ namespace D77Manager
             {
                 maxtrk = 1;
                 maxside = 2;
-                maxsct = (Disk.DOS as DOSBase).VolumeInfo.TotalSectors;
+                maxsct = Disk.DOS.VolumeInfo.TotalSectors;
                 Track = 0;
                 Side = 0;
                 cmbSector.Items.Add(1);
@@ -189,7 +189,7 @@ namespace D77Manager
 
         private void cmbSelectTSS_SelectionChangeCommitted(object sender, EventArgs e)
         {
-            if (this.Disk.Type != Disk.DiskType.D77 || (this.Disk.D77 as D77Base).FormatType != (byte)OS.UNFORMAT)
+            if (this.Disk.Type != Disk.DiskType.D77 || this.Disk.D77.FormatType != (byte)OS.UNFORMAT)
             {
                 string[] tss;
                 string tmp = cmbSelectTSS.SelectedItem.ToString();
@@ -218,7 +218,7 @@ namespace D77Manager
                 c = Convert.ToInt32(t.StartsWith("$") ? t.Substring(1).Trim() : t, 16);
                 if (this.Disk.Type == Disk.DiskType.D77)
                 {
-                    switch ((this.Disk.D77 as D77Base).FormatType)
+                    switch (this.Disk.D77.FormatType)
                     {
                         case 0x00:
                             this.cmbTrack.Text = (c / 4 + 2).ToString();
@@ -252,7 +252,7 @@ namespace D77Manager
                 }
                 else
                 {
-                    DosInfo di = (this.Disk.DOS as DOSBase).VolumeInfo;
+                    DosInfo di = this.Disk.DOS.VolumeInfo;
                     c = (c - 2) * di.SectorsPerCluster + di.BootSectors + di.SectorsPerFat * di.Fats + di.RootDirSectors + 1;
                     this.cmbSector.Text = c.ToString();
                 }
