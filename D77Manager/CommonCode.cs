@@ -570,11 +570,11 @@ namespace D77Manager
         /// <summary>
         /// 指定したバイナリを調べて、バイナリ（行末にNull）かどうかを判定
         /// </summary>
-        /// <param name="obj"></param>
+        /// <param name="data"></param>
         /// <returns></returns>
-        static public bool IsBinary(byte[] obj)
+        static public bool IsBinary(byte[] data)
         {
-            if (obj.Contains((byte)'\0'))
+            if (data.Contains((byte)'\0'))
                 return true;
             return false;
         }
@@ -589,23 +589,23 @@ namespace D77Manager
             return IsBinary(System.IO.File.ReadAllBytes(fname));
         }
 
-        static public bool IsBinaryCpm(byte[] obj)
+        static public bool IsBinaryCpm(byte[] data)
         {
             int i = 0;
-            for (; i < obj.Length && obj[i] == 0; i++) ;
-            while (i < obj.Length)
+            for (; i < data.Length && data[i] == 0; i++) ;
+            while (i < data.Length)
             {
-                if (obj[i++] == 0) return true;
+                if (data[i++] == 0) return true;
             }
             return false;
         }
 
-        static public bool IsBinaryFlex(byte[] obj)
+        static public bool IsBinaryFlex(byte[] data)
         {
-            for (int i = 0; i < obj.Length; )
+            for (int i = 0; i < data.Length; )
             {
-                if (obj[i] == 0x09) i += 2;
-                else if (obj[i] > 0 && obj[i] < 5) return true;
+                if (data[i] == 0x09) i += 2;
+                else if (data[i] > 0 && data[i] < 5) return true;
                 else i++;
             }
             return false;

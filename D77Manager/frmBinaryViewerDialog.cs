@@ -26,7 +26,7 @@ namespace D77Manager
 		HDFM dos;
 		
 		string fname;
-		bool isMac;
+		bool isMachine;
 		int start;
 		int track;
 		int side;
@@ -56,14 +56,14 @@ namespace D77Manager
 			InitializeComponent();
 
 			mode = Dump.DiskFile;
-			isMac = false;
+			isMachine = false;
 			this.d77 = d77;
 			this.fname = fname;
 
 			if (d77.OSType == OS.FBASIC)
 			{
 				D77Basic.FileInfo[] info = d77.Files(fname);
-				isMac = (info[0].FileType == 2 || info[0].FileType == 9) &&
+				isMachine = (info[0].FileType == 2 || info[0].FileType == 9) &&
 					info[0].BinaryType == 0 &&
 					info[0].SeqType == 0;
 			}
@@ -74,7 +74,7 @@ namespace D77Manager
 			InitializeComponent();
 
 			mode = Dump.T77;
-			isMac = false;
+			isMachine = false;
 			this.t77 = t77;
 		}
 
@@ -87,7 +87,7 @@ namespace D77Manager
 			this.fno = fno;
 
 			T77Basic.FileInfo info = t77.Files()[fno];
-			isMac = info.FileType == 2 && info.BinaryType == 0;
+			isMachine = info.FileType == 2 && info.BinaryType == 0;
 		}
 
 		public frmBinaryViewerDialog(HDFM dos)
@@ -95,7 +95,7 @@ namespace D77Manager
 			InitializeComponent();
 
 			mode = Dump.Hdd;
-			isMac = false;
+			isMachine = false;
 			this.dos = dos;
 		}
 
@@ -104,7 +104,7 @@ namespace D77Manager
 			InitializeComponent();
 
 			mode = Dump.HddFile;
-			isMac = false;
+			isMachine = false;
 			this.dos = dos;
 			this.fname = fname;
 		}
@@ -162,7 +162,7 @@ namespace D77Manager
 					case Dump.TapeFile:
 					case Dump.HddFile:
 
-						mnuBinaryViewerMemDump.Enabled = isMac;
+						mnuBinaryViewerMemDump.Enabled = isMachine;
 						mnuBinaryViewAbsoluteAddr.Enabled = false;
 
 						mnuBinaryViewSecor.Enabled = false;
@@ -547,13 +547,11 @@ namespace D77Manager
 
 		private string FileDump()
 		{
-			OS os = d77.OSType;
-
-			switch (os)
+			switch (d77.OSType)
 			{
 				case OS.FBASIC:
 
-					if (isMac && mnuBinaryViewerMemDump.Checked)
+					if (isMachine && mnuBinaryViewerMemDump.Checked)
 					{
 						binary = d77.Loadm(fname);
 						start = d77.StartAddr;
@@ -661,7 +659,7 @@ namespace D77Manager
 
 		private string TapeFileDump()
 		{
-			if (isMac && mnuBinaryViewerMemDump.Checked)
+			if (isMachine && mnuBinaryViewerMemDump.Checked)
 			{
 				binary = t77.Loadm(fno);
 				start = t77.StartAddr;
@@ -732,17 +730,17 @@ namespace D77Manager
 		}
 
 		// dump !!
-		private string BuildDump(int start, byte[] obj)
+		private string BuildDump(int start, byte[] data)
 		{
 			StringBuilder buf = new StringBuilder();
 
-			int n = GetAddrLeng(start + obj.Length - 1);
+			int n = GetAddrLeng(start + data.Length - 1);
 
 			// column head & underscore
 			string head = "ADDR".PadRight(n) + "  +0 +1 +2 +3 +4 +5 +6 +7 +8 +9 +A +B +C +D +E +F Sum  0123456789ABCDEF";
 
 			// roop 1 (addr line)
-			for(int j = 0 ; j < obj.Length ; j+= 0x0100)
+			for(int j = 0 ; j < data.Length ; j+= 0x0100)
 			{
 				// caption
 				buf.Append(head);
@@ -755,7 +753,7 @@ namespace D77Manager
 				int[] hsum = new int[16];
 
 				// roop 2 (addr line)
-				for (int i = 0; i < 16 && (j + i * 16) < obj.Length; i++)
+				for (int i = 0; i < 16 && (j + i * 16) < data.Length; i++)
 				{
 
 					int sumari = 0;
@@ -769,13 +767,13 @@ namespace D77Manager
 
 					for (int k = 0; k < 16; k++)
 					{
-						if (j + i * 0x0010 + k < obj.Length)
+						if (j + i * 0x0010 + k < data.Length)
 						{
 							int cnt = j + i * 0x0010 + k;
-							buf.Append(obj[cnt].ToString("X2") + " ");
-							sumari += obj[cnt];
-							hsum[k] += obj[cnt];
-							sumall += obj[cnt];
+							buf.Append(data[cnt].ToString("X2") + " ");
+							sumari += data[cnt];
+							hsum[k] += data[cnt];
+							sumall += data[cnt];
 						}
 						else
 						{
@@ -787,41 +785,41 @@ namespace D77Manager
 
 					for (int k = 0; k < 16; k++)
 					{
-						if (j + i * 0x0010 + k < obj.Length)
+						if (j + i * 0x0010 + k < data.Length)
 						{
 							int cnt = j + i * 0x0010 + k;
 							if (mnuBinaryViewIsKanji.Checked)
 							{
-								if (obj[cnt] < 0x20 ||
-									obj[cnt] == 0x7f ||
-									obj[cnt] == 0x80 ||
-									obj[cnt] == 0xa0 ||
-									obj[cnt] >= 0xf0)
+								if (data[cnt] < 0x20 ||
+									data[cnt] == 0x7f ||
+									data[cnt] == 0x80 ||
+									data[cnt] == 0xa0 ||
+									data[cnt] >= 0xf0)
 								{
 									strari[k] = 0x2e;
 								}
 								else
 								{
-									strari[k] = obj[cnt];
+									strari[k] = data[cnt];
 								}
 
 								if ((
-									(obj[cnt] >= 0x81 && obj[cnt] <= 0x9f) ||
-									(obj[cnt] >= 0xe0 && obj[cnt] <= 0xef)
+									(data[cnt] >= 0x81 && data[cnt] <= 0x9f) ||
+									(data[cnt] >= 0xe0 && data[cnt] <= 0xef)
 									) &&
-									(k < 15 && cnt < obj.Length - 1)
+									(k < 15 && cnt < data.Length - 1)
 									)
 								{
-									strari[k + 1] = obj[cnt + 1];
+									strari[k + 1] = data[cnt + 1];
 									k++;
 								}
 							}
 							else
 							{
-								if ((obj[cnt] >= 0x20 && obj[cnt] < 0x7f) ||
-									(obj[cnt] > 0xa0 && obj[cnt] < 0xe0))
+								if ((data[cnt] >= 0x20 && data[cnt] < 0x7f) ||
+									(data[cnt] > 0xa0 && data[cnt] < 0xe0))
 								{
-									strari[k] = obj[cnt];
+									strari[k] = data[cnt];
 								}
 								else
 								{
