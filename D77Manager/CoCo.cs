@@ -54,9 +54,9 @@ namespace D77Manager {
   public OS OSType {
    get{
     switch(this.GetFormatType()) {
-     case 0x10:
+     case (byte)OS.OS9:
       return OS.OS9;
-     case 0x30:
+     case (byte)OS.FLEX:
       return OS.FLEX;
      default:
       return OS.UNKNOWN;

@@ -53,13 +53,13 @@ namespace D77Manager
 				case 0:
 					this.Text = D77Man.CopyFiles;
 					this.lblFileCopy.Text = D77Man.CopyTo;
-					ostype = disk.Type==0 ? (disk.D77.OSType) : disk.Type==1 ? CMT : OS.MSDOS;
+					ostype = disk.Type==Disk.DiskType.D77 ? (disk.D77.OSType) : disk.Type==Disk.DiskType.T77 ? CMT : OS.MSDOS;
 					break;
 
 				case 1:
 					this.Text = D77Man.MoveFiles;
 					this.lblFileCopy.Text = D77Man.MoveTo;
-					ostype = disk.Type==0 ? (disk.D77.OSType) : disk.Type==1 ? CMT : OS.MSDOS;
+					ostype = disk.Type==Disk.DiskType.D77 ? (disk.D77.OSType) : disk.Type==Disk.DiskType.T77 ? CMT : OS.MSDOS;
 					break;
 
 				case 16:
@@ -86,7 +86,7 @@ namespace D77Manager
 						disk.Current = i;
 
 						// D77プロジェクト
-						if( disk.Type == 0 )
+						if( disk.Type == Disk.DiskType.D77 )
 						{
 							TreeNode[] nodes = new TreeNode[0];
 
@@ -122,7 +122,7 @@ namespace D77Manager
 								this.treeFileCopy.Nodes.Add( DnNode );
 							}
 						}
-						if( disk.Type == 1 && ostype == CMT )
+						if( disk.Type == Disk.DiskType.T77 && ostype == CMT )
 						{
 							TreeNode DriveNode = new TreeNode(
 								Path.GetFileName(disk.FilePath),
@@ -131,7 +131,7 @@ namespace D77Manager
 							DriveNode.Tag = i;
 							this.treeFileCopy.Nodes.Add( DriveNode );
 						}
-						if( disk.Type == 2 && ostype == OS.MSDOS )
+						if( disk.Type == Disk.DiskType.HDD && ostype == OS.MSDOS )
 						{
 							TreeNode[] nodes = new TreeNode[0];
 							
@@ -162,7 +162,7 @@ namespace D77Manager
 					{
 						disk.Current = i;
 
-						if( disk.Type == 0 )
+						if( disk.Type == Disk.DiskType.D77 )
 						{
 							TreeNode[] nodes = new TreeNode[0];
 							
@@ -259,7 +259,7 @@ namespace D77Manager
 						int level = treeFileCopy.SelectedNode.Level;
 						TreeNode node;
 
-						if( disk.Type != 2 )
+						if( disk.Type != Disk.DiskType.HDD )
 						{
 							PathChar = ostype==OS.OS9 ? "/" : "\\";
 							destno = treeFileCopy.SelectedNode.ImageIndex;
@@ -300,7 +300,7 @@ namespace D77Manager
 								path = PathChar + path;
 							}
 						}
-						else if( disk.Type == 2 )
+						else if( disk.Type == Disk.DiskType.HDD )
 						{
 							PathChar = "\\";
 							level = treeFileCopy.SelectedNode.Level;

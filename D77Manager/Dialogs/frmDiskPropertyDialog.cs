@@ -22,7 +22,7 @@ namespace D77Manager
 
         private void frmDiskPropertyDialog_Load(object sender, EventArgs e)
         {
-            if (this.disk.Type == 2) {
+            if (this.disk.Type == Disk.DiskType.HDD) {
                 this.txtDiskName.Text = this.disk.DOS.PartitionName;
                 this.chkProtect.Visible = false;
             }
@@ -36,7 +36,7 @@ namespace D77Manager
 
         private void btnPropertyOk_Click(object sender, EventArgs e)
         {
-            if (this.disk.Type == 2) {
+            if (this.disk.Type == Disk.DiskType.HDD) {
                 this.disk.DOS.PartitionName = this.txtDiskName.Text;
             }
             else {
