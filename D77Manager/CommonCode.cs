@@ -448,13 +448,13 @@ namespace D77Manager
         }
 
         /// <summary>
-        /// 使用バイト数を取得（ＯＳ９用）
+        /// 使用セクタ数を取得（ＯＳ９用）
         /// </summary>
         /// <param name="os9"></param>
         /// <returns></returns>
-        static public int GetOs9UseBytes(D77Os9 os9)
+        static public int GetOs9UsedSectors(D77Os9 os9)
         {
-            int nBytes = 0;
+            int nSectors = 0;
             byte[] buf = new byte[0x200];
 
             System.Buffer.BlockCopy(os9.Diskin(1, 0, 2), 0, buf, 0, 0x100);
@@ -465,10 +465,10 @@ namespace D77Manager
                 int b = buf[i];
                 for (int j = 0; j < 8; j++)
                 {
-                    nBytes += ((b & (1 << j)) == 0 ? 0 : 1);
+                    nSectors += ((b & (1 << j)) == 0 ? 0 : 1);
                 }
             }
-            return nBytes;
+            return nSectors;
         }
 
         /// <summary>
@@ -645,7 +645,7 @@ namespace D77Manager
 
             try
             {
-                byte[] buf = Common.FileUtility.ReadIntelHex(path, ref startAddress, ref execAddress);
+                Common.FileUtility.ReadIntelHex(path, ref startAddress, ref execAddress);
             }
             catch
             {

@@ -113,8 +113,6 @@ namespace D77Manager
 		{
 			try
 			{
-				StringBuilder buf = new StringBuilder();
-
 				Width = Properties.Settings.Default.BinaryWidth;
 				Height = Properties.Settings.Default.BinaryHeight;
 

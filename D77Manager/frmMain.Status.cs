@@ -107,7 +107,7 @@ namespace D77Manager
                             intClusters = os9.VolumeInfo.Sectors;
 
                             // Get a used count of a file
-                            intUseClusters = CommonCode.GetOs9UseBytes(os9);
+                            intUseClusters = CommonCode.GetOs9UsedSectors(os9);
 
                             // Get a free count
                             intFreeClusters = intClusters - intUseClusters;
