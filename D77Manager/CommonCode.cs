@@ -448,13 +448,13 @@ namespace D77Manager
         }
 
         /// <summary>
-        /// 使用バイト数を取得（ＯＳ９用）
+        /// 使用セクタ数を取得（ＯＳ９用）
         /// </summary>
         /// <param name="os9"></param>
         /// <returns></returns>
-        static public int GetOs9UseBytes(D77Os9 os9)
+        static public int GetOs9UsedSectors(D77Os9 os9)
         {
-            int nBytes = 0;
+            int nSectors = 0;
             byte[] buf = new byte[0x200];
 
             System.Buffer.BlockCopy(os9.Diskin(1, 0, 2), 0, buf, 0, 0x100);
@@ -465,10 +465,10 @@ namespace D77Manager
                 int b = buf[i];
                 for (int j = 0; j < 8; j++)
                 {
-                    nBytes += ((b & (1 << j)) == 0 ? 0 : 1);
+                    nSectors += ((b & (1 << j)) == 0 ? 0 : 1);
                 }
             }
-            return nBytes;
+            return nSectors;
         }
 
         /// <summary>
@@ -570,11 +570,11 @@ namespace D77Manager
         /// <summary>
         /// 指定したバイナリを調べて、バイナリ（行末にNull）かどうかを判定
         /// </summary>
-        /// <param name="obj"></param>
+        /// <param name="data"></param>
         /// <returns></returns>
-        static public bool IsBinary(byte[] obj)
+        static public bool IsBinary(byte[] data)
         {
-            if (obj.Contains((byte)'\0'))
+            if (data.Contains((byte)'\0'))
                 return true;
             return false;
         }
@@ -589,23 +589,23 @@ namespace D77Manager
             return IsBinary(System.IO.File.ReadAllBytes(fname));
         }
 
-        static public bool IsBinaryCpm(byte[] obj)
+        static public bool IsBinaryCpm(byte[] data)
         {
             int i = 0;
-            for (; i < obj.Length && obj[i] == 0; i++) ;
-            while (i < obj.Length)
+            for (; i < data.Length && data[i] == 0; i++) ;
+            while (i < data.Length)
             {
-                if (obj[i++] == 0) return true;
+                if (data[i++] == 0) return true;
             }
             return false;
         }
 
-        static public bool IsBinaryFlex(byte[] obj)
+        static public bool IsBinaryFlex(byte[] data)
         {
-            for (int i = 0; i < obj.Length; )
+            for (int i = 0; i < data.Length; )
             {
-                if (obj[i] == 0x09) i += 2;
-                else if (obj[i] > 0 && obj[i] < 5) return true;
+                if (data[i] == 0x09) i += 2;
+                else if (data[i] > 0 && data[i] < 5) return true;
                 else i++;
             }
             return false;
@@ -645,7 +645,7 @@ namespace D77Manager
 
             try
             {
-                byte[] buf = Common.FileUtility.ReadIntelHex(path, ref startAddress, ref execAddress);
+                Common.FileUtility.ReadIntelHex(path, ref startAddress, ref execAddress);
             }
             catch
             {
