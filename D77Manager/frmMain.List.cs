@@ -92,7 +92,7 @@ namespace D77Manager
                 this.confirmDlg = new frmConfirmSaveDialog();
             }
             DialogResult response;
-            DialogResult response1 = DialogResult.OK;
+            DialogResult lastResponse = DialogResult.OK;
             int org = disk.Current;
             for (int i = 0; i < disk.Count; i++)
             {
@@ -103,7 +103,7 @@ namespace D77Manager
                 }
                 if (disk.Update)
                 {
-                    if (response1 == DialogResult.Ignore)
+                    if (lastResponse == DialogResult.Ignore)
                     {
                         if (!this.SaveD77File())
                         {
@@ -133,7 +133,7 @@ namespace D77Manager
                                 disk.Current = org;
                                 return false;
                             }
-                            response1 = response;
+                            lastResponse = response;
                         }
                     }
                 }
@@ -187,32 +187,32 @@ namespace D77Manager
 
         private TreeNode GetDiskNode(D77Library.D77Base.D77Info info)
         {
-            int num = 0;
+            int imageIndex = 0;
             switch (info.OSType)
             {
                 case OS.FBASIC:
-                    num = 1;
+                    imageIndex = 1;
                     break;
                 case OS.OS9:
-                    num = 2;
+                    imageIndex = 2;
                     break;
                 case OS.CPM:
-                    num = 3;
+                    imageIndex = 3;
                     break;
                 case OS.FLEX:
-                    num = 0x12;
+                    imageIndex = 0x12;
                     break;
                 case OS.MSDOS:
-                    num = 0x13;
+                    imageIndex = 0x13;
                     break;
                 case OS.UNKNOWN:
-                    num = 5;
+                    imageIndex = 5;
                     break;
                 default:
-                    num = 4;
+                    imageIndex = 4;
                     break;
             }
-            return new TreeNode(info.DiskName, num, num);
+            return new TreeNode(info.DiskName, imageIndex, imageIndex);
         }
 
         private TreeNode GetDiskNode()
@@ -232,30 +232,30 @@ namespace D77Manager
                 TreeNode[] subNodes = new TreeNode[size];
                 for (int i = 0; i < size; i++)
                 {
-                    int num = 0;
+                    int imageIndex = 0;
                     switch (CommonCode.GetFbasicAttr(list[i].FileType, list[i].BinaryType))
                     {
                         case "0B":
-                            num = 13;
+                            imageIndex = 13;
                             break;
 
                         case "0A":
-                            num = 14;
+                            imageIndex = 14;
                             break;
 
                         case "1A":
-                            num = 15;
+                            imageIndex = 15;
                             break;
 
                         case "2B":
-                            num = 0x10;
+                            imageIndex = 0x10;
                             break;
 
                         default:
-                            num = 8;
+                            imageIndex = 8;
                             break;
                     }
-                    subNodes[i] = new TreeNode(list[i].FileName, num, num);
+                    subNodes[i] = new TreeNode(list[i].FileName, imageIndex, imageIndex);
                     subNodes[i].Tag = list[i].FileNo;
                 }
                 mainnode = new TreeNode(Path.GetFileName(disk.FilePath), 0x15, 0x15, subNodes);
@@ -273,30 +273,30 @@ namespace D77Manager
 
         private TreeNode GetTapeNode(string filename, int fileType, int binaryType)
         {
-            int num = 0;
+            int imageIndex = 0;
             switch (CommonCode.GetFbasicAttr(fileType, binaryType))
             {
                 case "0B":
-                    num = 13;
+                    imageIndex = 13;
                     break;
 
                 case "0A":
-                    num = 14;
+                    imageIndex = 14;
                     break;
 
                 case "1A":
-                    num = 15;
+                    imageIndex = 15;
                     break;
 
                 case "2B":
-                    num = 0x10;
+                    imageIndex = 0x10;
                     break;
 
                 default:
-                    num = 8;
+                    imageIndex = 8;
                     break;
             }
-            return new TreeNode(filename, num, num);
+            return new TreeNode(filename, imageIndex, imageIndex);
         }
 
         private void AddPartitionToTree(int node)
@@ -439,12 +439,12 @@ namespace D77Manager
             this.lstvMain.Columns[3].TextAlign = HorizontalAlignment.Right;
             this.lstvMain.Columns[4].Tag = "N";
             this.lstvMain.Columns[4].TextAlign = HorizontalAlignment.Right;
-            foreach (D77Library.T77Basic.FileInfo basic in disk.T77.Files())
+            foreach (D77Library.T77Basic.FileInfo info in disk.T77.Files())
             {
-                ListViewItem item = new ListViewItem(basic.FileName);
-                item.Tag = basic.FileNo;
-                string str = CommonCode.GetFbasicAttr(basic.FileType, basic.BinaryType);
-                switch (str)
+                ListViewItem item = new ListViewItem(info.FileName);
+                item.Tag = info.FileNo;
+                string attr = CommonCode.GetFbasicAttr(info.FileType, info.BinaryType);
+                switch (attr)
                 {
                     case "0B":
                         item.ImageIndex = 13;
@@ -466,15 +466,15 @@ namespace D77Manager
                         item.ImageIndex = 8;
                         break;
                 }
-                item.SubItems.Add(CommonCode.GetFbasicType(basic.FileType, basic.BinaryType));
-                item.SubItems.Add(str);
-                item.SubItems.Add(this.SubItem((basic.FileNo + 1).ToString("#,##0"), basic.FileNo + 1));
-                item.SubItems.Add(this.SubItem(basic.Size.ToString("###,##0"), basic.Size));
+                item.SubItems.Add(CommonCode.GetFbasicType(info.FileType, info.BinaryType));
+                item.SubItems.Add(attr);
+                item.SubItems.Add(this.SubItem((info.FileNo + 1).ToString("#,##0"), info.FileNo + 1));
+                item.SubItems.Add(this.SubItem(info.Size.ToString("###,##0"), info.Size));
                 try
                 {
-                    if (str.Equals("2B"))
+                    if (attr.Equals("2B"))
                     {
-                        disk.T77.Loadm(basic.FileNo);
+                        disk.T77.Loadm(info.FileNo);
                         item.SubItems.Add(disk.T77.StartAddr.ToString("X4"));
                         item.SubItems.Add(disk.T77.EndAddr.ToString("X4"));
                         item.SubItems.Add(disk.T77.EntryAddr.ToString("X4"));
@@ -496,11 +496,11 @@ namespace D77Manager
             this.lstvMain.MultiSelect = true;
         }
 
-        private ListViewItem.ListViewSubItem SubItem(string text, int num)
+        private ListViewItem.ListViewSubItem SubItem(string text, int value)
         {
             var sub = new ListViewItem.ListViewSubItem();
             sub.Text = text;
-            sub.Tag = num;
+            sub.Tag = value;
             return sub;
         }
 
@@ -533,8 +533,8 @@ namespace D77Manager
                             ListViewItem item = new ListViewItem(info.FileName);
                             item.Tag = i++;
                             item.SubItems[0].Tag = this.basiccd;
-                            string str = CommonCode.GetFbasicAttr(info.FileType, info.BinaryType, info.SeqType);
-                            switch (str)
+                            string attr = CommonCode.GetFbasicAttr(info.FileType, info.BinaryType, info.SeqType);
+                            switch (attr)
                             {
                                 case "0BS":
                                     item.ImageIndex = 13;
@@ -563,7 +563,7 @@ namespace D77Manager
                                     break;
                             }
                             item.SubItems.Add(CommonCode.GetFbasicType(info.FileType, info.BinaryType, info.SeqType));
-                            item.SubItems.Add(str);
+                            item.SubItems.Add(attr);
                             item.SubItems.Add(this.SubItem(info.ClusterList.Length.ToString("###,##0"), info.ClusterList.Length));
                             try
                             {
@@ -578,7 +578,7 @@ namespace D77Manager
                             }
                             try
                             {
-                                if (str.Equals("2BS") || str.Equals("9BS"))
+                                if (attr.Equals("2BS") || attr.Equals("9BS"))
                                 {
                                     disk.D77.Loadm(info.FileName);
                                     item.SubItems.Add(disk.D77.StartAddr.ToString("X4"));
@@ -606,11 +606,11 @@ namespace D77Manager
                         this.lstvMain.Columns.Add(D77Man.Sectors);
                         this.lstvMain.Columns.Add(D77Man.Size);
                         this.lstvMain.Columns.Add(D77Man.ModifiedDate);
-                        this.lstvMain.Columns[3].Tag = (object)"N";
+                        this.lstvMain.Columns[3].Tag = "N";
                         this.lstvMain.Columns[3].TextAlign = HorizontalAlignment.Right;
-                        this.lstvMain.Columns[4].Tag = (object)"N";
+                        this.lstvMain.Columns[4].Tag = "N";
                         this.lstvMain.Columns[4].TextAlign = HorizontalAlignment.Right;
-                        D77Library.D77Os9 os = (D77Library.D77Os9)disk.D77;
+                        D77Library.D77Os9 os9 = (D77Library.D77Os9)disk.D77;
                         if (!os9cd.Equals("/"))
                         {
                             ListViewItem item = new ListViewItem("..");
@@ -619,7 +619,7 @@ namespace D77Manager
                             item.ImageIndex = 7;
                             this.lstvMain.Items.Add(item);
                         }
-                        foreach (D77Os9.FileInfo info in os.Dir(os9cd + "*"))
+                        foreach (D77Os9.FileInfo info in os9.Dir(os9cd + "*"))
                         {
                             if (!info.FileName.Equals(""))
                             {
@@ -636,7 +636,7 @@ namespace D77Manager
                                     item.SubItems.Add(D77Man.ExecutableFile);
                                     item.ImageIndex = 12;
                                 }
-                                else if (CommonCode.IsBinary(os.ReadBinary(info.Path + info.FileName)))
+                                else if (CommonCode.IsBinary(os9.ReadBinary(info.Path + info.FileName)))
                                 {
                                     item.SubItems.Add(D77Man.BinaryFile);
                                     item.ImageIndex = 11;
@@ -701,8 +701,8 @@ namespace D77Manager
                                 item.SubItems.Add(D77Man.BrokenFile);
                                 item.ImageIndex = 9;
                             }
-                            string str2 = (info.IsReadOnly ? "$R/O " : "$R/W ") + (info.IsSys ? "$SYS" : "$DIR");
-                            item.SubItems.Add(str2);
+                            string attr = (info.IsReadOnly ? "$R/O " : "$R/W ") + (info.IsSys ? "$SYS" : "$DIR");
+                            item.SubItems.Add(attr);
                             item.SubItems.Add(this.SubItem(info.ClusterList.Length.ToString(), info.ClusterList.Length));
                             item.SubItems.Add(this.SubItem(info.Bytes.ToString("###,##0"), info.Bytes));
                             this.lstvMain.Items.Add(item);
@@ -788,7 +788,6 @@ namespace D77Manager
 
         private void AddDosFileToList()
         {
-            Disk disk = this.disk;
             int i = 0;
             this.lstvMain.Columns.Add(D77Man.FileName);
             this.lstvMain.Columns.Add(D77Man.Type);
@@ -880,19 +879,19 @@ namespace D77Manager
 
         private bool SelectListItem(string item, Selected sts)
         {
-            int num1 = -1;
-            string lcase = (disk.Type == 0 && disk.D77.OSType == OS.FBASIC) ? item : item.ToLower();
+            int index = -1;
+            string target = (disk.Type == 0 && disk.D77.OSType == OS.FBASIC) ? item : item.ToLower();
             foreach (ListViewItem lvitem in lstvMain.Items)
             {
-                string s = (disk.Type == 0 && disk.D77.OSType == OS.FBASIC) ? lvitem.Text : lvitem.Text.ToLower();
-                if (lcase.Equals(s))
+                string text = (disk.Type == 0 && disk.D77.OSType == OS.FBASIC) ? lvitem.Text : lvitem.Text.ToLower();
+                if (target.Equals(text))
                 {
-                    num1 = lvitem.Index;
+                    index = lvitem.Index;
                     break;
                 }
             }
-            SelectListItem(num1, sts);
-            return num1 != -1;
+            SelectListItem(index, sts);
+            return index != -1;
         }
     }
 }
