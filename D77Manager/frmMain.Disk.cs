@@ -563,10 +563,10 @@ namespace D77Manager
       // ダイアログの設定
       OpenFileDialog dlg = new OpenFileDialog();
       dlg.InitialDirectory = Properties.Settings.Default.DiskInOutPath;
-      string tmp0 = "dos solid images (*.bin;*.hdm)|*.bin;*.hdm";
-      string tmp1 = "coco os-9/flex disks (*.dsk;*.os9)|*.dsk;*.os9";
+      string solidFilter = "dos solid images (*.bin;*.hdm)|*.bin;*.hdm";
+      string cocoFilter = "coco os-9/flex disks (*.dsk;*.os9)|*.dsk;*.os9";
       dlg.Filter = string.Format("d77 files (*.d77)|*.d77|{0}|{1}|{2}(*.*)|*.*",
-        tmp0, tmp1, D77Man.AllFiles);
+        solidFilter, cocoFilter, D77Man.AllFiles);
       if (dlg.ShowDialog() == DialogResult.OK)
       {
         Properties.Settings.Default["DiskInOutPath"] = Path.GetDirectoryName(dlg.FileName);
@@ -692,19 +692,19 @@ namespace D77Manager
         this.disk.D77.CurrentImage = imageNo;
         D77Dos d77 = (D77Dos)this.disk.D77;
         byte[] data = new byte[BytesPerSector];
-        int TracksPerDisk = 0;
-        int HeadsPerTrack = 0;
+        int track = 0;
+        int head = 0;
         int sector = 1;
-        for (int Sec = 0; Sec < SectorsPerDisk; Sec++)
+        for (int sectorIndex = 0; sectorIndex < SectorsPerDisk; sectorIndex++)
         {
-          Buffer.BlockCopy(buf, Sec*BytesPerSector, data, 0, BytesPerSector);
-          d77.Diskout(TracksPerDisk, HeadsPerTrack, sector, data);
+          Buffer.BlockCopy(buf, sectorIndex*BytesPerSector, data, 0, BytesPerSector);
+          d77.Diskout(track, head, sector, data);
           if (++sector > SectorsPerTrack)
           {
-            if (++HeadsPerTrack > 1)
+            if (++head > 1)
             {
-              TracksPerDisk++;
-              HeadsPerTrack = 0;
+              track++;
+              head = 0;
             }
             sector = 1;
           }
@@ -784,15 +784,15 @@ namespace D77Manager
             }
             break;
           case OS.FLEX:
-            CoCoFlex cocoD = (CoCoFlex)coCoOs9;
-            this.disk.D77.AddDisk(cocoD.VolumeInfo.VolumeName, 0, imageNo);
+            CoCoFlex cocoFlex = (CoCoFlex)coCoOs9;
+            this.disk.D77.AddDisk(cocoFlex.VolumeInfo.VolumeName, 0, imageNo);
             D77Flex d7Flex = (D77Flex)this.disk.D77;
             d7Flex.CurrentImage = imageNo;
-            d7Flex.Format(cocoD.VolumeInfo.VolumeName, cocoD.VolumeInfo.VolumeNo);
-            foreach (CoCoFlex.FileInfo info in cocoD.Cat())
+            d7Flex.Format(cocoFlex.VolumeInfo.VolumeName, cocoFlex.VolumeInfo.VolumeNo);
+            foreach (CoCoFlex.FileInfo info in cocoFlex.Cat())
             {
               // ファイル名
-              byte[] ba = cocoD.ReadBinary(info.FileName);
+              byte[] ba = cocoFlex.ReadBinary(info.FileName);
               d7Flex.WriteBinary(info.FileName, ba);
               // ファイルステータス
               D77Flex.FileInfo fi = d7Flex.Cat(info.FileName)[0];

@@ -559,8 +559,8 @@ namespace D77Manager {
         }
 
         private void OpenText(bool isEdit) {
-            string[] data_j = new string[0];
-            string[] data_a = new string[0];
+            string[] plainLines = new string[0];
+            string[] kanjiLines = new string[0];
 
             ListViewItem item = lstvMain.SelectedItems[0];
             try {
@@ -570,40 +570,40 @@ namespace D77Manager {
                 case OS.FBASIC:
                     if (item.ImageIndex == 14 || item.ImageIndex == 15 || item.ImageIndex == 13) {
                         disk.D77.EnableV34Code = D77Manager.Properties.Settings.Default.EnableV34Code;
-                        data_a = disk.D77.Load(fileName, true);
-                        data_j = disk.D77.Load(fileName, false);
+                        kanjiLines = disk.D77.Load(fileName, true);
+                        plainLines = disk.D77.Load(fileName, false);
                         outFlag = true;
                     }
                     break;
                 case OS.OS9:
                     if (item.ImageIndex == 10) {
                         D77Os9 os9Disk = (D77Os9)disk.D77;
-                        data_a = os9Disk.ReadText(os9cd + fileName, true);
-                        data_j = os9Disk.ReadText(os9cd + fileName, false);
+                        kanjiLines = os9Disk.ReadText(os9cd + fileName, true);
+                        plainLines = os9Disk.ReadText(os9cd + fileName, false);
                         outFlag = true;
                     }
                     break;
                 case OS.CPM:
                     if (item.ImageIndex == 10) {
                         D77Cpm cpmDisk = (D77Cpm)disk.D77;
-                        data_a = cpmDisk.ReadText(fileName, true);
-                        data_j = cpmDisk.ReadText(fileName, false);
+                        kanjiLines = cpmDisk.ReadText(fileName, true);
+                        plainLines = cpmDisk.ReadText(fileName, false);
                         outFlag = true;
                     }
                     break;
                 case OS.FLEX:
                     if (item.ImageIndex == 10) {
                         D77Flex flxDisk = (D77Flex)disk.D77;
-                        data_a = flxDisk.ReadText(fileName, true);
-                        data_j = flxDisk.ReadText(fileName, false);
+                        kanjiLines = flxDisk.ReadText(fileName, true);
+                        plainLines = flxDisk.ReadText(fileName, false);
                         outFlag = true;
                     }
                     break;
                 case OS.MSDOS:
                     if (item.ImageIndex == 10) {
                         D77Dos dosDisk = (D77Dos)disk.D77;
-                        data_a = dosDisk.ReadText(doscd + fileName, true);
-                        data_j = dosDisk.ReadText(doscd + fileName, false);
+                        kanjiLines = dosDisk.ReadText(doscd + fileName, true);
+                        plainLines = dosDisk.ReadText(doscd + fileName, false);
                         outFlag = true;
                     }
                     break;
@@ -613,7 +613,7 @@ namespace D77Manager {
                     if (!isEdit || item.ImageIndex == 13) {
                         // ビューワで表示
                         frmTextViewerDialog dlg;
-                        dlg = new frmTextViewerDialog(data_a, data_j);
+                        dlg = new frmTextViewerDialog(kanjiLines, plainLines);
                         dlg.Text = fileName;
                         dlg.Show();
                     } else {
@@ -626,7 +626,7 @@ namespace D77Manager {
                         string param = string.Format("\"{0}\"", path) + " " + D77Manager.Properties.Settings.Default.TextEditorParameter;
                         bool isKanji = D77Manager.Properties.Settings.Default.TextKanji;
                         try {
-                            Common.FileUtility.WriteText(path, isKanji ? data_a : data_j, isKanji ? Encoding.SJIS : Encoding.ASCII);
+                            Common.FileUtility.WriteText(path, isKanji ? kanjiLines : plainLines, isKanji ? Encoding.SJIS : Encoding.ASCII);
                             DateTime updated = File.GetLastWriteTime(path);
                         
                             D77Basic backup = (D77Basic)disk.D77.Clone();
@@ -696,8 +696,8 @@ namespace D77Manager {
         }
 
         private void OpenTapeText(int fileNo) {
-            string[] data_j = new string[0];
-            string[] data_a = new string[0];
+            string[] plainLines = new string[0];
+            string[] kanjiLines = new string[0];
 
             try {
                 T77Basic.FileInfo info = disk.T77.Files()[fileNo];
@@ -705,12 +705,12 @@ namespace D77Manager {
                 CommonCode.GetFbasicAttr((int)info.FileType, (int)info.BinaryType);
 
                 disk.T77.EnableV34Code = D77Manager.Properties.Settings.Default.EnableV34Code;
-                data_a = disk.T77.Load(info.FileNo, true);
-                data_j = disk.T77.Load(info.FileNo, false);
+                kanjiLines = disk.T77.Load(info.FileNo, true);
+                plainLines = disk.T77.Load(info.FileNo, false);
 
                 // ビューワで表示
                 frmTextViewerDialog dlg;
-                dlg = new frmTextViewerDialog(data_a, data_j);
+                dlg = new frmTextViewerDialog(kanjiLines, plainLines);
                 dlg.Text = info.FileName;
                 dlg.Show();
             } catch (Exception ex) {

@@ -3,8 +3,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Resources;
-#if DEBUG
-#endif
 using Common;
 using D77Manager.Properties;
 
@@ -95,8 +93,6 @@ namespace D77Manager
 			string outfile = "";
 			string path = "";
 
-			Disk dd = this.disk;
-
 			foreach (ListViewItem li in lstvMain.SelectedItems)
 			{
 				path = fileExportDlg.Path + ((fileExportDlg.Path.EndsWith(Path.DirectorySeparatorChar.ToString())) ? "" : Path.DirectorySeparatorChar.ToString());
@@ -111,7 +107,7 @@ namespace D77Manager
 						Directory.CreateDirectory(path + li.Text);
 					}
 
-					Disk.DosFileInfo[] fi = dd.DosDir(doscd + li.Text + @"\*.*", -1, true);
+					Disk.DosFileInfo[] fi = disk.DosDir(doscd + li.Text + @"\*.*", -1, true);
 					foreach (Disk.DosFileInfo fi2 in fi)
 					{
 						string path2 = path + FileUtility.DosPath(fi2.Path.Substring(doscd.Length));
@@ -131,7 +127,7 @@ namespace D77Manager
 						infile = fi2.Path + fi2.FullFileName;
 						outfile = path2 + fi2.FullFileName;
 
-						DosExportSub(dd, infile, outfile, fileExportDlg.AddExtension);
+						DosExportSub(disk, infile, outfile, fileExportDlg.AddExtension);
 					}
 				}
 				else if (li.ImageIndex != 7)
@@ -144,7 +140,7 @@ namespace D77Manager
 						continue;
 					}
 
-					DosExportSub(dd, infile, outfile, fileExportDlg.AddExtension);
+					DosExportSub(disk, infile, outfile, fileExportDlg.AddExtension);
 				}
 			}
 			this.stsMainMessage.Text = "";
@@ -610,15 +606,15 @@ namespace D77Manager
 					case D77Library.OS.OS9:
 						if (li.ImageIndex == 7)
 						{
-							string tpath = os9cd.Substring(0, os9cd.Length - 1);
-							string tpath2 = tpath;
-							tpath2 = tpath.Substring(tpath2.LastIndexOf("/") + 1);
+							string dirPath = os9cd.Substring(0, os9cd.Length - 1);
+							string dirName = dirPath;
+							dirName = dirPath.Substring(dirName.LastIndexOf("/") + 1);
 
 							os9cd = os9cd.Substring(0, os9cd.LastIndexOf("/"));
 							os9cd = os9cd.Substring(0, os9cd.LastIndexOf("/")) + "/";
 
 							AddFileToList();
-							this.SelectListItem(tpath2, Selected.ListFile);
+							this.SelectListItem(dirName, Selected.ListFile);
 						}
 						else if (li.ImageIndex == 6/*フォルダ*/)
 						{
@@ -670,15 +666,15 @@ namespace D77Manager
 					case D77Library.OS.MSDOS:
 						if (li.ImageIndex == 7)
 						{
-							string tpath = doscd.Substring(0, doscd.Length - 1);
-							string tpath2 = tpath;
-							tpath2 = tpath.Substring(tpath2.LastIndexOf(@"\") + 1);
+							string dirPath = doscd.Substring(0, doscd.Length - 1);
+							string dirName = dirPath;
+							dirName = dirPath.Substring(dirName.LastIndexOf(@"\") + 1);
 
 							doscd = doscd.Substring(0, doscd.LastIndexOf(@"\"));
 							doscd = doscd.Substring(0, doscd.LastIndexOf(@"\")) + @"\";
 
 							AddFileToList();
-							this.SelectListItem(tpath2, Selected.ListFile);
+							this.SelectListItem(dirName, Selected.ListFile);
 						}
 						else if (li.ImageIndex == 6/*フォルダ*/)
 						{
@@ -718,15 +714,15 @@ namespace D77Manager
 			{
 				if (li.ImageIndex == 7)
 				{
-					string tpath = doscd.Substring(0, doscd.Length - 1);
-					string tpath2 = tpath;
-					tpath2 = tpath.Substring(tpath2.LastIndexOf(@"\") + 1);
+					string dirPath = doscd.Substring(0, doscd.Length - 1);
+					string dirName = dirPath;
+					dirName = dirPath.Substring(dirName.LastIndexOf(@"\") + 1);
 
 					doscd = doscd.Substring(0, doscd.LastIndexOf(@"\"));
 					doscd = doscd.Substring(0, doscd.LastIndexOf(@"\")) + @"\";
 
 					AddHddFileToList();
-					this.SelectListItem(tpath2, Selected.ListHddFile);
+					this.SelectListItem(dirName, Selected.ListHddFile);
 				}
 				else if (li.ImageIndex == 6/*フォルダ*/)
 				{
@@ -913,9 +909,9 @@ namespace D77Manager
 					{
 						tempFile = Path.GetTempFileName();
 					
-						if (!this.tempFile.Contains(tempFile))
+						if (!this.tempFiles.Contains(tempFile))
 						{
-							this.tempFile.Add(tempFile);
+							this.tempFiles.Add(tempFile);
 						}
 						
 						if (File.Exists(tempFile))

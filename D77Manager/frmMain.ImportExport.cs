@@ -24,7 +24,7 @@ namespace D77Manager
                 fileImportDlg = new frmFileImportDialog();
             }
             String[] outfiles = new String[0];
-            DialogResult aysure = DialogResult.Retry;
+            DialogResult answer = DialogResult.Retry;
 
             fileImportDlg.OSType = disk.D77.OSType;
             fileImportDlg.Type = disk.Type;
@@ -41,7 +41,7 @@ namespace D77Manager
                             outfiles = BasicImport(fnames);
                             break;
                         case OS.OS9:
-                            outfiles = Os9Import(fnames, os9cd, ref aysure);
+                            outfiles = Os9Import(fnames, os9cd, ref answer);
                             break;
                         case OS.CPM:
                             outfiles = CpmImport(fnames);
@@ -50,7 +50,7 @@ namespace D77Manager
                             outfiles = FlexImport(fnames);
                             break;
                         case OS.MSDOS:
-                            outfiles = DosImport(disk, fnames, doscd, ref aysure);
+                            outfiles = DosImport(disk, fnames, doscd, ref answer);
                             break;
                     }
                     status = Selected.TreeDisk;
@@ -93,7 +93,7 @@ namespace D77Manager
             String ext = "";
             bool overWrite = D77Manager.Properties.Settings.Default.OverWrite;
             bool first = true;
-            DialogResult aysure = DialogResult.No;
+            DialogResult answer = DialogResult.No;
             String[] outfiles = new String[0];
 
             foreach (String fname in fnames)
@@ -110,7 +110,7 @@ namespace D77Manager
                 {
                     if (first)
                     {
-                        aysure = MessageBox.Show(
+                        answer = MessageBox.Show(
                             String.Format(D77Man.ConfirmOverwrite, tmpfile), D77Man.ImportFiles,
                             MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     }
@@ -118,11 +118,11 @@ namespace D77Manager
                     {
                         first = false;
                     }
-                    if (aysure == DialogResult.Yes)
+                    if (answer == DialogResult.Yes)
                     {
                         disk.D77.Kill(tmpfile);
                     }
-                    else if (aysure == DialogResult.No)
+                    else if (answer == DialogResult.No)
                     {
                         continue;
                     }
@@ -190,7 +190,7 @@ namespace D77Manager
         /// </summary>
         /// <param name="fnames">ファイル名リスト</param>
         /// <param name="basedir">カレントディレクトリ</param>
-        private String[] Os9Import(String[] fnames, String basedir, ref DialogResult aysure)
+        private String[] Os9Import(String[] fnames, String basedir, ref DialogResult answer)
         {
             List<String> lfiles = new List<String>();
             D77Os9 os9 = (D77Os9)disk.D77;
@@ -210,24 +210,24 @@ namespace D77Manager
 
                     if (os9.Dir(osfilename).Length != 0)
                     {
-                        if (aysure == DialogResult.Retry)
+                        if (answer == DialogResult.Retry)
                         {
-                            aysure = MessageBox.Show(String.Format(D77Man.ConfirmOverwrite, osfilename), D77Man.ImportFiles,
+                            answer = MessageBox.Show(String.Format(D77Man.ConfirmOverwrite, osfilename), D77Man.ImportFiles,
                                 MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                         }
-                        if (aysure == DialogResult.Yes)
+                        if (answer == DialogResult.Yes)
                         {
                             os9.Del(osfilename);
                             if (!overWrite)
                             {
-                                aysure = DialogResult.Retry;
+                                answer = DialogResult.Retry;
                             }
                         }
-                        else if (aysure == DialogResult.No)
+                        else if (answer == DialogResult.No)
                         {
                             if (!overWrite)
                             {
-                                aysure = DialogResult.Retry;
+                                answer = DialogResult.Retry;
                             }
                             continue;
                         }
@@ -289,13 +289,13 @@ namespace D77Manager
                         disk.Update = true;
                     }
                     String[] entries = Directory.GetFileSystemEntries(fname, "*.*");
-                    String[] outfiles = Os9Import(entries, osdirectoryname + "/", ref aysure);
+                    String[] outfiles = Os9Import(entries, osdirectoryname + "/", ref answer);
                     if (outfiles.Length != 0)
                     {
                         lfiles.Add(Path.GetFileName(fname));
                     }
                     lfiles.AddRange(outfiles);
-                    if (aysure == DialogResult.Cancel)
+                    if (answer == DialogResult.Cancel)
                     {
                         break;
                     }
@@ -315,7 +315,7 @@ namespace D77Manager
             String ext = "";
             bool overWrite = D77Manager.Properties.Settings.Default.OverWrite;
             bool first = true;
-            DialogResult aysure = DialogResult.No;
+            DialogResult answer = DialogResult.No;
             D77Cpm cpm = (D77Cpm)disk.D77;
             String[] outfiles = new String[0];
 
@@ -333,7 +333,7 @@ namespace D77Manager
                 {
                     if (first)
                     {
-                        aysure = MessageBox.Show(
+                        answer = MessageBox.Show(
                             String.Format(D77Man.ConfirmOverwrite, outfile), D77Man.ImportFiles,
                             MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     }
@@ -341,11 +341,11 @@ namespace D77Manager
                     {
                         first = false;
                     }
-                    if (aysure == DialogResult.Yes)
+                    if (answer == DialogResult.Yes)
                     {
                         cpm.Era(outfile);
                     }
-                    else if (aysure == DialogResult.No)
+                    else if (answer == DialogResult.No)
                     {
                         continue;
                     }
@@ -395,7 +395,7 @@ namespace D77Manager
             String outfile = "";
             bool overWrite = D77Manager.Properties.Settings.Default.OverWrite;
             bool first = true;
-            DialogResult aysure = DialogResult.No;
+            DialogResult answer = DialogResult.No;
             D77Flex flex = (D77Flex)disk.D77;
             String[] outfiles = new String[0];
 
@@ -412,7 +412,7 @@ namespace D77Manager
                 {
                     if (first)
                     {
-                        aysure = MessageBox.Show(
+                        answer = MessageBox.Show(
                             String.Format(D77Man.ConfirmOverwrite, outfile), D77Man.ImportFiles,
                             MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     }
@@ -420,11 +420,11 @@ namespace D77Manager
                     {
                         first = false;
                     }
-                    if (aysure == DialogResult.Yes)
+                    if (answer == DialogResult.Yes)
                     {
                         flex.Delete(outfile);
                     }
-                    else if (aysure == DialogResult.No)
+                    else if (answer == DialogResult.No)
                     {
                         continue;
                     }
@@ -468,7 +468,7 @@ namespace D77Manager
         /// </summary>
         /// <param name="fnames">ファイル名リスト</param>
         /// <param name="basedir">カレントディレクトリ</param>
-        private String[] DosImport(Disk dos, String[] fnames, String basedir, ref DialogResult aysure)
+        private String[] DosImport(Disk dos, String[] fnames, String basedir, ref DialogResult answer)
         {
             List<String> lfiles = new List<String>();
             bool overWrite = D77Manager.Properties.Settings.Default.OverWrite;
@@ -486,24 +486,24 @@ namespace D77Manager
 
                     if (dos.DosDir(dosfilename, -1, false).Length != 0)
                     {
-                        if (aysure == DialogResult.Retry)
+                        if (answer == DialogResult.Retry)
                         {
-                            aysure = MessageBox.Show(String.Format(D77Man.ConfirmOverwrite, dosfilename), D77Man.ImportFiles,
+                            answer = MessageBox.Show(String.Format(D77Man.ConfirmOverwrite, dosfilename), D77Man.ImportFiles,
                                 MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                         }
-                        if (aysure == DialogResult.Yes)
+                        if (answer == DialogResult.Yes)
                         {
                             dos.DosDel(dosfilename);
                             if (!overWrite)
                             {
-                                aysure = DialogResult.Retry;
+                                answer = DialogResult.Retry;
                             }
                         }
-                        else if (aysure == DialogResult.No)
+                        else if (answer == DialogResult.No)
                         {
                             if (!overWrite)
                             {
-                                aysure = DialogResult.Retry;
+                                answer = DialogResult.Retry;
                             }
                             continue;
                         }
@@ -555,13 +555,13 @@ namespace D77Manager
                         disk.Update = true;
                     }
                     String[] entries = Directory.GetFileSystemEntries(fname, "*.*");
-                    String[] outfiles = DosImport(dos, entries, dosdirectoryname + "\\", ref aysure);
+                    String[] outfiles = DosImport(dos, entries, dosdirectoryname + "\\", ref answer);
                     if (outfiles.Length != 0)
                     {
                         lfiles.Add(Path.GetFileName(fname));
                     }
                     lfiles.AddRange(outfiles);
-                    if (aysure == DialogResult.Cancel)
+                    if (answer == DialogResult.Cancel)
                     {
                         break;
                     }
@@ -680,7 +680,7 @@ namespace D77Manager
                 fileImportDlg = new frmFileImportDialog();
             }
             String[] outfiles = new String[0];
-            DialogResult aysure = DialogResult.Retry;
+            DialogResult answer = DialogResult.Retry;
 
             fileImportDlg.OSType = OS.MSDOS;
             fileImportDlg.Type = 0;
@@ -691,7 +691,7 @@ namespace D77Manager
                 {
                     Cursor = Cursors.WaitCursor;
 
-                    outfiles = DosImport(disk, fnames, doscd, ref aysure);
+                    outfiles = DosImport(disk, fnames, doscd, ref answer);
 
                     stsMainMessage.Text = "";
                     status = Selected.TreePartition;

@@ -662,7 +662,7 @@ namespace D77Manager
             {
                 // テープのプロパティダイアログを開く
                 List<ListViewItem> items
-                    = GetSelectedNodes();
+                    = GetSelectedItems();
                 if (FileProperty(items))
                 {
                     treeMain.Nodes[disk.Current].
@@ -678,7 +678,7 @@ namespace D77Manager
             {
                 // ファイルのプロパティダイアログを開く
                 List<ListViewItem> items
-                    = GetSelectedNodes();
+                    = GetSelectedItems();
                 if (FileProperty(items))
                 {
                     AddFileToList();
@@ -691,7 +691,7 @@ namespace D77Manager
             {
                 // ファイルのプロパティダイアログを開く
                 List<ListViewItem> items
-                    = GetSelectedNodes();
+                    = GetSelectedItems();
                 if (FileProperty(items))
                 {
                     AddHddFileToList();
@@ -701,8 +701,8 @@ namespace D77Manager
             }
         }
         #endregion
-        #region GetSelectedNodes
-        private List<ListViewItem> GetSelectedNodes()
+        #region GetSelectedItems
+        private List<ListViewItem> GetSelectedItems()
         {
             List<ListViewItem> items
                     = new List<ListViewItem>();

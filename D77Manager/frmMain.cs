@@ -179,7 +179,7 @@ namespace D77Manager
         private SortOrder sortOrder =               // 並べ替え順序
             SortOrder.Ascending;
         private int titleNo = 1;                    // ファイルを開かない時のタイトルナンバー
-        private List<string> tempFile =
+        private List<string> tempFiles =
             new List<string>();                     // テンポラリファイルのパス
 
         /// <summary>
@@ -260,7 +260,7 @@ namespace D77Manager
             // テンポラリファイルがあれば削除
             if (Properties.Settings.Default.EditDirect == false)
             {
-                foreach (string file in tempFile)
+                foreach (string file in tempFiles)
                 {
                     if (File.Exists(file) == true)
                     {
