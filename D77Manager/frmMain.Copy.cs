@@ -32,10 +32,10 @@ namespace D77Manager
                 {
                     D77Library.D77Base otherDisk = new D77Library.D77Base();
 
-                    otherDisk.DiskCopy((D77Library.D77Base)(this.disk.D77), imageNo, 0);
+                    otherDisk.DiskCopy(this.disk.D77, imageNo, 0);
                     this.disk.Current = this.copyDlg.DestFileNo;
                     this.disk.D77.DiskCopy(otherDisk, 0, this.copyDlg.ImageNo);
-                    ((D77Library.D77Base)(this.disk.D77)).CurrentImage = this.copyDlg.ImageNo;
+                    this.disk.D77.CurrentImage = this.copyDlg.ImageNo;
                     this.treeMain.Nodes[this.disk.Current].Nodes.Insert(this.copyDlg.ImageNo , this.GetDiskNode());
                     this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[this.copyDlg.ImageNo];
                     this.treeMain.Update();
@@ -176,11 +176,11 @@ namespace D77Manager
                 else
                     deleteResult = DialogResult.OK;
                 byte[] basicData = CommonCode.ConvertTapeToDisk(data, info.FileType, info.BinaryType);
-                this.disk.D77.SaveBinary(outfile, basicData, CommonCode.GetFbasicAttr((int)info.FileType, (int)info.BinaryType, 0));
+                this.disk.D77.SaveBinary(outfile, basicData, CommonCode.GetFbasicAttr(info.FileType, info.BinaryType, 0));
             }
             else
             {
-                ((D77Library.T77Base)(this.disk.T77)).FastFoward();
+                this.disk.T77.FastFoward();
                 this.disk.T77.SaveBinary(info.FileName, data, info.FileType, info.BinaryType, info.FileMode);
                 this.treeMain.Nodes[this.disk.Current].Nodes.Add(this.GetTapeNode(info.FileName, info.FileType, info.BinaryType));
                 if (this.disk.Current == fileCurNo)
@@ -479,8 +479,8 @@ namespace D77Manager
                 }
                 else
                     deleteResult = DialogResult.OK;
-                this.disk.D77.SaveBinary(outfile, data, CommonCode.GetFbasicAttr((int)info.FileType, (int)info.BinaryType,
-                    (int)info.SeqType));
+                this.disk.D77.SaveBinary(outfile, data, CommonCode.GetFbasicAttr(info.FileType, info.BinaryType,
+                    info.SeqType));
             }
             else
             {
@@ -488,7 +488,7 @@ namespace D77Manager
                 if (tapeData == null)
                     throw new D77Library.D77Exception(
                         string.Format(D77Library.D77Msg.BadFileMode, info.FileName));
-                ((D77Library.T77Base)(this.disk.T77)).FastFoward();
+                this.disk.T77.FastFoward();
                 this.disk.T77.SaveBinary(info.FileName, tapeData, info.FileType, info.BinaryType, info.BinaryType);
                 this.treeMain.Nodes[this.disk.Current].Nodes.Add(this.GetTapeNode(info.FileName, info.FileType, info.BinaryType));
             }
@@ -815,7 +815,7 @@ namespace D77Manager
             this.copyDlg.Mode = 17;
             this.copyDlg.Disk = this.disk;
             if (this.copyDlg.ShowDialog() == DialogResult.OK &&
-                ((D77Library.D77Base)(this.disk.D77)).DiskInfo.Length > 1)
+                this.disk.D77.DiskInfo.Length > 1)
             {
                 int fileNo = this.disk.Current;
                 int imageCurNo = this.disk.D77.CurrentImage;
@@ -823,14 +823,14 @@ namespace D77Manager
                 {
                     D77Library.D77Base otherDisk = new D77Library.D77Base();
 
-                    otherDisk.DiskCopy((D77Library.D77Base)(this.disk.D77), imageNo, 0);
+                    otherDisk.DiskCopy(this.disk.D77, imageNo, 0);
                     this.disk.D77.DelDisk(imageNo);
                     this.treeMain.Nodes[this.disk.Current].Nodes[imageNo].Remove();
                     if (this.disk.Current != this.copyDlg.DestFileNo || imageNo >= this.copyDlg.ImageNo)
                     {
                         this.disk.Current = this.copyDlg.DestFileNo;
                         this.disk.D77.DiskCopy(otherDisk, 0, this.copyDlg.ImageNo);
-                        ((D77Library.D77Base)(this.disk.D77)).CurrentImage = this.copyDlg.ImageNo;
+                        this.disk.D77.CurrentImage = this.copyDlg.ImageNo;
                         this.treeMain.Nodes[this.disk.Current].Nodes.Insert(this.copyDlg.ImageNo , this.GetDiskNode());
                         this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[this.copyDlg.ImageNo];
                     }
@@ -838,7 +838,7 @@ namespace D77Manager
                     {
                         this.disk.Current = this.copyDlg.DestFileNo;
                         this.disk.D77.DiskCopy(otherDisk, 0, this.copyDlg.ImageNo - 1);
-                        ((D77Library.D77Base)(this.disk.D77)).CurrentImage = this.copyDlg.ImageNo - 1;
+                        this.disk.D77.CurrentImage = this.copyDlg.ImageNo - 1;
                         this.treeMain.Nodes[this.disk.Current].Nodes.Insert(this.copyDlg.ImageNo - 1, this.GetDiskNode());
                         this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[this.copyDlg.ImageNo - 1];
                     }

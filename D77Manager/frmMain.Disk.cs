@@ -74,8 +74,8 @@ namespace D77Manager
                 }
               }
               // ディスクツリー＆ファイルリストのアイコン変更
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 1;
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 1;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 1;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 1;
               if (this.status == Selected.ListDisk)
               {
                 this.lstvMain.SelectedItems[0].ImageIndex = 1;
@@ -85,8 +85,8 @@ namespace D77Manager
             case OS.OS9:
               ((D77Os9)this.disk.D77).Format(this.formatDlg.VolumeName);
               // ディスクツリー＆ファイルリストのアイコン変更
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 2;
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 2;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 2;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 2;
               if (this.status == Selected.ListDisk)
               {
                 this.lstvMain.SelectedItems[0].ImageIndex = 2;
@@ -97,8 +97,8 @@ namespace D77Manager
             case OS.CPM:
               ((D77Cpm)this.disk.D77).Format();
               // ディスクツリー＆ファイルリストのアイコン変更
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 3;
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 3;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 3;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 3;
               if (this.status == Selected.ListDisk)
               {
                 this.lstvMain.SelectedItems[0].ImageIndex = 3;
@@ -109,8 +109,8 @@ namespace D77Manager
             case OS.FLEX:
               ((D77Flex)this.disk.D77).Format(this.formatDlg.VolumeName, 1);
               // ディスクツリー＆ファイルリストのアイコン変更
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 18;
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 18;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 18;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 18;
               if (this.status == Selected.ListDisk)
               {
                 this.lstvMain.SelectedItems[0].ImageIndex = 18;
@@ -122,8 +122,8 @@ namespace D77Manager
             case OS.MSDOS:
               ((D77Dos)this.disk.D77).Format(this.formatDlg.VolumeName);
               // ディスクツリー＆ファイルリストのアイコン変更
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 19;
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 19;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 19;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 19;
               if (this.status == Selected.ListDisk)
               {
                 this.lstvMain.SelectedItems[0].ImageIndex = 19;
@@ -145,7 +145,7 @@ namespace D77Manager
         // D77・ファイルリストのディスク名を更新
         this.disk.D77.DiskName = this.formatDlg.DiskName;
         this.disk.D77.Protect = this.formatDlg.Protect;
-        this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].Text = this.formatDlg.DiskName;
+        this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].Text = this.formatDlg.DiskName;
         if (this.status == Selected.ListDisk)
         {
           this.lstvMain.SelectedItems[0].Text = this.formatDlg.DiskName;
@@ -340,11 +340,11 @@ namespace D77Manager
       temp.DiskCopy(this.disk.D77, imageNo, 0);
       this.disk.D77.DelDisk(imageNo);
       this.disk.D77.DiskCopy(temp, 0, imageNo - 1);
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes[imageNo].Remove();
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current]; // 削除するノードの選択を外す
+      this.treeMain.Nodes[this.disk.Current].Nodes[imageNo].Remove();
       this.disk.D77.CurrentImage = imageNo - 1;
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(imageNo - 1, this.GetDiskNode());
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage];
+      this.treeMain.Nodes[this.disk.Current].Nodes.Insert(imageNo - 1, this.GetDiskNode());
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage];
       this.disk.Update = true;
       this.SetTitle();
     }
@@ -362,11 +362,11 @@ namespace D77Manager
       temp.DiskCopy(this.disk.D77, imageNo, 0);
       this.disk.D77.DelDisk(imageNo);
       this.disk.D77.DiskCopy(temp, 0, imageNo + 1);
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes[imageNo].Remove();
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current]; // 削除するノードの選択を外す
+      this.treeMain.Nodes[this.disk.Current].Nodes[imageNo].Remove();
       this.disk.D77.CurrentImage = imageNo + 1;
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(imageNo + 1, this.GetDiskNode());
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage];
+      this.treeMain.Nodes[this.disk.Current].Nodes.Insert(imageNo + 1, this.GetDiskNode());
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage];
       this.disk.Update = true;
       this.SetTitle();
     }
@@ -383,10 +383,10 @@ namespace D77Manager
       string text = this.treeMain.SelectedNode.Text;
       int image = this.treeMain.SelectedNode.ImageIndex;
       this.disk.T77.MoveUp(fileNo);
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo].Remove();
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(fileNo - 1, new TreeNode(text, image, image));
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo - 1];
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current]; // 削除するノードの選択を外す
+      this.treeMain.Nodes[this.disk.Current].Nodes[fileNo].Remove();
+      this.treeMain.Nodes[this.disk.Current].Nodes.Insert(fileNo - 1, new TreeNode(text, image, image));
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[fileNo - 1];
       this.disk.Update = true;
       this.SetTitle();
     }
@@ -403,10 +403,10 @@ namespace D77Manager
       string text = this.treeMain.SelectedNode.Text;
       int image = this.treeMain.SelectedNode.ImageIndex;
       this.disk.T77.MoveDown(fileNo);
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo].Remove();
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(fileNo + 1, new TreeNode(text, image, image));
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo + 1];
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current]; // 削除するノードの選択を外す
+      this.treeMain.Nodes[this.disk.Current].Nodes[fileNo].Remove();
+      this.treeMain.Nodes[this.disk.Current].Nodes.Insert(fileNo + 1, new TreeNode(text, image, image));
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[fileNo + 1];
       this.disk.Update = true;
       this.SetTitle();
     }
@@ -717,8 +717,8 @@ namespace D77Manager
         }
         this.disk.D77.CurrentImage = imageNo;
         // ディスクツリー＆ファイルリストを更新
-        this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(this.disk.D77.CurrentImage, this.GetDiskNode());
-        this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage];
+        this.treeMain.Nodes[this.disk.Current].Nodes.Insert(this.disk.D77.CurrentImage, this.GetDiskNode());
+        this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage];
         this.treeMain.Select();
         // タイトル表示
         this.disk.Update = true;
@@ -810,8 +810,8 @@ namespace D77Manager
         }
         this.disk.D77.CurrentImage = imageNo;
         // ディスクツリー＆ファイルリストを更新
-        this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(this.disk.D77.CurrentImage, this.GetDiskNode());
-        this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage];
+        this.treeMain.Nodes[this.disk.Current].Nodes.Insert(this.disk.D77.CurrentImage, this.GetDiskNode());
+        this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage];
         this.treeMain.Select();
         // タイトル表示
         this.disk.Update = true;

@@ -702,7 +702,7 @@ namespace D77Manager {
             try {
                 T77Basic.FileInfo info = disk.T77.Files()[fileNo];
 
-                CommonCode.GetFbasicAttr((int)info.FileType, (int)info.BinaryType);
+                CommonCode.GetFbasicAttr(info.FileType, info.BinaryType);
 
                 disk.T77.EnableV34Code = D77Manager.Properties.Settings.Default.EnableV34Code;
                 kanjiLines = disk.T77.Load(info.FileNo, true);

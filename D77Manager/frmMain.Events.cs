@@ -345,12 +345,12 @@ namespace D77Manager
 				disk.Current = treeMain.SelectedNode.Parent.Index;
 				if (disk.Type == 0)
 				{
-					((D77Library.D77Base)disk.D77).CurrentImage = treeMain.SelectedNode.Index;
+					disk.D77.CurrentImage = treeMain.SelectedNode.Index;
 					basiccd = "";
 					os9cd = "/";
 					doscd = "\\";
 
-					if (((D77Library.D77Base)disk.D77).Protect)
+					if (disk.D77.Protect)
 					{
 						mnuMainDiskProtectOn.Checked = true;
 						mnuMainDiskProtectOff.Checked = false;
@@ -377,7 +377,7 @@ namespace D77Manager
 				}
 				else if (disk.Type == 2)
 				{
-					((DOSLibrary.HDBase)disk.DOS).Current = treeMain.SelectedNode.Index;
+					disk.DOS.Current = treeMain.SelectedNode.Index;
 					doscd = "\\";
 
 					AddHddFileToList();
@@ -476,12 +476,12 @@ namespace D77Manager
 					this.ChangeMenuOnOff(Selected.ListDisk);
 					if (status == Selected.ListDisk)
 					{
-						((D77Library.D77Base)disk.D77).CurrentImage = (int)lstvMain.SelectedItems[0].Tag;
+						disk.D77.CurrentImage = (int)lstvMain.SelectedItems[0].Tag;
 						basiccd = "";
 						os9cd = "/";
 						doscd = "\\";
 
-						if (((D77Library.D77Base)disk.D77).Protect)
+						if (disk.D77.Protect)
 						{
 							mnuMainDiskProtectOn.Checked = true;
 							mnuMainDiskProtectOff.Checked = false;
@@ -515,7 +515,7 @@ namespace D77Manager
 					this.ChangeMenuOnOff(Selected.ListPartition);
 					if (status == Selected.ListPartition)
 					{
-						((DOSLibrary.HDBase)disk.DOS).Current = (int)lstvMain.SelectedItems[0].Tag;
+						disk.DOS.Current = (int)lstvMain.SelectedItems[0].Tag;
 						basiccd = "";
 						os9cd = "/";
 						doscd = "\\";
@@ -547,7 +547,7 @@ namespace D77Manager
 			{
 				if (disk.Type == 0)
 				{
-					D77Library.OS os = ((D77Library.D77Base)disk.D77).OSType;
+					D77Library.OS os = disk.D77.OSType;
 					if (os == D77Library.OS.OS9
 						|| os == D77Library.OS.MSDOS)
 					{
@@ -585,7 +585,7 @@ namespace D77Manager
 			}
 			else if (status == Selected.ListFile || status == Selected.ListNoFile || status == Selected.ListFiles)
 			{
-				switch (((D77Library.D77Base)disk.D77).OSType)
+				switch (disk.D77.OSType)
 				{
 					#region LEVEL3 BASIC
 					case D77Library.OS.FBASIC:
@@ -794,8 +794,8 @@ namespace D77Manager
 			}
 			if (disk.Type == 0)
 			{
-				if (((D77Library.D77Base)disk.D77).OSType == D77Library.OS.UNKNOWN
-					|| ((D77Library.D77Base)disk.D77).OSType == D77Library.OS.UNFORMAT)
+				if (disk.D77.OSType == D77Library.OS.UNKNOWN
+					|| disk.D77.OSType == D77Library.OS.UNFORMAT)
 				{
 					MessageBox.Show(D77Library.D77Msg.DeviceIOError, D77Man.ImportFiles, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
 					return;
@@ -971,7 +971,7 @@ namespace D77Manager
 			{
 				if (disk.Type == 0)
 				{
-					((D77Library.D77Base)disk.D77).Write(disk.FilePath);
+					disk.D77.Write(disk.FilePath);
 				}
 				else if (disk.Type == 1)
 				{
@@ -979,7 +979,7 @@ namespace D77Manager
 					{
 						T77Backup();
 					}
-					((D77Library.T77Base)disk.T77).Write(disk.FilePath);
+					disk.T77.Write(disk.FilePath);
 				}
 				else if (disk.Type == 2)
 				{

@@ -275,7 +275,7 @@ namespace D77Manager
                 switch (disk.D77.OSType)
                 {
                     case OS.FBASIC:
-                        data = (byte[])disk.D77.LoadBinary(file);
+                        data = disk.D77.LoadBinary(file);
                         opened = true;
                         break;
                     case OS.OS9:
@@ -287,18 +287,18 @@ namespace D77Manager
                         }
                         break;
                     case OS.CPM:
-                        data = (byte[])((D77Cpm)disk.D77).ReadBinary(file);
+                        data = ((D77Cpm)disk.D77).ReadBinary(file);
                         opened = true;
                         break;
                     case OS.FLEX:
-                        data = (byte[])((D77Flex)disk.D77).ReadBinary(file);
+                        data = ((D77Flex)disk.D77).ReadBinary(file);
                         opened = true;
                         break;
                     case OS.MSDOS:
                         if (lvItem.ImageIndex
                             != (int)iconType.DOS_TextFile)
                         {
-                            data = (byte[])((D77Dos)disk.D77).ReadBinary(doscd + file);
+                            data = ((D77Dos)disk.D77).ReadBinary(doscd + file);
                             file = doscd + file;
                             opened = true;
                         }
