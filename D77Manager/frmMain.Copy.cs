@@ -151,7 +151,7 @@ namespace D77Manager
             D77Library.T77Basic.FileInfo info = this.disk.T77.Files()[fileNo];
 
             this.disk.Current = this.copyDlg.DestFileNo;
-            if (this.disk.Type == 0)
+            if (this.disk.Type == Disk.DiskType.D77)
             {
                 this.disk.D77.CurrentImage = this.copyDlg.ImageNo;
                 if (this.disk.D77.Files(outfile).Length != 0)
@@ -453,7 +453,7 @@ namespace D77Manager
             D77Library.D77Basic.FileInfo info = this.disk.D77.Files(infile)[0];
 
             this.disk.Current = this.copyDlg.DestFileNo;
-            if (this.disk.Type == 0)
+            if (this.disk.Type == Disk.DiskType.D77)
             {
                 this.disk.D77.CurrentImage = this.copyDlg.ImageNo;
                 if (this.disk.D77.Files(outfile).Length != 0)

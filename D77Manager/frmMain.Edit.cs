@@ -263,7 +263,7 @@ namespace D77Manager {
 
             if (renameDlg.ShowDialog(this).Equals(DialogResult.OK)) {
                 try {
-                    if (disk.Type == 0) {
+                    if (disk.Type == Disk.DiskType.D77) {
                         string newName = renameDlg.RenameText;
                         os = disk.D77.OSType;
                         if (os == OS.OS9) {
@@ -289,7 +289,7 @@ namespace D77Manager {
                         }
 
                         ChangeMenuOnOff(Selected.ListFile);
-                    } else if (disk.Type == 2) {
+                    } else if (disk.Type == Disk.DiskType.HDD) {
                         disk.DOS.MkDir(doscd + renameDlg.RenameText);
 
                         AddHddFileToList();

@@ -286,11 +286,11 @@ namespace D77Manager
 			if (treeMain.SelectedNode.Level == 0)
 			{
 				disk.Current = treeMain.SelectedNode.Index;
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
 					this.ChangeMenuOnOff(Selected.TreeD77);
 				}
-				else if (disk.Type == 1)
+				else if (disk.Type == Disk.DiskType.T77)
 				{
 					this.ChangeMenuOnOff(Selected.TreeT77);
 				}
@@ -302,11 +302,11 @@ namespace D77Manager
 			else
 			{
 				disk.Current = treeMain.SelectedNode.Parent.Index;
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
 					this.ChangeMenuOnOff(Selected.TreeDisk);
 				}
-				else if (disk.Type == 1)
+				else if (disk.Type == Disk.DiskType.T77)
 				{
 					this.ChangeMenuOnOff(Selected.TreeTape);
 				}
@@ -323,17 +323,17 @@ namespace D77Manager
 			if (treeMain.SelectedNode.Level == 0)
 			{
 				disk.Current = treeMain.SelectedNode.Index;
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
 					AddDiskToList();
 					this.ChangeMenuOnOff(Selected.TreeD77);
 				}
-				else if (disk.Type == 1)
+				else if (disk.Type == Disk.DiskType.T77)
 				{
 					AddTapeToList();
 					this.ChangeMenuOnOff(Selected.TreeT77);
 				}
-				else if (disk.Type == 2)
+				else if (disk.Type == Disk.DiskType.HDD)
 				{
 					AddPartitionToList();
 					this.ChangeMenuOnOff(Selected.TreeHdd);
@@ -343,7 +343,7 @@ namespace D77Manager
 			else
 			{
 				disk.Current = treeMain.SelectedNode.Parent.Index;
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
 					disk.D77.CurrentImage = treeMain.SelectedNode.Index;
 					basiccd = "";
@@ -370,12 +370,12 @@ namespace D77Manager
 					AddFileToList();
 					this.ChangeMenuOnOff(Selected.TreeDisk);
 				}
-				else if (disk.Type == 1)
+				else if (disk.Type == Disk.DiskType.T77)
 				{
 					AddTapeToList();
 					this.ChangeMenuOnOff(Selected.TreeTape);
 				}
-				else if (disk.Type == 2)
+				else if (disk.Type == Disk.DiskType.HDD)
 				{
 					disk.DOS.Current = treeMain.SelectedNode.Index;
 					doscd = "\\";
@@ -439,7 +439,7 @@ namespace D77Manager
 				return;
 			}
 
-			if (disk.Type == 0)
+			if (disk.Type == Disk.DiskType.D77)
 			{
 				if (treeMain.SelectedNode.Level == 0)
 				{
@@ -450,7 +450,7 @@ namespace D77Manager
 					this.ChangeMenuOnOff(Selected.ListFile);
 				}
 			}
-			else if (disk.Type == 1)
+			else if (disk.Type == Disk.DiskType.T77)
 			{
 				this.ChangeMenuOnOff(Selected.ListTape);
 			}
@@ -469,7 +469,7 @@ namespace D77Manager
 
 		private void lstvMain_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			if (disk.Type == 0)
+			if (disk.Type == Disk.DiskType.D77)
 			{
 				if (treeMain.SelectedNode.Level == 0)
 				{
@@ -504,7 +504,7 @@ namespace D77Manager
 					this.ChangeMenuOnOff(Selected.ListFile);
 				}
 			}
-			else if (disk.Type == 1)
+			else if (disk.Type == Disk.DiskType.T77)
 			{
 				this.ChangeMenuOnOff(Selected.ListTape);
 			}
@@ -545,7 +545,7 @@ namespace D77Manager
 			}
 			if (e.KeyCode.Equals(System.Windows.Forms.Keys.OemPipe))
 			{
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
 					D77Library.OS os = disk.D77.OSType;
 					if (os == D77Library.OS.OS9
@@ -560,7 +560,7 @@ namespace D77Manager
 						e.SuppressKeyPress = true;
 					}
 				}
-				else if (disk.Type == 2)
+				else if (disk.Type == Disk.DiskType.HDD)
 				{
 					doscd = "\\";
 					AddHddFileToList();
@@ -792,7 +792,7 @@ namespace D77Manager
 			{
 				return;
 			}
-			if (disk.Type == 0)
+			if (disk.Type == Disk.DiskType.D77)
 			{
 				if (disk.D77.OSType == D77Library.OS.UNKNOWN
 					|| disk.D77.OSType == D77Library.OS.UNFORMAT)
@@ -805,11 +805,11 @@ namespace D77Manager
 					FileImport(fs);
 				}
 			}
-			else if (disk.Type == 1)
+			else if (disk.Type == Disk.DiskType.T77)
 			{
 				TapeImport(fs);
 			}
-			else if (disk.Type == 2)
+			else if (disk.Type == Disk.DiskType.HDD)
 			{
 				if (this.status != Selected.TreeHdd && this.status != Selected.ListPartition && this.status != Selected.ListNoPartition)
 				{
@@ -876,7 +876,7 @@ namespace D77Manager
 
 			switch(type)
 			{
-				case 0:	// d77ファイル
+				case Disk.DiskType.D77:	// d77ファイル
 					D77Library.D77Basic d77 = new D77Library.D77Basic(path);
 					if (index >= 0)
 					{
@@ -887,7 +887,7 @@ namespace D77Manager
 					this.AddDiskToTree(0);
 					break;
 
-				case 1:	// t77ファイル
+				case Disk.DiskType.T77:	// t77ファイル
 					D77Library.T77Basic t77 = new D77Library.T77Basic(path);
 					if (index >= 0)
 					{
@@ -898,7 +898,7 @@ namespace D77Manager
 					this.AddTapeToTree();
 					break;
 
-				case 2:	// TOWNSのD77ファイル
+				case Disk.DiskType.HDD:	// TOWNSのD77ファイル
 					string tempFile;
 
 					if(Settings.Default.EditDirect)
@@ -969,11 +969,11 @@ namespace D77Manager
 			}
 			else
 			{
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
 					disk.D77.Write(disk.FilePath);
 				}
-				else if (disk.Type == 1)
+				else if (disk.Type == Disk.DiskType.T77)
 				{
 					if (Settings.Default.CreateBackUp)
 					{
@@ -981,7 +981,7 @@ namespace D77Manager
 					}
 					disk.T77.Write(disk.FilePath);
 				}
-				else if (disk.Type == 2)
+				else if (disk.Type == Disk.DiskType.HDD)
 				{
 					if (!disk.TempPath.Equals(""))
 					{

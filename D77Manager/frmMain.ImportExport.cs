@@ -753,7 +753,7 @@ namespace D77Manager
                 fileExportDlg = new frmFileExportDialog();
             }
 
-            if (disk.Type == 0)
+            if (disk.Type == Disk.DiskType.D77)
             {
                 fileExportDlg.OSType = disk.D77.OSType;
                 fileExportDlg.Type = disk.Type;
@@ -798,7 +798,7 @@ namespace D77Manager
                     }
                 }
             }
-            else if (disk.Type == 1)
+            else if (disk.Type == Disk.DiskType.T77)
             {
                 fileExportDlg.Type = disk.Type;
 
@@ -825,7 +825,7 @@ namespace D77Manager
                     }
                 }
             }
-            else if (disk.Type == 2)
+            else if (disk.Type == Disk.DiskType.HDD)
             {
                 fileExportDlg.OSType = OS.MSDOS;
                 fileExportDlg.Type = 0;

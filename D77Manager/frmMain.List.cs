@@ -19,22 +19,22 @@ namespace D77Manager
             SaveFileDialog filedialog = new SaveFileDialog();
             filedialog.RestoreDirectory = true;
             filedialog.Filter = string.Format("{0}|{1}",
-					disk.Type == 0 ? d77 :
-					disk.Type == 1 ? t77 : hdd, allfiles
+					disk.Type == Disk.DiskType.D77 ? d77 :
+					disk.Type == Disk.DiskType.T77 ? t77 : hdd, allfiles
 					);
             if (filedialog.ShowDialog() == DialogResult.OK)
             {
-                if (disk.Type == 0)
+                if (disk.Type == Disk.DiskType.D77)
                 {
                     disk.FilePath = filedialog.FileName;
                     disk.D77.Write(disk.FilePath);
                 }
-                else if (disk.Type == 1)
+                else if (disk.Type == Disk.DiskType.T77)
                 {
                     disk.FilePath = filedialog.FileName;
                     disk.T77.Write(disk.FilePath);
                 }
-                else if (disk.Type == 2)
+                else if (disk.Type == Disk.DiskType.HDD)
                 {
                     if (disk.TempPath.Equals(""))
                     {
@@ -66,7 +66,7 @@ namespace D77Manager
 
         private bool CheckEdited()
         {
-            if ((disk.Type == 2) && disk.TempPath.Equals(""))
+            if ((disk.Type == Disk.DiskType.HDD) && disk.TempPath.Equals(""))
             {
                 return true;
             }
@@ -97,7 +97,7 @@ namespace D77Manager
             for (int i = 0; i < disk.Count; i++)
             {
                 disk.Current = i;
-                if (disk.Type == 2 && disk.TempPath.Equals(""))
+                if (disk.Type == Disk.DiskType.HDD && disk.TempPath.Equals(""))
                 {
                     continue;
                 }
@@ -880,10 +880,10 @@ namespace D77Manager
         private bool SelectListItem(string item, Selected sts)
         {
             int index = -1;
-            string target = (disk.Type == 0 && disk.D77.OSType == OS.FBASIC) ? item : item.ToLower();
+            string target = (disk.Type == Disk.DiskType.D77 && disk.D77.OSType == OS.FBASIC) ? item : item.ToLower();
             foreach (ListViewItem lvitem in lstvMain.Items)
             {
-                string text = (disk.Type == 0 && disk.D77.OSType == OS.FBASIC) ? lvitem.Text : lvitem.Text.ToLower();
+                string text = (disk.Type == Disk.DiskType.D77 && disk.D77.OSType == OS.FBASIC) ? lvitem.Text : lvitem.Text.ToLower();
                 if (target.Equals(text))
                 {
                     index = lvitem.Index;
