@@ -107,25 +107,25 @@ namespace D77Manager
 						Directory.CreateDirectory(path + li.Text);
 					}
 
-					Disk.DosFileInfo[] fi = disk.DosDir(doscd + li.Text + @"\*.*", -1, true);
-					foreach (Disk.DosFileInfo fi2 in fi)
+					Disk.DosFileInfo[] files = disk.DosDir(doscd + li.Text + @"\*.*", -1, true);
+					foreach (Disk.DosFileInfo info in files)
 					{
-						string path2 = path + FileUtility.DosPath(fi2.Path.Substring(doscd.Length));
-						if (!IsInsideFolder(path, path2 + fi2.FullFileName))
+						string outDir = path + FileUtility.DosPath(info.Path.Substring(doscd.Length));
+						if (!IsInsideFolder(path, outDir + info.FullFileName))
 						{
 							continue;
 						}
-						if ((fi2.Attribute & 0x10) != 0)
+						if ((info.Attribute & 0x10) != 0)
 						{
-							if (!Directory.Exists(path2 + fi2.FullFileName))
+							if (!Directory.Exists(outDir + info.FullFileName))
 							{
-								Directory.CreateDirectory(path2 + fi2.FullFileName);
+								Directory.CreateDirectory(outDir + info.FullFileName);
 							}
 							continue;
 						}
 
-						infile = fi2.Path + fi2.FullFileName;
-						outfile = path2 + fi2.FullFileName;
+						infile = info.Path + info.FullFileName;
+						outfile = outDir + info.FullFileName;
 
 						DosExportSub(disk, infile, outfile, fileExportDlg.AddExtension);
 					}
@@ -413,11 +413,11 @@ namespace D77Manager
 
 		private void treeMain_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			string[] fs = (string[])e.Data.GetData(DataFormats.FileDrop, false);
+			string[] files = (string[])e.Data.GetData(DataFormats.FileDrop, false);
 
 			try
 			{
-				this.ReadD77File(fs[0]);
+				this.ReadD77File(files[0]);
 			}
 			catch (Exception ex)
 			{
@@ -786,7 +786,7 @@ namespace D77Manager
 
 		private void lstvMain_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			string[] fs = (string[])e.Data.GetData(DataFormats.FileDrop, false);
+			string[] files = (string[])e.Data.GetData(DataFormats.FileDrop, false);
 
 			if (this.status == Selected.None)
 			{
@@ -802,18 +802,18 @@ namespace D77Manager
 				}
 				if (this.status != Selected.TreeD77 && this.status != Selected.ListDisk && this.status != Selected.ListNoDisk)
 				{
-					FileImport(fs);
+					FileImport(files);
 				}
 			}
 			else if (disk.Type == Disk.DiskType.T77)
 			{
-				TapeImport(fs);
+				TapeImport(files);
 			}
 			else if (disk.Type == Disk.DiskType.HDD)
 			{
 				if (this.status != Selected.TreeHdd && this.status != Selected.ListPartition && this.status != Selected.ListNoPartition)
 				{
-					HDDFileImport(fs);
+					HDDFileImport(files);
 				}
 			}
 		}

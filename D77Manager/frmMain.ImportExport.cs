@@ -89,7 +89,7 @@ namespace D77Manager
         private String[] BasicImport(String[] fnames)
         {
             String outfile = "";
-            String tmpfile = "";
+            String diskFile = "";
             String ext = "";
             bool overWrite = D77Manager.Properties.Settings.Default.OverWrite;
             bool first = true;
@@ -98,20 +98,20 @@ namespace D77Manager
 
             foreach (String fname in fnames)
             {
-                outfile = tmpfile = CommonCode.UnEscapeForbiddenChar(
+                outfile = diskFile = CommonCode.UnEscapeForbiddenChar(
                     fileImportDlg.DelExtension ? Path.GetFileNameWithoutExtension(fname) : Path.GetFileName(fname));
-                if (fileImportDlg.DelOrder && Regex.IsMatch(tmpfile, @"^\d\d_"))
+                if (fileImportDlg.DelOrder && Regex.IsMatch(diskFile, @"^\d\d_"))
                 {
-                    outfile = tmpfile = tmpfile.Substring(3);
+                    outfile = diskFile = diskFile.Substring(3);
                 }
                 ext = Path.GetExtension(fname).ToLower();
 
-                if (disk.D77.Files(tmpfile).Length != 0)
+                if (disk.D77.Files(diskFile).Length != 0)
                 {
                     if (first)
                     {
                         answer = MessageBox.Show(
-                            String.Format(D77Man.ConfirmOverwrite, tmpfile), D77Man.ImportFiles,
+                            String.Format(D77Man.ConfirmOverwrite, diskFile), D77Man.ImportFiles,
                             MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     }
                     if (overWrite)
@@ -120,7 +120,7 @@ namespace D77Manager
                     }
                     if (answer == DialogResult.Yes)
                     {
-                        disk.D77.Kill(tmpfile);
+                        disk.D77.Kill(diskFile);
                     }
                     else if (answer == DialogResult.No)
                     {
@@ -135,19 +135,19 @@ namespace D77Manager
                 if (!fileImportDlg.AutoType)
                 {
                     // バイナリファイルとして処理
-                    disk.D77.SaveBinary(tmpfile, fname);
+                    disk.D77.SaveBinary(diskFile, fname);
                 }
                 else
                 {
                     if (CommonCode.IsBinary(fname))
                     {
                         // バイナリファイルとして処理
-                        disk.D77.SaveBinary(tmpfile, fname);
+                        disk.D77.SaveBinary(diskFile, fname);
                     }
                     else if (CommonCode.IsMotorolaS(fname) && (ext.Equals("") || ext.Equals (".mot") || ext.Equals(".s19")))
                     {
                         // Motorola S形式ファイルを認識
-                        disk.D77.Savem(tmpfile, fname);
+                        disk.D77.Savem(diskFile, fname);
                     }
                     else
                     {
@@ -155,24 +155,24 @@ namespace D77Manager
                         {
                             if (fileImportDlg.AddNumber)
                             {
-                                disk.D77.Save(tmpfile, CommonCode.AddLineNumber(
+                                disk.D77.Save(diskFile, CommonCode.AddLineNumber(
                                     FileUtility.ReadText(fname, Encoding.SJIS)), false);
                             }
                             else
                             {
-                                disk.D77.Save(tmpfile, fname, false);
+                                disk.D77.Save(diskFile, fname, false);
                             }
                         }
                         else
                         {
                             if (fileImportDlg.AddNumber)
                             {
-                                disk.D77.Save(tmpfile, CommonCode.AddLineNumber(
+                                disk.D77.Save(diskFile, CommonCode.AddLineNumber(
                                     FileUtility.ReadText(fname, Encoding.SJIS)), true);
                             }
                             else
                             {
-                                disk.D77.Save(tmpfile, fname, true);
+                                disk.D77.Save(diskFile, fname, true);
                             }
                         }
                     }
@@ -311,7 +311,6 @@ namespace D77Manager
         private String[] CpmImport(String[] fnames)
         {
             String outfile = "";
-            String tmpfile = "";
             String ext = "";
             bool overWrite = D77Manager.Properties.Settings.Default.OverWrite;
             bool first = true;
@@ -960,13 +959,13 @@ namespace D77Manager
                             Directory.CreateDirectory(dirpath);
                         }
                         info = os9.Dir(os9cd + item.Text + "/*", -1, true);
-                        foreach (D77Os9.FileInfo af in info)
+                        foreach (D77Os9.FileInfo entry in info)
                         {
-                            String wkpath = path + af.Path.Substring(os9cd.Length).Replace('/', Path.DirectorySeparatorChar);
-                            if ((af.Attribute & 0x80) != 0)
+                            String outDir = path + entry.Path.Substring(os9cd.Length).Replace('/', Path.DirectorySeparatorChar);
+                            if ((entry.Attribute & 0x80) != 0)
                             {
                                 // ディレクトリだったら処理
-                                String subdir = CheckExportPath(path, wkpath + af.FileName);
+                                String subdir = CheckExportPath(path, outDir + entry.FileName);
                                 if (!Directory.Exists(subdir))
                                 {
                                     Directory.CreateDirectory(subdir);
@@ -975,8 +974,8 @@ namespace D77Manager
                             else
                             {
                                 // ディレクトリ以外だったら処理
-                                infile = af.Path + af.FileName;
-                                outfile = CheckExportPath(path, wkpath + af.FileName);
+                                infile = entry.Path + entry.FileName;
+                                outfile = CheckExportPath(path, outDir + entry.FileName);
                                 Os9ExportSub(infile, outfile, fileExportDlg.AddExtension);
                             }
                         }

@@ -342,11 +342,11 @@ namespace D77Manager
             this.lstvMain.Columns[4].TextAlign = HorizontalAlignment.Right;
             int i = 0;
             D77Library.D77Base.D77Info[] info = ((D77Dos)disk.D77).DiskInfo;
-            foreach (D77Library.D77Base.D77Info t in info)
+            foreach (D77Library.D77Base.D77Info diskInfo in info)
             {
-                ListViewItem item = new ListViewItem(t.DiskName);
+                ListViewItem item = new ListViewItem(diskInfo.DiskName);
                 item.Tag = i++;
-                switch (t.OSType)
+                switch (diskInfo.OSType)
                 {
                     case OS.FBASIC:
                         item.ImageIndex = 1;
@@ -370,23 +370,23 @@ namespace D77Manager
                         item.ImageIndex = 4;
                         break;
                 }
-                string format = CommonCode.GetFormatType(t.OSType);
-                string media = CommonCode.GetDiskType(t.DiskType);
-                if ((t.FormatType == 0x00) || (t.FormatType == 0x10) || (t.FormatType == 0x20) || (t.FormatType == 0x30))
+                string format = CommonCode.GetFormatType(diskInfo.OSType);
+                string media = CommonCode.GetDiskType(diskInfo.DiskType);
+                if ((diskInfo.FormatType == 0x00) || (diskInfo.FormatType == 0x10) || (diskInfo.FormatType == 0x20) || (diskInfo.FormatType == 0x30))
                 {
-                    if (t.DiskType == 0x10)
+                    if (diskInfo.DiskType == 0x10)
                     {
                         media += " (2D FORMAT)";
                     }
                 }
-                if (t.FormatType == 0x31)
+                if (diskInfo.FormatType == 0x31)
                 {
                     media += " (1D FORMAT)";
                 }
                 item.SubItems.Add(format);
                 item.SubItems.Add(media);
-                item.SubItems.Add(t.Protect ? "ON" : "OFF");
-                item.SubItems.Add(t.DiskSize.ToString("###,##0"));
+                item.SubItems.Add(diskInfo.Protect ? "ON" : "OFF");
+                item.SubItems.Add(diskInfo.DiskSize.ToString("###,##0"));
                 this.lstvMain.Items.Add(item);
             }
             this.lstvMain.ListViewItemSorter = new ListViewItemComparer(sortColumn, sortColumn < lstvMain.Columns.Count ? this.lstvMain.Columns[sortColumn].Tag : null, sortOrder);

@@ -353,16 +353,16 @@ namespace D77Manager {
 		}
 
 		private void UpdateRecentFiles(string path) {
-			string temp = "";
+			string others = "";
 			for (int i = 0; i < mnuMainFileRecentFilesFile.Length; i++) {
-				ToolStripMenuItem t = mnuMainFileRecentFilesFile[i];
-				if (!t.Text.Equals("")) {
-					if (!t.Text.Substring((i < 9 ? 2 : 3)).Equals(path)) {
-						temp += t.Text.Substring((i < 9 ? 2 : 3)) + "|";
+				ToolStripMenuItem item = mnuMainFileRecentFilesFile[i];
+				if (!item.Text.Equals("")) {
+					if (!item.Text.Substring((i < 9 ? 2 : 3)).Equals(path)) {
+						others += item.Text.Substring((i < 9 ? 2 : 3)) + "|";
 					}
 				}
 			}
-			recentFiles = (path + "|" + temp).Split('|');
+			recentFiles = (path + "|" + others).Split('|');
 			for (int i = 0; i < MaxRecentFiles && i < recentFiles.Length; i++) {
 				if (!recentFiles[i].Equals("")) {
 					mnuMainFileRecentFilesFile[i].Text = (i + 1).ToString() + " " + recentFiles[i];
