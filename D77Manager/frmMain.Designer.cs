@@ -149,15 +149,10 @@ namespace D77Manager
       this.spltMain.Panel1.SuspendLayout();
       this.spltMain.Panel2.SuspendLayout();
       this.spltMain.SuspendLayout();
-      //( Design, ctxMainDisk
       this.ctxMainDisk.SuspendLayout();
-      //( Design, ctxMainFile
       this.ctxMainFile.SuspendLayout();
-      //( Design, mnuMain
       this.mnuMain.SuspendLayout();
-      //( Design, stsMain
       this.stsMain.SuspendLayout();
-      //( Design, tlsMain
       this.tlsMain.SuspendLayout();
       this.SuspendLayout();
       // 
@@ -1143,17 +1138,12 @@ namespace D77Manager
       this.spltMain.Panel2.ResumeLayout(false);
       ((System.ComponentModel.ISupportInitialize)(this.spltMain)).EndInit();
       this.spltMain.ResumeLayout(false);
-      //) Design, ctxMainDisk
       this.ctxMainDisk.ResumeLayout(false);
-      //) Design, ctxMainFile
       this.ctxMainFile.ResumeLayout(false);
-      //) Design, mnuMain
       this.mnuMain.ResumeLayout(false);
       this.mnuMain.PerformLayout();
-      //) Design, stsMain
       this.stsMain.ResumeLayout(false);
       this.stsMain.PerformLayout();
-      //) Design, tlsMain
       this.tlsMain.ResumeLayout(false);
       this.tlsMain.PerformLayout();
       this.ResumeLayout(false);
