@@ -74,8 +74,8 @@ namespace D77Manager
                 }
               }
               // ディスクツリー＆ファイルリストのアイコン変更
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 1;
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 1;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 1;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 1;
               if (this.status == Selected.ListDisk)
               {
                 this.lstvMain.SelectedItems[0].ImageIndex = 1;
@@ -85,8 +85,8 @@ namespace D77Manager
             case OS.OS9:
               ((D77Os9)this.disk.D77).Format(this.formatDlg.VolumeName);
               // ディスクツリー＆ファイルリストのアイコン変更
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 2;
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 2;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 2;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 2;
               if (this.status == Selected.ListDisk)
               {
                 this.lstvMain.SelectedItems[0].ImageIndex = 2;
@@ -97,8 +97,8 @@ namespace D77Manager
             case OS.CPM:
               ((D77Cpm)this.disk.D77).Format();
               // ディスクツリー＆ファイルリストのアイコン変更
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 3;
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 3;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 3;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 3;
               if (this.status == Selected.ListDisk)
               {
                 this.lstvMain.SelectedItems[0].ImageIndex = 3;
@@ -109,8 +109,8 @@ namespace D77Manager
             case OS.FLEX:
               ((D77Flex)this.disk.D77).Format(this.formatDlg.VolumeName, 1);
               // ディスクツリー＆ファイルリストのアイコン変更
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 18;
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 18;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 18;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 18;
               if (this.status == Selected.ListDisk)
               {
                 this.lstvMain.SelectedItems[0].ImageIndex = 18;
@@ -122,8 +122,8 @@ namespace D77Manager
             case OS.MSDOS:
               ((D77Dos)this.disk.D77).Format(this.formatDlg.VolumeName);
               // ディスクツリー＆ファイルリストのアイコン変更
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 19;
-              this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 19;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].SelectedImageIndex = 19;
+              this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].ImageIndex = 19;
               if (this.status == Selected.ListDisk)
               {
                 this.lstvMain.SelectedItems[0].ImageIndex = 19;
@@ -145,7 +145,7 @@ namespace D77Manager
         // D77・ファイルリストのディスク名を更新
         this.disk.D77.DiskName = this.formatDlg.DiskName;
         this.disk.D77.Protect = this.formatDlg.Protect;
-        this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage].Text = this.formatDlg.DiskName;
+        this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage].Text = this.formatDlg.DiskName;
         if (this.status == Selected.ListDisk)
         {
           this.lstvMain.SelectedItems[0].Text = this.formatDlg.DiskName;
@@ -340,11 +340,11 @@ namespace D77Manager
       temp.DiskCopy(this.disk.D77, imageNo, 0);
       this.disk.D77.DelDisk(imageNo);
       this.disk.D77.DiskCopy(temp, 0, imageNo - 1);
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes[imageNo].Remove();
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current]; // 削除するノードの選択を外す
+      this.treeMain.Nodes[this.disk.Current].Nodes[imageNo].Remove();
       this.disk.D77.CurrentImage = imageNo - 1;
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(imageNo - 1, this.GetDiskNode());
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage];
+      this.treeMain.Nodes[this.disk.Current].Nodes.Insert(imageNo - 1, this.GetDiskNode());
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage];
       this.disk.Update = true;
       this.SetTitle();
     }
@@ -362,11 +362,11 @@ namespace D77Manager
       temp.DiskCopy(this.disk.D77, imageNo, 0);
       this.disk.D77.DelDisk(imageNo);
       this.disk.D77.DiskCopy(temp, 0, imageNo + 1);
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes[imageNo].Remove();
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current]; // 削除するノードの選択を外す
+      this.treeMain.Nodes[this.disk.Current].Nodes[imageNo].Remove();
       this.disk.D77.CurrentImage = imageNo + 1;
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(imageNo + 1, this.GetDiskNode());
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage];
+      this.treeMain.Nodes[this.disk.Current].Nodes.Insert(imageNo + 1, this.GetDiskNode());
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage];
       this.disk.Update = true;
       this.SetTitle();
     }
@@ -383,10 +383,10 @@ namespace D77Manager
       string text = this.treeMain.SelectedNode.Text;
       int image = this.treeMain.SelectedNode.ImageIndex;
       this.disk.T77.MoveUp(fileNo);
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo].Remove();
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(fileNo - 1, new TreeNode(text, image, image));
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo - 1];
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current]; // 削除するノードの選択を外す
+      this.treeMain.Nodes[this.disk.Current].Nodes[fileNo].Remove();
+      this.treeMain.Nodes[this.disk.Current].Nodes.Insert(fileNo - 1, new TreeNode(text, image, image));
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[fileNo - 1];
       this.disk.Update = true;
       this.SetTitle();
     }
@@ -403,10 +403,10 @@ namespace D77Manager
       string text = this.treeMain.SelectedNode.Text;
       int image = this.treeMain.SelectedNode.ImageIndex;
       this.disk.T77.MoveDown(fileNo);
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current]; // 削除するノードの選択を外す
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo].Remove();
-      this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(fileNo + 1, new TreeNode(text, image, image));
-      this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[fileNo + 1];
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current]; // 削除するノードの選択を外す
+      this.treeMain.Nodes[this.disk.Current].Nodes[fileNo].Remove();
+      this.treeMain.Nodes[this.disk.Current].Nodes.Insert(fileNo + 1, new TreeNode(text, image, image));
+      this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[fileNo + 1];
       this.disk.Update = true;
       this.SetTitle();
     }
@@ -563,10 +563,10 @@ namespace D77Manager
       // ダイアログの設定
       OpenFileDialog dlg = new OpenFileDialog();
       dlg.InitialDirectory = Properties.Settings.Default.DiskInOutPath;
-      string tmp0 = "dos solid images (*.bin;*.hdm)|*.bin;*.hdm";
-      string tmp1 = "coco os-9/flex disks (*.dsk;*.os9)|*.dsk;*.os9";
+      string solidFilter = "dos solid images (*.bin;*.hdm)|*.bin;*.hdm";
+      string cocoFilter = "coco os-9/flex disks (*.dsk;*.os9)|*.dsk;*.os9";
       dlg.Filter = string.Format("d77 files (*.d77)|*.d77|{0}|{1}|{2}(*.*)|*.*",
-        tmp0, tmp1, D77Man.AllFiles);
+        solidFilter, cocoFilter, D77Man.AllFiles);
       if (dlg.ShowDialog() == DialogResult.OK)
       {
         Properties.Settings.Default["DiskInOutPath"] = Path.GetDirectoryName(dlg.FileName);
@@ -692,19 +692,19 @@ namespace D77Manager
         this.disk.D77.CurrentImage = imageNo;
         D77Dos d77 = (D77Dos)this.disk.D77;
         byte[] data = new byte[BytesPerSector];
-        int TracksPerDisk = 0;
-        int HeadsPerTrack = 0;
+        int track = 0;
+        int head = 0;
         int sector = 1;
-        for (int Sec = 0; Sec < SectorsPerDisk; Sec++)
+        for (int sectorIndex = 0; sectorIndex < SectorsPerDisk; sectorIndex++)
         {
-          Buffer.BlockCopy(buf, Sec*BytesPerSector, data, 0, BytesPerSector);
-          d77.Diskout(TracksPerDisk, HeadsPerTrack, sector, data);
+          Buffer.BlockCopy(buf, sectorIndex*BytesPerSector, data, 0, BytesPerSector);
+          d77.Diskout(track, head, sector, data);
           if (++sector > SectorsPerTrack)
           {
-            if (++HeadsPerTrack > 1)
+            if (++head > 1)
             {
-              TracksPerDisk++;
-              HeadsPerTrack = 0;
+              track++;
+              head = 0;
             }
             sector = 1;
           }
@@ -717,8 +717,8 @@ namespace D77Manager
         }
         this.disk.D77.CurrentImage = imageNo;
         // ディスクツリー＆ファイルリストを更新
-        this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(this.disk.D77.CurrentImage, this.GetDiskNode());
-        this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage];
+        this.treeMain.Nodes[this.disk.Current].Nodes.Insert(this.disk.D77.CurrentImage, this.GetDiskNode());
+        this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage];
         this.treeMain.Select();
         // タイトル表示
         this.disk.Update = true;
@@ -784,15 +784,15 @@ namespace D77Manager
             }
             break;
           case OS.FLEX:
-            CoCoFlex cocoD = (CoCoFlex)coCoOs9;
-            this.disk.D77.AddDisk(cocoD.VolumeInfo.VolumeName, 0, imageNo);
+            CoCoFlex cocoFlex = (CoCoFlex)coCoOs9;
+            this.disk.D77.AddDisk(cocoFlex.VolumeInfo.VolumeName, 0, imageNo);
             D77Flex d7Flex = (D77Flex)this.disk.D77;
             d7Flex.CurrentImage = imageNo;
-            d7Flex.Format(cocoD.VolumeInfo.VolumeName, cocoD.VolumeInfo.VolumeNo);
-            foreach (CoCoFlex.FileInfo info in cocoD.Cat())
+            d7Flex.Format(cocoFlex.VolumeInfo.VolumeName, cocoFlex.VolumeInfo.VolumeNo);
+            foreach (CoCoFlex.FileInfo info in cocoFlex.Cat())
             {
               // ファイル名
-              byte[] ba = cocoD.ReadBinary(info.FileName);
+              byte[] ba = cocoFlex.ReadBinary(info.FileName);
               d7Flex.WriteBinary(info.FileName, ba);
               // ファイルステータス
               D77Flex.FileInfo fi = d7Flex.Cat(info.FileName)[0];
@@ -810,8 +810,8 @@ namespace D77Manager
         }
         this.disk.D77.CurrentImage = imageNo;
         // ディスクツリー＆ファイルリストを更新
-        this.treeMain.Nodes[(int)this.disk.Current].Nodes.Insert(this.disk.D77.CurrentImage, this.GetDiskNode());
-        this.treeMain.SelectedNode = this.treeMain.Nodes[(int)this.disk.Current].Nodes[this.disk.D77.CurrentImage];
+        this.treeMain.Nodes[this.disk.Current].Nodes.Insert(this.disk.D77.CurrentImage, this.GetDiskNode());
+        this.treeMain.SelectedNode = this.treeMain.Nodes[this.disk.Current].Nodes[this.disk.D77.CurrentImage];
         this.treeMain.Select();
         // タイトル表示
         this.disk.Update = true;

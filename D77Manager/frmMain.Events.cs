@@ -3,8 +3,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Resources;
-#if DEBUG
-#endif
 using Common;
 using D77Manager.Properties;
 
@@ -95,8 +93,6 @@ namespace D77Manager
 			string outfile = "";
 			string path = "";
 
-			Disk dd = this.disk;
-
 			foreach (ListViewItem li in lstvMain.SelectedItems)
 			{
 				path = fileExportDlg.Path + ((fileExportDlg.Path.EndsWith(Path.DirectorySeparatorChar.ToString())) ? "" : Path.DirectorySeparatorChar.ToString());
@@ -111,27 +107,27 @@ namespace D77Manager
 						Directory.CreateDirectory(path + li.Text);
 					}
 
-					Disk.DosFileInfo[] fi = dd.DosDir(doscd + li.Text + @"\*.*", -1, true);
-					foreach (Disk.DosFileInfo fi2 in fi)
+					Disk.DosFileInfo[] files = disk.DosDir(doscd + li.Text + @"\*.*", -1, true);
+					foreach (Disk.DosFileInfo info in files)
 					{
-						string path2 = path + FileUtility.DosPath(fi2.Path.Substring(doscd.Length));
-						if (!IsInsideFolder(path, path2 + fi2.FullFileName))
+						string outDir = path + FileUtility.DosPath(info.Path.Substring(doscd.Length));
+						if (!IsInsideFolder(path, outDir + info.FullFileName))
 						{
 							continue;
 						}
-						if ((fi2.Attribute & 0x10) != 0)
+						if ((info.Attribute & 0x10) != 0)
 						{
-							if (!Directory.Exists(path2 + fi2.FullFileName))
+							if (!Directory.Exists(outDir + info.FullFileName))
 							{
-								Directory.CreateDirectory(path2 + fi2.FullFileName);
+								Directory.CreateDirectory(outDir + info.FullFileName);
 							}
 							continue;
 						}
 
-						infile = fi2.Path + fi2.FullFileName;
-						outfile = path2 + fi2.FullFileName;
+						infile = info.Path + info.FullFileName;
+						outfile = outDir + info.FullFileName;
 
-						DosExportSub(dd, infile, outfile, fileExportDlg.AddExtension);
+						DosExportSub(disk, infile, outfile, fileExportDlg.AddExtension);
 					}
 				}
 				else if (li.ImageIndex != 7)
@@ -144,7 +140,7 @@ namespace D77Manager
 						continue;
 					}
 
-					DosExportSub(dd, infile, outfile, fileExportDlg.AddExtension);
+					DosExportSub(disk, infile, outfile, fileExportDlg.AddExtension);
 				}
 			}
 			this.stsMainMessage.Text = "";
@@ -290,11 +286,11 @@ namespace D77Manager
 			if (treeMain.SelectedNode.Level == 0)
 			{
 				disk.Current = treeMain.SelectedNode.Index;
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
 					this.ChangeMenuOnOff(Selected.TreeD77);
 				}
-				else if (disk.Type == 1)
+				else if (disk.Type == Disk.DiskType.T77)
 				{
 					this.ChangeMenuOnOff(Selected.TreeT77);
 				}
@@ -306,11 +302,11 @@ namespace D77Manager
 			else
 			{
 				disk.Current = treeMain.SelectedNode.Parent.Index;
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
 					this.ChangeMenuOnOff(Selected.TreeDisk);
 				}
-				else if (disk.Type == 1)
+				else if (disk.Type == Disk.DiskType.T77)
 				{
 					this.ChangeMenuOnOff(Selected.TreeTape);
 				}
@@ -327,17 +323,17 @@ namespace D77Manager
 			if (treeMain.SelectedNode.Level == 0)
 			{
 				disk.Current = treeMain.SelectedNode.Index;
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
 					AddDiskToList();
 					this.ChangeMenuOnOff(Selected.TreeD77);
 				}
-				else if (disk.Type == 1)
+				else if (disk.Type == Disk.DiskType.T77)
 				{
 					AddTapeToList();
 					this.ChangeMenuOnOff(Selected.TreeT77);
 				}
-				else if (disk.Type == 2)
+				else if (disk.Type == Disk.DiskType.HDD)
 				{
 					AddPartitionToList();
 					this.ChangeMenuOnOff(Selected.TreeHdd);
@@ -347,14 +343,14 @@ namespace D77Manager
 			else
 			{
 				disk.Current = treeMain.SelectedNode.Parent.Index;
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
-					((D77Library.D77Base)disk.D77).CurrentImage = treeMain.SelectedNode.Index;
+					disk.D77.CurrentImage = treeMain.SelectedNode.Index;
 					basiccd = "";
 					os9cd = "/";
 					doscd = "\\";
 
-					if (((D77Library.D77Base)disk.D77).Protect)
+					if (disk.D77.Protect)
 					{
 						mnuMainDiskProtectOn.Checked = true;
 						mnuMainDiskProtectOff.Checked = false;
@@ -374,14 +370,14 @@ namespace D77Manager
 					AddFileToList();
 					this.ChangeMenuOnOff(Selected.TreeDisk);
 				}
-				else if (disk.Type == 1)
+				else if (disk.Type == Disk.DiskType.T77)
 				{
 					AddTapeToList();
 					this.ChangeMenuOnOff(Selected.TreeTape);
 				}
-				else if (disk.Type == 2)
+				else if (disk.Type == Disk.DiskType.HDD)
 				{
-					((DOSLibrary.HDBase)disk.DOS).Current = treeMain.SelectedNode.Index;
+					disk.DOS.Current = treeMain.SelectedNode.Index;
 					doscd = "\\";
 
 					AddHddFileToList();
@@ -417,11 +413,11 @@ namespace D77Manager
 
 		private void treeMain_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			string[] fs = (string[])e.Data.GetData(DataFormats.FileDrop, false);
+			string[] files = (string[])e.Data.GetData(DataFormats.FileDrop, false);
 
 			try
 			{
-				this.ReadD77File(fs[0]);
+				this.ReadD77File(files[0]);
 			}
 			catch (Exception ex)
 			{
@@ -443,7 +439,7 @@ namespace D77Manager
 				return;
 			}
 
-			if (disk.Type == 0)
+			if (disk.Type == Disk.DiskType.D77)
 			{
 				if (treeMain.SelectedNode.Level == 0)
 				{
@@ -454,7 +450,7 @@ namespace D77Manager
 					this.ChangeMenuOnOff(Selected.ListFile);
 				}
 			}
-			else if (disk.Type == 1)
+			else if (disk.Type == Disk.DiskType.T77)
 			{
 				this.ChangeMenuOnOff(Selected.ListTape);
 			}
@@ -473,19 +469,19 @@ namespace D77Manager
 
 		private void lstvMain_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			if (disk.Type == 0)
+			if (disk.Type == Disk.DiskType.D77)
 			{
 				if (treeMain.SelectedNode.Level == 0)
 				{
 					this.ChangeMenuOnOff(Selected.ListDisk);
 					if (status == Selected.ListDisk)
 					{
-						((D77Library.D77Base)disk.D77).CurrentImage = (int)lstvMain.SelectedItems[0].Tag;
+						disk.D77.CurrentImage = (int)lstvMain.SelectedItems[0].Tag;
 						basiccd = "";
 						os9cd = "/";
 						doscd = "\\";
 
-						if (((D77Library.D77Base)disk.D77).Protect)
+						if (disk.D77.Protect)
 						{
 							mnuMainDiskProtectOn.Checked = true;
 							mnuMainDiskProtectOff.Checked = false;
@@ -508,7 +504,7 @@ namespace D77Manager
 					this.ChangeMenuOnOff(Selected.ListFile);
 				}
 			}
-			else if (disk.Type == 1)
+			else if (disk.Type == Disk.DiskType.T77)
 			{
 				this.ChangeMenuOnOff(Selected.ListTape);
 			}
@@ -519,7 +515,7 @@ namespace D77Manager
 					this.ChangeMenuOnOff(Selected.ListPartition);
 					if (status == Selected.ListPartition)
 					{
-						((DOSLibrary.HDBase)disk.DOS).Current = (int)lstvMain.SelectedItems[0].Tag;
+						disk.DOS.Current = (int)lstvMain.SelectedItems[0].Tag;
 						basiccd = "";
 						os9cd = "/";
 						doscd = "\\";
@@ -549,9 +545,9 @@ namespace D77Manager
 			}
 			if (e.KeyCode.Equals(System.Windows.Forms.Keys.OemPipe))
 			{
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
-					D77Library.OS os = ((D77Library.D77Base)disk.D77).OSType;
+					D77Library.OS os = disk.D77.OSType;
 					if (os == D77Library.OS.OS9
 						|| os == D77Library.OS.MSDOS)
 					{
@@ -564,7 +560,7 @@ namespace D77Manager
 						e.SuppressKeyPress = true;
 					}
 				}
-				else if (disk.Type == 2)
+				else if (disk.Type == Disk.DiskType.HDD)
 				{
 					doscd = "\\";
 					AddHddFileToList();
@@ -589,7 +585,7 @@ namespace D77Manager
 			}
 			else if (status == Selected.ListFile || status == Selected.ListNoFile || status == Selected.ListFiles)
 			{
-				switch (((D77Library.D77Base)disk.D77).OSType)
+				switch (disk.D77.OSType)
 				{
 					#region LEVEL3 BASIC
 					case D77Library.OS.FBASIC:
@@ -610,15 +606,15 @@ namespace D77Manager
 					case D77Library.OS.OS9:
 						if (li.ImageIndex == 7)
 						{
-							string tpath = os9cd.Substring(0, os9cd.Length - 1);
-							string tpath2 = tpath;
-							tpath2 = tpath.Substring(tpath2.LastIndexOf("/") + 1);
+							string dirPath = os9cd.Substring(0, os9cd.Length - 1);
+							string dirName = dirPath;
+							dirName = dirPath.Substring(dirName.LastIndexOf("/") + 1);
 
 							os9cd = os9cd.Substring(0, os9cd.LastIndexOf("/"));
 							os9cd = os9cd.Substring(0, os9cd.LastIndexOf("/")) + "/";
 
 							AddFileToList();
-							this.SelectListItem(tpath2, Selected.ListFile);
+							this.SelectListItem(dirName, Selected.ListFile);
 						}
 						else if (li.ImageIndex == 6/*フォルダ*/)
 						{
@@ -670,15 +666,15 @@ namespace D77Manager
 					case D77Library.OS.MSDOS:
 						if (li.ImageIndex == 7)
 						{
-							string tpath = doscd.Substring(0, doscd.Length - 1);
-							string tpath2 = tpath;
-							tpath2 = tpath.Substring(tpath2.LastIndexOf(@"\") + 1);
+							string dirPath = doscd.Substring(0, doscd.Length - 1);
+							string dirName = dirPath;
+							dirName = dirPath.Substring(dirName.LastIndexOf(@"\") + 1);
 
 							doscd = doscd.Substring(0, doscd.LastIndexOf(@"\"));
 							doscd = doscd.Substring(0, doscd.LastIndexOf(@"\")) + @"\";
 
 							AddFileToList();
-							this.SelectListItem(tpath2, Selected.ListFile);
+							this.SelectListItem(dirName, Selected.ListFile);
 						}
 						else if (li.ImageIndex == 6/*フォルダ*/)
 						{
@@ -718,15 +714,15 @@ namespace D77Manager
 			{
 				if (li.ImageIndex == 7)
 				{
-					string tpath = doscd.Substring(0, doscd.Length - 1);
-					string tpath2 = tpath;
-					tpath2 = tpath.Substring(tpath2.LastIndexOf(@"\") + 1);
+					string dirPath = doscd.Substring(0, doscd.Length - 1);
+					string dirName = dirPath;
+					dirName = dirPath.Substring(dirName.LastIndexOf(@"\") + 1);
 
 					doscd = doscd.Substring(0, doscd.LastIndexOf(@"\"));
 					doscd = doscd.Substring(0, doscd.LastIndexOf(@"\")) + @"\";
 
 					AddHddFileToList();
-					this.SelectListItem(tpath2, Selected.ListHddFile);
+					this.SelectListItem(dirName, Selected.ListHddFile);
 				}
 				else if (li.ImageIndex == 6/*フォルダ*/)
 				{
@@ -790,34 +786,34 @@ namespace D77Manager
 
 		private void lstvMain_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			string[] fs = (string[])e.Data.GetData(DataFormats.FileDrop, false);
+			string[] files = (string[])e.Data.GetData(DataFormats.FileDrop, false);
 
 			if (this.status == Selected.None)
 			{
 				return;
 			}
-			if (disk.Type == 0)
+			if (disk.Type == Disk.DiskType.D77)
 			{
-				if (((D77Library.D77Base)disk.D77).OSType == D77Library.OS.UNKNOWN
-					|| ((D77Library.D77Base)disk.D77).OSType == D77Library.OS.UNFORMAT)
+				if (disk.D77.OSType == D77Library.OS.UNKNOWN
+					|| disk.D77.OSType == D77Library.OS.UNFORMAT)
 				{
 					MessageBox.Show(D77Library.D77Msg.DeviceIOError, D77Man.ImportFiles, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
 					return;
 				}
 				if (this.status != Selected.TreeD77 && this.status != Selected.ListDisk && this.status != Selected.ListNoDisk)
 				{
-					FileImport(fs);
+					FileImport(files);
 				}
 			}
-			else if (disk.Type == 1)
+			else if (disk.Type == Disk.DiskType.T77)
 			{
-				TapeImport(fs);
+				TapeImport(files);
 			}
-			else if (disk.Type == 2)
+			else if (disk.Type == Disk.DiskType.HDD)
 			{
 				if (this.status != Selected.TreeHdd && this.status != Selected.ListPartition && this.status != Selected.ListNoPartition)
 				{
-					HDDFileImport(fs);
+					HDDFileImport(files);
 				}
 			}
 		}
@@ -880,7 +876,7 @@ namespace D77Manager
 
 			switch(type)
 			{
-				case 0:	// d77ファイル
+				case Disk.DiskType.D77:	// d77ファイル
 					D77Library.D77Basic d77 = new D77Library.D77Basic(path);
 					if (index >= 0)
 					{
@@ -891,7 +887,7 @@ namespace D77Manager
 					this.AddDiskToTree(0);
 					break;
 
-				case 1:	// t77ファイル
+				case Disk.DiskType.T77:	// t77ファイル
 					D77Library.T77Basic t77 = new D77Library.T77Basic(path);
 					if (index >= 0)
 					{
@@ -902,7 +898,7 @@ namespace D77Manager
 					this.AddTapeToTree();
 					break;
 
-				case 2:	// TOWNSのD77ファイル
+				case Disk.DiskType.HDD:	// TOWNSのD77ファイル
 					string tempFile;
 
 					if(Settings.Default.EditDirect)
@@ -913,9 +909,9 @@ namespace D77Manager
 					{
 						tempFile = Path.GetTempFileName();
 					
-						if (!this.tempFile.Contains(tempFile))
+						if (!this.tempFiles.Contains(tempFile))
 						{
-							this.tempFile.Add(tempFile);
+							this.tempFiles.Add(tempFile);
 						}
 						
 						if (File.Exists(tempFile))
@@ -973,19 +969,19 @@ namespace D77Manager
 			}
 			else
 			{
-				if (disk.Type == 0)
+				if (disk.Type == Disk.DiskType.D77)
 				{
-					((D77Library.D77Base)disk.D77).Write(disk.FilePath);
+					disk.D77.Write(disk.FilePath);
 				}
-				else if (disk.Type == 1)
+				else if (disk.Type == Disk.DiskType.T77)
 				{
 					if (Settings.Default.CreateBackUp)
 					{
 						T77Backup();
 					}
-					((D77Library.T77Base)disk.T77).Write(disk.FilePath);
+					disk.T77.Write(disk.FilePath);
 				}
-				else if (disk.Type == 2)
+				else if (disk.Type == Disk.DiskType.HDD)
 				{
 					if (!disk.TempPath.Equals(""))
 					{

@@ -24,7 +24,7 @@ namespace D77Manager
                 fileImportDlg = new frmFileImportDialog();
             }
             String[] outfiles = new String[0];
-            DialogResult aysure = DialogResult.Retry;
+            DialogResult answer = DialogResult.Retry;
 
             fileImportDlg.OSType = disk.D77.OSType;
             fileImportDlg.Type = disk.Type;
@@ -41,7 +41,7 @@ namespace D77Manager
                             outfiles = BasicImport(fnames);
                             break;
                         case OS.OS9:
-                            outfiles = Os9Import(fnames, os9cd, ref aysure);
+                            outfiles = Os9Import(fnames, os9cd, ref answer);
                             break;
                         case OS.CPM:
                             outfiles = CpmImport(fnames);
@@ -50,7 +50,7 @@ namespace D77Manager
                             outfiles = FlexImport(fnames);
                             break;
                         case OS.MSDOS:
-                            outfiles = DosImport(disk, fnames, doscd, ref aysure);
+                            outfiles = DosImport(disk, fnames, doscd, ref answer);
                             break;
                     }
                     status = Selected.TreeDisk;
@@ -89,40 +89,40 @@ namespace D77Manager
         private String[] BasicImport(String[] fnames)
         {
             String outfile = "";
-            String tmpfile = "";
+            String diskFile = "";
             String ext = "";
             bool overWrite = D77Manager.Properties.Settings.Default.OverWrite;
             bool first = true;
-            DialogResult aysure = DialogResult.No;
+            DialogResult answer = DialogResult.No;
             String[] outfiles = new String[0];
 
             foreach (String fname in fnames)
             {
-                outfile = tmpfile = CommonCode.UnEscapeForbiddenChar(
+                outfile = diskFile = CommonCode.UnEscapeForbiddenChar(
                     fileImportDlg.DelExtension ? Path.GetFileNameWithoutExtension(fname) : Path.GetFileName(fname));
-                if (fileImportDlg.DelOrder && Regex.IsMatch(tmpfile, @"^\d\d_"))
+                if (fileImportDlg.DelOrder && Regex.IsMatch(diskFile, @"^\d\d_"))
                 {
-                    outfile = tmpfile = tmpfile.Substring(3);
+                    outfile = diskFile = diskFile.Substring(3);
                 }
                 ext = Path.GetExtension(fname).ToLower();
 
-                if (disk.D77.Files(tmpfile).Length != 0)
+                if (disk.D77.Files(diskFile).Length != 0)
                 {
                     if (first)
                     {
-                        aysure = MessageBox.Show(
-                            String.Format(D77Man.ConfirmOverwrite, tmpfile), D77Man.ImportFiles,
+                        answer = MessageBox.Show(
+                            String.Format(D77Man.ConfirmOverwrite, diskFile), D77Man.ImportFiles,
                             MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     }
                     if (overWrite)
                     {
                         first = false;
                     }
-                    if (aysure == DialogResult.Yes)
+                    if (answer == DialogResult.Yes)
                     {
-                        disk.D77.Kill(tmpfile);
+                        disk.D77.Kill(diskFile);
                     }
-                    else if (aysure == DialogResult.No)
+                    else if (answer == DialogResult.No)
                     {
                         continue;
                     }
@@ -135,19 +135,19 @@ namespace D77Manager
                 if (!fileImportDlg.AutoType)
                 {
                     // バイナリファイルとして処理
-                    disk.D77.SaveBinary(tmpfile, fname);
+                    disk.D77.SaveBinary(diskFile, fname);
                 }
                 else
                 {
                     if (CommonCode.IsBinary(fname))
                     {
                         // バイナリファイルとして処理
-                        disk.D77.SaveBinary(tmpfile, fname);
+                        disk.D77.SaveBinary(diskFile, fname);
                     }
                     else if (CommonCode.IsMotorolaS(fname) && (ext.Equals("") || ext.Equals (".mot") || ext.Equals(".s19")))
                     {
                         // Motorola S形式ファイルを認識
-                        disk.D77.Savem(tmpfile, fname);
+                        disk.D77.Savem(diskFile, fname);
                     }
                     else
                     {
@@ -155,24 +155,24 @@ namespace D77Manager
                         {
                             if (fileImportDlg.AddNumber)
                             {
-                                disk.D77.Save(tmpfile, CommonCode.AddLineNumber(
+                                disk.D77.Save(diskFile, CommonCode.AddLineNumber(
                                     FileUtility.ReadText(fname, Encoding.SJIS)), false);
                             }
                             else
                             {
-                                disk.D77.Save(tmpfile, fname, false);
+                                disk.D77.Save(diskFile, fname, false);
                             }
                         }
                         else
                         {
                             if (fileImportDlg.AddNumber)
                             {
-                                disk.D77.Save(tmpfile, CommonCode.AddLineNumber(
+                                disk.D77.Save(diskFile, CommonCode.AddLineNumber(
                                     FileUtility.ReadText(fname, Encoding.SJIS)), true);
                             }
                             else
                             {
-                                disk.D77.Save(tmpfile, fname, true);
+                                disk.D77.Save(diskFile, fname, true);
                             }
                         }
                     }
@@ -190,7 +190,7 @@ namespace D77Manager
         /// </summary>
         /// <param name="fnames">ファイル名リスト</param>
         /// <param name="basedir">カレントディレクトリ</param>
-        private String[] Os9Import(String[] fnames, String basedir, ref DialogResult aysure)
+        private String[] Os9Import(String[] fnames, String basedir, ref DialogResult answer)
         {
             List<String> lfiles = new List<String>();
             D77Os9 os9 = (D77Os9)disk.D77;
@@ -210,24 +210,24 @@ namespace D77Manager
 
                     if (os9.Dir(osfilename).Length != 0)
                     {
-                        if (aysure == DialogResult.Retry)
+                        if (answer == DialogResult.Retry)
                         {
-                            aysure = MessageBox.Show(String.Format(D77Man.ConfirmOverwrite, osfilename), D77Man.ImportFiles,
+                            answer = MessageBox.Show(String.Format(D77Man.ConfirmOverwrite, osfilename), D77Man.ImportFiles,
                                 MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                         }
-                        if (aysure == DialogResult.Yes)
+                        if (answer == DialogResult.Yes)
                         {
                             os9.Del(osfilename);
                             if (!overWrite)
                             {
-                                aysure = DialogResult.Retry;
+                                answer = DialogResult.Retry;
                             }
                         }
-                        else if (aysure == DialogResult.No)
+                        else if (answer == DialogResult.No)
                         {
                             if (!overWrite)
                             {
-                                aysure = DialogResult.Retry;
+                                answer = DialogResult.Retry;
                             }
                             continue;
                         }
@@ -289,13 +289,13 @@ namespace D77Manager
                         disk.Update = true;
                     }
                     String[] entries = Directory.GetFileSystemEntries(fname, "*.*");
-                    String[] outfiles = Os9Import(entries, osdirectoryname + "/", ref aysure);
+                    String[] outfiles = Os9Import(entries, osdirectoryname + "/", ref answer);
                     if (outfiles.Length != 0)
                     {
                         lfiles.Add(Path.GetFileName(fname));
                     }
                     lfiles.AddRange(outfiles);
-                    if (aysure == DialogResult.Cancel)
+                    if (answer == DialogResult.Cancel)
                     {
                         break;
                     }
@@ -311,11 +311,10 @@ namespace D77Manager
         private String[] CpmImport(String[] fnames)
         {
             String outfile = "";
-            String tmpfile = "";
             String ext = "";
             bool overWrite = D77Manager.Properties.Settings.Default.OverWrite;
             bool first = true;
-            DialogResult aysure = DialogResult.No;
+            DialogResult answer = DialogResult.No;
             D77Cpm cpm = (D77Cpm)disk.D77;
             String[] outfiles = new String[0];
 
@@ -333,7 +332,7 @@ namespace D77Manager
                 {
                     if (first)
                     {
-                        aysure = MessageBox.Show(
+                        answer = MessageBox.Show(
                             String.Format(D77Man.ConfirmOverwrite, outfile), D77Man.ImportFiles,
                             MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     }
@@ -341,11 +340,11 @@ namespace D77Manager
                     {
                         first = false;
                     }
-                    if (aysure == DialogResult.Yes)
+                    if (answer == DialogResult.Yes)
                     {
                         cpm.Era(outfile);
                     }
-                    else if (aysure == DialogResult.No)
+                    else if (answer == DialogResult.No)
                     {
                         continue;
                     }
@@ -395,7 +394,7 @@ namespace D77Manager
             String outfile = "";
             bool overWrite = D77Manager.Properties.Settings.Default.OverWrite;
             bool first = true;
-            DialogResult aysure = DialogResult.No;
+            DialogResult answer = DialogResult.No;
             D77Flex flex = (D77Flex)disk.D77;
             String[] outfiles = new String[0];
 
@@ -412,7 +411,7 @@ namespace D77Manager
                 {
                     if (first)
                     {
-                        aysure = MessageBox.Show(
+                        answer = MessageBox.Show(
                             String.Format(D77Man.ConfirmOverwrite, outfile), D77Man.ImportFiles,
                             MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     }
@@ -420,11 +419,11 @@ namespace D77Manager
                     {
                         first = false;
                     }
-                    if (aysure == DialogResult.Yes)
+                    if (answer == DialogResult.Yes)
                     {
                         flex.Delete(outfile);
                     }
-                    else if (aysure == DialogResult.No)
+                    else if (answer == DialogResult.No)
                     {
                         continue;
                     }
@@ -468,7 +467,7 @@ namespace D77Manager
         /// </summary>
         /// <param name="fnames">ファイル名リスト</param>
         /// <param name="basedir">カレントディレクトリ</param>
-        private String[] DosImport(Disk dos, String[] fnames, String basedir, ref DialogResult aysure)
+        private String[] DosImport(Disk dos, String[] fnames, String basedir, ref DialogResult answer)
         {
             List<String> lfiles = new List<String>();
             bool overWrite = D77Manager.Properties.Settings.Default.OverWrite;
@@ -486,24 +485,24 @@ namespace D77Manager
 
                     if (dos.DosDir(dosfilename, -1, false).Length != 0)
                     {
-                        if (aysure == DialogResult.Retry)
+                        if (answer == DialogResult.Retry)
                         {
-                            aysure = MessageBox.Show(String.Format(D77Man.ConfirmOverwrite, dosfilename), D77Man.ImportFiles,
+                            answer = MessageBox.Show(String.Format(D77Man.ConfirmOverwrite, dosfilename), D77Man.ImportFiles,
                                 MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                         }
-                        if (aysure == DialogResult.Yes)
+                        if (answer == DialogResult.Yes)
                         {
                             dos.DosDel(dosfilename);
                             if (!overWrite)
                             {
-                                aysure = DialogResult.Retry;
+                                answer = DialogResult.Retry;
                             }
                         }
-                        else if (aysure == DialogResult.No)
+                        else if (answer == DialogResult.No)
                         {
                             if (!overWrite)
                             {
-                                aysure = DialogResult.Retry;
+                                answer = DialogResult.Retry;
                             }
                             continue;
                         }
@@ -555,13 +554,13 @@ namespace D77Manager
                         disk.Update = true;
                     }
                     String[] entries = Directory.GetFileSystemEntries(fname, "*.*");
-                    String[] outfiles = DosImport(dos, entries, dosdirectoryname + "\\", ref aysure);
+                    String[] outfiles = DosImport(dos, entries, dosdirectoryname + "\\", ref answer);
                     if (outfiles.Length != 0)
                     {
                         lfiles.Add(Path.GetFileName(fname));
                     }
                     lfiles.AddRange(outfiles);
-                    if (aysure == DialogResult.Cancel)
+                    if (answer == DialogResult.Cancel)
                     {
                         break;
                     }
@@ -680,7 +679,7 @@ namespace D77Manager
                 fileImportDlg = new frmFileImportDialog();
             }
             String[] outfiles = new String[0];
-            DialogResult aysure = DialogResult.Retry;
+            DialogResult answer = DialogResult.Retry;
 
             fileImportDlg.OSType = OS.MSDOS;
             fileImportDlg.Type = 0;
@@ -691,7 +690,7 @@ namespace D77Manager
                 {
                     Cursor = Cursors.WaitCursor;
 
-                    outfiles = DosImport(disk, fnames, doscd, ref aysure);
+                    outfiles = DosImport(disk, fnames, doscd, ref answer);
 
                     stsMainMessage.Text = "";
                     status = Selected.TreePartition;
@@ -753,7 +752,7 @@ namespace D77Manager
                 fileExportDlg = new frmFileExportDialog();
             }
 
-            if (disk.Type == 0)
+            if (disk.Type == Disk.DiskType.D77)
             {
                 fileExportDlg.OSType = disk.D77.OSType;
                 fileExportDlg.Type = disk.Type;
@@ -798,7 +797,7 @@ namespace D77Manager
                     }
                 }
             }
-            else if (disk.Type == 1)
+            else if (disk.Type == Disk.DiskType.T77)
             {
                 fileExportDlg.Type = disk.Type;
 
@@ -825,7 +824,7 @@ namespace D77Manager
                     }
                 }
             }
-            else if (disk.Type == 2)
+            else if (disk.Type == Disk.DiskType.HDD)
             {
                 fileExportDlg.OSType = OS.MSDOS;
                 fileExportDlg.Type = 0;
@@ -960,13 +959,13 @@ namespace D77Manager
                             Directory.CreateDirectory(dirpath);
                         }
                         info = os9.Dir(os9cd + item.Text + "/*", -1, true);
-                        foreach (D77Os9.FileInfo af in info)
+                        foreach (D77Os9.FileInfo entry in info)
                         {
-                            String wkpath = path + af.Path.Substring(os9cd.Length).Replace('/', Path.DirectorySeparatorChar);
-                            if ((af.Attribute & 0x80) != 0)
+                            String outDir = path + entry.Path.Substring(os9cd.Length).Replace('/', Path.DirectorySeparatorChar);
+                            if ((entry.Attribute & 0x80) != 0)
                             {
                                 // ディレクトリだったら処理
-                                String subdir = CheckExportPath(path, wkpath + af.FileName);
+                                String subdir = CheckExportPath(path, outDir + entry.FileName);
                                 if (!Directory.Exists(subdir))
                                 {
                                     Directory.CreateDirectory(subdir);
@@ -975,8 +974,8 @@ namespace D77Manager
                             else
                             {
                                 // ディレクトリ以外だったら処理
-                                infile = af.Path + af.FileName;
-                                outfile = CheckExportPath(path, wkpath + af.FileName);
+                                infile = entry.Path + entry.FileName;
+                                outfile = CheckExportPath(path, outDir + entry.FileName);
                                 Os9ExportSub(infile, outfile, fileExportDlg.AddExtension);
                             }
                         }

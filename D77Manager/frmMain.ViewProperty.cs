@@ -275,7 +275,7 @@ namespace D77Manager
                 switch (disk.D77.OSType)
                 {
                     case OS.FBASIC:
-                        data = (byte[])disk.D77.LoadBinary(file);
+                        data = disk.D77.LoadBinary(file);
                         opened = true;
                         break;
                     case OS.OS9:
@@ -287,18 +287,18 @@ namespace D77Manager
                         }
                         break;
                     case OS.CPM:
-                        data = (byte[])((D77Cpm)disk.D77).ReadBinary(file);
+                        data = ((D77Cpm)disk.D77).ReadBinary(file);
                         opened = true;
                         break;
                     case OS.FLEX:
-                        data = (byte[])((D77Flex)disk.D77).ReadBinary(file);
+                        data = ((D77Flex)disk.D77).ReadBinary(file);
                         opened = true;
                         break;
                     case OS.MSDOS:
                         if (lvItem.ImageIndex
                             != (int)iconType.Folder)
                         {
-                            data = (byte[])((D77Dos)disk.D77).ReadBinary(doscd + file);
+                            data = ((D77Dos)disk.D77).ReadBinary(doscd + file);
                             file = doscd + file;
                             opened = true;
                         }
@@ -662,7 +662,7 @@ namespace D77Manager
             {
                 // テープのプロパティダイアログを開く
                 List<ListViewItem> items
-                    = GetSelectedNodes();
+                    = GetSelectedItems();
                 if (FileProperty(items))
                 {
                     treeMain.Nodes[disk.Current].
@@ -678,7 +678,7 @@ namespace D77Manager
             {
                 // ファイルのプロパティダイアログを開く
                 List<ListViewItem> items
-                    = GetSelectedNodes();
+                    = GetSelectedItems();
                 if (FileProperty(items))
                 {
                     AddFileToList();
@@ -691,7 +691,7 @@ namespace D77Manager
             {
                 // ファイルのプロパティダイアログを開く
                 List<ListViewItem> items
-                    = GetSelectedNodes();
+                    = GetSelectedItems();
                 if (FileProperty(items))
                 {
                     AddHddFileToList();
@@ -701,8 +701,8 @@ namespace D77Manager
             }
         }
         #endregion
-        #region GetSelectedNodes
-        private List<ListViewItem> GetSelectedNodes()
+        #region GetSelectedItems
+        private List<ListViewItem> GetSelectedItems()
         {
             List<ListViewItem> items
                     = new List<ListViewItem>();
