@@ -20,7 +20,7 @@ namespace Common
             UTF16    = 1200,// unicode
             UTF16BE  = 1201,// unicodeFFFE
             ASCII    = 1252,// windows-1252
-            JMAC     = 10001,// r_mac
+            JMAC     = 10001,// x-mac-japanese
             UTF32    = 12000,// utf-32
             UTF32BE  = 12001,// utf-32BE
             EBCDIC   = 20290,
