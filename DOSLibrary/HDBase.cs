@@ -12,7 +12,7 @@ namespace DOSLibrary
         /// <summary>
         /// partition information
         /// </summary>
-        protected PartitionInfo[] m;
+        protected PartitionInfo[] partitionTable;
 
         /// <summary>
         /// filename Set
@@ -88,7 +88,7 @@ namespace DOSLibrary
             openWrite = new SetDiskIO(OpenWrite);
             diskWrite = new SetDiskIO(DiskWrite);
             interName = other.interName;
-            m = other.m;
+            partitionTable = other.partitionTable;
             current = other.current;
             volume = other.volume;
         }
@@ -103,7 +103,7 @@ namespace DOSLibrary
             byte[] retBuf = new byte[volume.BytesPerSector];
             using (DOSBase.DiskIO myDiskIO = new DiskIO())
             {
-                myDiskIO.Offset = m[current].Offset + (sector - 1) * volume.BytesPerSector;
+                myDiskIO.Offset = partitionTable[current].Offset + (sector - 1) * volume.BytesPerSector;
                 DiskRead(myDiskIO);
                 Buffer.BlockCopy(myDiskIO.Buffer, 0, retBuf, 0, volume.BytesPerSector);
             }
@@ -119,7 +119,7 @@ namespace DOSLibrary
         {
             using (DOSBase.DiskIO myDiskIO = new DiskIO())
             {
-                myDiskIO.Offset = m[current].Offset + (sector - 1) * volume.BytesPerSector;
+                myDiskIO.Offset = partitionTable[current].Offset + (sector - 1) * volume.BytesPerSector;
                 myDiskIO.Buffer = new byte[volume.BytesPerSector];
                 Buffer.BlockCopy(buf, 0, myDiskIO.Buffer, 0, volume.BytesPerSector);
                 DiskWrite(myDiskIO);
@@ -133,7 +133,7 @@ namespace DOSLibrary
         /// <returns>absolute sector position</returns>
         public int GetSectorAddr(int sector)
         {
-            return (sector - 1) * volume.BytesPerSector + m[current].Offset;
+            return (sector - 1) * volume.BytesPerSector + partitionTable[current].Offset;
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace DOSLibrary
         private void OpenRootDir(DiskIO d)
         {
             d.Cluster = 0;
-            d.Offset = ((volume.BootSectors + (volume.SectorsPerFat * volume.Fats)) * volume.BytesPerSector) + m[current].Offset;
+            d.Offset = ((volume.BootSectors + (volume.SectorsPerFat * volume.Fats)) * volume.BytesPerSector) + partitionTable[current].Offset;
             d.Sectors = volume.RootDirSectors;
             d.CallBack = new BufferOverFlow(NextSectorRead);
             d.Eof = false;
@@ -302,7 +302,7 @@ namespace DOSLibrary
             byte[] tmpBuf = new byte[256];
             using (FileStream fs = new FileStream(interName, FileMode.Open, FileAccess.Read))
             {
-                fs.Seek(m[current].Offset, SeekOrigin.Begin);
+                fs.Seek(partitionTable[current].Offset, SeekOrigin.Begin);
                 fs.Read(tmpBuf, 0, 256);
             }
             return tmpBuf;
@@ -318,7 +318,7 @@ namespace DOSLibrary
             byte[] tmpBuf = new byte[totalLen];
             using (FileStream fs = new FileStream(interName, FileMode.Open, FileAccess.Read))
             {
-                fs.Seek(m[current].Offset + (volume.BootSectors * volume.BytesPerSector), SeekOrigin.Begin);
+                fs.Seek(partitionTable[current].Offset + (volume.BootSectors * volume.BytesPerSector), SeekOrigin.Begin);
                 fs.Read(tmpBuf, 0, totalLen);
             }
             return tmpBuf;
@@ -332,7 +332,7 @@ namespace DOSLibrary
         {
             using (FileStream fs = new FileStream(interName, FileMode.Open, FileAccess.Write))
             {
-                fs.Seek(m[current].Offset + (volume.BootSectors * volume.BytesPerSector), SeekOrigin.Begin);
+                fs.Seek(partitionTable[current].Offset + (volume.BootSectors * volume.BytesPerSector), SeekOrigin.Begin);
                 fs.Write(d.Buffer, 0, d.Buffer.Length);
                 fs.Write(d.Buffer, 0, d.Buffer.Length);
             }
@@ -347,7 +347,7 @@ namespace DOSLibrary
         {
             int cl = d.Cluster;
             int cTrk = (volume.BootSectors + (volume.SectorsPerFat * volume.Fats) + volume.RootDirSectors) * volume.BytesPerSector;
-            d.Offset = cTrk + (((cl - 2) * volume.SectorsPerCluster) * volume.BytesPerSector) + m[current].Offset;
+            d.Offset = cTrk + (((cl - 2) * volume.SectorsPerCluster) * volume.BytesPerSector) + partitionTable[current].Offset;
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace DOSLibrary
 		/// </summary>
 		public HDFM()
 		{
-			m = partitions = new PartitionInfo[0];
+			partitionTable = partitions = new PartitionInfo[0];
 			current = 0;
 			volume = new DosInfo();
 		}
@@ -94,7 +94,7 @@ namespace DOSLibrary
 		{
 			interName = fileName;
 			// パーティション情報を構築する。
-			m = partitions = GetPartitions();
+			partitionTable = partitions = GetPartitions();
 			current = 0;
 			volume = VolumeInfo;
 		}
@@ -114,7 +114,7 @@ namespace DOSLibrary
 		{
 			base.Clone();
 			interName = other.interName;
-			m = partitions = other.partitions;
+			partitionTable = partitions = other.partitions;
 			current = other.current;
 			volume = other.volume;
 		}

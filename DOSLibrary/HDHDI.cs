@@ -101,7 +101,7 @@ namespace DOSLibrary
 		public HDHDI()
 		{
 			hdi = new HDIHeader();
-			m = partitions = new PartitionInfo[0];
+			partitionTable = partitions = new PartitionInfo[0];
 			current = 0;
 			volume = new DosInfo();
 		}
@@ -115,7 +115,7 @@ namespace DOSLibrary
 			// ヘッダ情報を読み込む。
 			hdi = GetHdiHeader();
 			// パーティション情報を構築する。
-			m = partitions = GetPartitions();
+			partitionTable = partitions = GetPartitions();
 			current = 0;
 			volume = VolumeInfo;
 		}
@@ -136,7 +136,7 @@ namespace DOSLibrary
 			base.Clone();
 			interName = other.interName;
 			hdi = other.hdi;
-			m = partitions = other.partitions;
+			partitionTable = partitions = other.partitions;
 			current = other.current;
 			volume = other.volume;
 		}

@@ -46,7 +46,7 @@ namespace DOSLibrary
         {
             nhd = new NHDHeader();
             partitions = new PartitionInfo[0];
-            m = partitions;
+            partitionTable = partitions;
             current = 0;
             volume = new DosInfo();
         }
@@ -60,7 +60,7 @@ namespace DOSLibrary
             interName = fileName;
             nhd = GetNhdHeader();
             partitions = GetPartitions();
-            m = partitions;
+            partitionTable = partitions;
             current = 0;
             volume = this.VolumeInfo;
         }
@@ -84,7 +84,7 @@ namespace DOSLibrary
             this.interName = other.interName;
             this.nhd = other.nhd;
             this.partitions = other.partitions;
-            this.m = other.partitions;
+            this.partitionTable = other.partitions;
             this.current = other.current;
             this.volume = other.volume;
         }
