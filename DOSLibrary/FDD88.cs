@@ -71,10 +71,10 @@ namespace DOSLibrary
 					// マップを作成
 					for(int i = 0; i < records; i++){
 						int t = buffer[dataOffset];
-						int s = buffer[dataOffset+1];
-						int h = buffer[dataOffset+2];
+						int h = buffer[dataOffset+1];
+						int s = buffer[dataOffset+2];
 						int length = buffer[dataOffset+15] * 0x100 + buffer[dataOffset+14];
-						map[t, s, h] = dataOffset + 16;
+						map[t, h, s] = dataOffset + 16;
 						dataOffset += length + 16;
 					}
 				}
@@ -104,10 +104,10 @@ namespace DOSLibrary
 			// MBRを探す
 			for(int i = 0; i < records; i++){
 				byte t = buffer[dataOffset];
-				int s = buffer[dataOffset+1];
-				int h = buffer[dataOffset+2];
+				int h = buffer[dataOffset+1];
+				int s = buffer[dataOffset+2];
 				int length = buffer[dataOffset+15] * 0x100 + buffer[dataOffset+14];
-				if(t == 0 && s == 0 && h == 1) {
+				if(t == 0 && h == 0 && s == 1) {
 					System.Buffer.BlockCopy(buffer, dataOffset+16, mbr, 0, 256);
 					break;
 				}

@@ -67,10 +67,10 @@ namespace DOSLibrary
 			for(; offset < headerEnd-16; offset+=16){
 				if(buffer[offset] == 0xFF) continue;
 				int t = buffer[offset];
-				int s = buffer[offset+1];
-				int h = buffer[offset+2];
+				int h = buffer[offset+1];
+				int s = buffer[offset+2];
 				int length = (buffer[offset+3] == 0x03) ? 1024 : 512;
-				map[t, s, h] = dataOffset;
+				map[t, h, s] = dataOffset;
 				dataOffset += length;
 			}
 			return map;
@@ -90,10 +90,10 @@ namespace DOSLibrary
 			int dataOffset = buffer[274]*0x10000+buffer[273]*0x100+buffer[272];
 			for(int i = 0; i < 18; i++){
 				byte t = buffer[offset];
-				int s = buffer[offset+1];
-				int h = buffer[offset+2];
+				int h = buffer[offset+1];
+				int s = buffer[offset+2];
 				int length = (buffer[offset+3] == 0x03) ? 1024 : 512;
-				if(t == 0 && s == 0 && h == 1){
+				if(t == 0 && h == 0 && s == 1){
 					System.Buffer.BlockCopy(buffer, dataOffset, mbr, 0, 256);
 					break;
 				}
