@@ -232,26 +232,26 @@ namespace Common
         {
             using (StreamWriter wf = new StreamWriter(textFile, false, Encoding.GetEncoding((int)encode)))
             {
-                int seg = 0;
+                int addrLen = 0;
                 int addr = start;
                 int sum;
                 int recs = 0;
                 int i = 0;
-                string tmp2 = "";
+                string headerHex = "";
 
                 // Header
-                byte[] tmp3 = Encode.Str2Bin(header, encode);
-                sum = tmp3.Length + 3;
-                for (int j = 0; j < tmp3.Length; j++)
+                byte[] headerBytes = Encode.Str2Bin(header, encode);
+                sum = headerBytes.Length + 3;
+                for (int j = 0; j < headerBytes.Length; j++)
                 {
-                    tmp2 += tmp3[j].ToString("X2");
-                    sum += tmp3[j];
+                    headerHex += headerBytes[j].ToString("X2");
+                    sum += headerBytes[j];
                 }
-                string tmp = "S0" + ((byte)(tmp3.Length + 3)).ToString("X2") +
-                    "0000" + tmp2 + ((byte)~sum).ToString("X2");
+                string tmp = "S0" + ((byte)(headerBytes.Length + 3)).ToString("X2") +
+                    "0000" + headerHex + ((byte)~sum).ToString("X2");
                 wf.WriteLine(tmp);
 
-                GetAddrHeader(addr, ref seg, ref tmp, ref sum);
+                GetAddrHeader(addr, ref addrLen, ref tmp, ref sum);
 
                 // Body
                 while (i < binary.Length)
@@ -261,18 +261,18 @@ namespace Common
                     i++;
                     addr++;
 
-                    if ((++recs) <= 15 && i < binary.Length && seg == (addr > 0xFFFFFF ? 4 :
+                    if ((++recs) <= 15 && i < binary.Length && addrLen == (addr > 0xFFFFFF ? 4 :
                                                                        addr > 0xFFFF ? 3 : 2))
                         continue;
                     else
                     {
-                        sum += seg + recs + 1;
-                        tmp = "S" + (seg - 2 + 1) + (seg + recs + 1).ToString("X2") + tmp +
+                        sum += addrLen + recs + 1;
+                        tmp = "S" + (addrLen - 2 + 1) + (addrLen + recs + 1).ToString("X2") + tmp +
                             ((byte)~sum).ToString("X2");
                         wf.WriteLine(tmp);
 
                         recs = 0;
-                        GetAddrHeader(addr, ref seg, ref tmp, ref sum);
+                        GetAddrHeader(addr, ref addrLen, ref tmp, ref sum);
                     }
                 }
 
@@ -303,23 +303,23 @@ namespace Common
         {
             WriteMotorolaS(textFile, binary, start, entry, header, Encode.Encoding.SJIS);
         }
-        private static void GetAddrHeader(int addr, ref int seg, ref string s, ref int sum)
+        private static void GetAddrHeader(int addr, ref int addrLen, ref string s, ref int sum)
         {
             if (addr > 0xFFFFFF)
             {
-                seg = 4;
+                addrLen = 4;
                 sum = (addr >> 24) + (addr >> 16) + (addr >> 8) + addr;
                 s = ((uint)addr).ToString("X8");
             }
             else if (addr > 0xFFFF)
             {
-                seg = 3;
+                addrLen = 3;
                 sum = (addr >> 16) + (addr >> 8) + addr;
                 s = ((uint)addr).ToString("X6");
             }
             else
             {
-                seg = 2;
+                addrLen = 2;
                 sum = (addr >> 8) + addr;
                 s = ((ushort)addr).ToString("X4");
             }
