@@ -122,14 +122,14 @@ namespace Common
             }
             int utf8 = 0, sjis = 0, euc = 0;
             bool bomflag = false;
-            bool f1 = IsUTF8(bin, ref utf8, ref bomflag);
-            bool f2 = IsSJIS(bin, ref sjis);
-            bool f3 = IsEUC(bin, ref euc);
+            bool isUtf8 = IsUTF8(bin, ref utf8, ref bomflag);
+            bool isSjis = IsSJIS(bin, ref sjis);
+            bool isEuc = IsEUC(bin, ref euc);
             // 判定に失敗した文字コードの数は比べない
-            utf8 = f1 ? utf8 : 0;
-            sjis = f2 ? sjis : 0;
-            euc = f3 ? euc : 0;
-            if (f1 || f2 || f3)
+            utf8 = isUtf8 ? utf8 : 0;
+            sjis = isSjis ? sjis : 0;
+            euc = isEuc ? euc : 0;
+            if (isUtf8 || isSjis || isEuc)
             {
                 if (euc > sjis && euc > utf8)
                 {
