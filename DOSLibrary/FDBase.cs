@@ -344,12 +344,12 @@ namespace DOSLibrary
         /// <param name="d">DiskIO Object</param>
         private void SetTSS(DiskIO d)
         {
-            int wk = (d.Cluster - 2) * volume.SectorsPerCluster;
-            int cTrk = volume.BootSectors + (volume.Fats * volume.SectorsPerFat) + volume.RootDirSectors;
+            int clusterSector = (d.Cluster - 2) * volume.SectorsPerCluster;
+            int dataStart = volume.BootSectors + (volume.Fats * volume.SectorsPerFat) + volume.RootDirSectors;
             int trackSectors = volume.SectorsPerTrack;
-            d.Track = (wk + cTrk) / (trackSectors * volume.Headers);
-            d.Side = (wk + cTrk) % (trackSectors * volume.Headers) / trackSectors;
-            d.Sector = (wk + cTrk) % (trackSectors) + 1;
+            d.Track = (clusterSector + dataStart) / (trackSectors * volume.Headers);
+            d.Side = (clusterSector + dataStart) % (trackSectors * volume.Headers) / trackSectors;
+            d.Sector = (clusterSector + dataStart) % (trackSectors) + 1;
             d.Offset = map[d.Track, d.Side, d.Sector];
         }
 

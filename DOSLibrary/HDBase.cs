@@ -345,9 +345,8 @@ namespace DOSLibrary
         /// <param name="d">DiskIO Object</param>
         private void SetTSS(DiskIO d)
         {
-            int cl = d.Cluster;
-            int cTrk = (volume.BootSectors + (volume.SectorsPerFat * volume.Fats) + volume.RootDirSectors) * volume.BytesPerSector;
-            d.Offset = cTrk + (((cl - 2) * volume.SectorsPerCluster) * volume.BytesPerSector) + partitionTable[current].Offset;
+            int dataStart = (volume.BootSectors + (volume.SectorsPerFat * volume.Fats) + volume.RootDirSectors) * volume.BytesPerSector;
+            d.Offset = dataStart + (((d.Cluster - 2) * volume.SectorsPerCluster) * volume.BytesPerSector) + partitionTable[current].Offset;
         }
 
         /// <summary>
