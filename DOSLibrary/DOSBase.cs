@@ -242,23 +242,23 @@ namespace DOSLibrary
 		}
 
 
-		private void SetVn(DiskIO d, byte[] fn)
+		private void SetVn(DiskIO d, byte[] vn)
 		{
 			if (volume.ExtendDir)
 			{
 				for (int i = 0; i < 8; i++)
-					d.SetVal(i, (byte)(i < fn.Length ? fn[i] : (byte)' '));
+					d.SetVal(i, i < vn.Length ? vn[i] : (byte)' ');
 
 				for (int i = 8; i < 18; i++)
-					d.SetVal(i + 0x0c - 8, (byte)(i < fn.Length ? fn[i] : (byte)'\0'));
+					d.SetVal(i + 0x0c - 8, i < vn.Length ? vn[i] : (byte)'\0');
 
 				for (int i = 18; i < 21; i++)
-					d.SetVal(i + 0x08 - 18, (byte)(i < fn.Length ? fn[i] : (byte)' '));
+					d.SetVal(i + 0x08 - 18, i < vn.Length ? vn[i] : (byte)' ');
 			}
 			else
 			{
 				for (int i = 0; i < 11; i++)
-					d.SetVal(i, (byte)(i < fn.Length ? fn[i] : (byte)' '));
+					d.SetVal(i, i < vn.Length ? vn[i] : (byte)' ');
 			}
 		}
 
@@ -1267,19 +1267,19 @@ namespace DOSLibrary
 			if (volume.ExtendDir)
 			{
 				for (int i = 0; i < 8; i++)
-					d.SetVal(i, (byte)(i < fn.Length ? fn[i] : (byte)' '));
+					d.SetVal(i, i < fn.Length ? fn[i] : (byte)' ');
 
 				for (int i = 8; i < 18; i++)
-					d.SetVal(i + 0x0c - 8, (byte)(i < fn.Length ? fn[i] : (byte)'\0'));
+					d.SetVal(i + 0x0c - 8, i < fn.Length ? fn[i] : (byte)'\0');
 			}
 			else
 			{
 				for (int i = 0; i < 8; i++)
-					d.SetVal(i, (byte)(i < fn.Length ? fn[i] : (byte)' '));
+					d.SetVal(i, i < fn.Length ? fn[i] : (byte)' ');
 			}
 
 			for (int i = 0; i < 3; i++)
-				d.SetVal(i + 8, (byte)(i < ext.Length - 1 ? ext[i + 1] : (byte)' '));
+				d.SetVal(i + 8, i < ext.Length - 1 ? ext[i + 1] : (byte)' ');
 		}
 
 		private void GetEmptyDir(DiskIO d, string fileName)
