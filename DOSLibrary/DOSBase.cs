@@ -1444,14 +1444,14 @@ namespace DOSLibrary
 		/// </returns>
 		protected string GetFileDate(DiskIO d)
 		{
-			int t = d.GetVal(0x17) * 256 + d.GetVal(0x16);
-			int d2 = d.GetVal(0x19) * 256 + d.GetVal(0x18);
-			int hour = t >> 11;
-			int min = (t & 0x7e0) >> 5;
-			int sec = (t & 0x1f) * 2;
-			int year = (d2 >> 9) + 1980;
-			int month = (d2 & 0x1e0) >> 5;
-			int day = d2 & 0x1f;
+			int time = d.GetVal(0x17) * 256 + d.GetVal(0x16);
+			int date = d.GetVal(0x19) * 256 + d.GetVal(0x18);
+			int hour = time >> 11;
+			int min = (time & 0x7e0) >> 5;
+			int sec = (time & 0x1f) * 2;
+			int year = (date >> 9) + 1980;
+			int month = (date & 0x1e0) >> 5;
+			int day = date & 0x1f;
 
 			DateTime dt;
 
@@ -1475,13 +1475,13 @@ namespace DOSLibrary
 		private byte[] GetFileDate(string date)
 		{
 			byte[] rt = new byte[4];
-			DateTime n = DateTime.Parse(date);
-			int t = (n.Hour << 11) + (n.Minute << 5) + (n.Second / 2);
+			DateTime dt = DateTime.Parse(date);
+			int t = (dt.Hour << 11) + (dt.Minute << 5) + (dt.Second / 2);
 
 			rt[0] = (byte)(t % 256);
 			rt[1] = (byte)(t / 256);
 
-			int d = ((n.Year - 1980) << 9) + (n.Month << 5) + n.Day;
+			int d = ((dt.Year - 1980) << 9) + (dt.Month << 5) + dt.Day;
 
 			rt[2] = (byte)(d % 256);
 			rt[3] = (byte)(d / 256);
