@@ -451,7 +451,7 @@ namespace Common
             using (StreamWriter wf = new StreamWriter(textFile, false, Encoding.GetEncoding((int)encode)))
             {
                 int address = start;
-                int update = 0;
+                int upperAddress = 0;
                 int i = 0;
                 int sum = (address >> 8) + address;
                 int recs = 0;
@@ -459,7 +459,7 @@ namespace Common
 
                 while (i < binary.Length)
                 {
-                    if (address >> 16 != update)
+                    if (address >> 16 != upperAddress)
                     {
                         if (recs > 0)
                         {
@@ -469,16 +469,16 @@ namespace Common
                         }
 
                         tmp = ":020000";
-                        update = address >> 16;
-                        if (update < 16)
+                        upperAddress = address >> 16;
+                        if (upperAddress < 16)
                         {
-                            tmp += "02" + (update << 12).ToString("X4");
-                            sum = 4 + (update << 4);
+                            tmp += "02" + (upperAddress << 12).ToString("X4");
+                            sum = 4 + (upperAddress << 4);
                         }
                         else
                         {
-                            tmp += "04" + update.ToString("X4");
-                            sum = 6 + (update >> 8) + update;
+                            tmp += "04" + upperAddress.ToString("X4");
+                            sum = 6 + (upperAddress >> 8) + upperAddress;
                         }
                         wf.WriteLine(tmp + ((byte)(~sum + 1)).ToString("X2"));
 
